@@ -1,0 +1,14 @@
+namespace EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch.OT.Dtos
+{
+   public  class DitinctCycleTrasactionsDto
+    {
+        /// <summary>
+        /// Filled from the evaluation result's CycleTransactionID.
+        /// </summary>
+        public long CycleRunId { get; set; }
+        /// <summary>
+        /// Nullable, so one cycle with and without a schema gives two separate pairs.
+        /// </summary>
+        public long? SchemaId  { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace EVBERO.CommissionEngine.UI.Web.Models
+{
+    public class RejectCycleTransactionSchema
+    {
+        public Int64 commissionTransactionId { get; set; }
+        public int schemaId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace EVBERO.CommissionEngine.UI.Web.Models
+{
+    public class ResubmitPayoutCommission
+    {
+        public Int64 payoutTransactionID { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace EVBERO.PluginHost.Logic.Task
+{
+   internal class TaskBase
+    {
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Threading.Tasks;
+using System.Collections.Generic;
+using EVBERO.CommissionEngine.Common.DataContract;
+using EVBERO.CommissionEngine.Calculator.Interfaces.OT;
+using EVBERO.CommissionEngine.Persistence.Interfaces.OT.Tables.Data;
+using EVBERO.CommissionEngine.DummyData;
+
+namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.FrequencyHandler
+{
+    public class WeeklyCycleHandler : ICommissionCycleHandler
+    {
+        private readonly IUnitOfWork unitOfWork;
+        private ICommissionHandler _commissionHandler { get; set; }
+
+        public WeeklyCycleHandler(ICommissionHandler commissionHandler, IUnitOfWork unitOfWork)
+        {
+            _commissionHandler = commissionHandler;
+            this.unitOfWork = unitOfWork;
+        }
+
+        public async Task Process(long commissionCycleID, long commCycleTransactionID,
+            DateTime commissionDataCycleStartDate, DateTime commissionDataCycleEndDate, List<RequesterDto> validChannels)
+        {
+            if (commissionDataCycleStartDate == DateTime.MinValue) commissionDataCycleStartDate = DateTime.Now.AddDays(-7);
+            if (commissionDataCycleEndDate == DateTime.MinValue) commissionDataCycleEndDate = DateTime.Now.AddDays(1);
+
+            await _commissionHandler.ProcessCommission(commissionCycleID, commCycleTransactionID, commissionDataCycleStartDate,
+                commissionDataCycleEndDate, validChannels);
+        }
+        public bool IsEligibleForRun(DateTime executionDateTime, CommissionCycleView cycle, bool processExecutedCycle, out bool isCycleExecuted)
+        {
+            isCycleExecuted = unitOfWork.CycleTransactions.IsCycleExecuted(executionDateTime, cycle.ID);
+            if (executionDateTime < DateTime.Now && (processExecutedCycle || !isCycleExecuted))
+            {
+                return true;
+            }
+            else
+                return false;
+        }
+
+        public DateTime GetCommissionDataCycleStartDate(CommissionCycleView commissionCycle, DateTime cuttOffDateTime)
+        {
+            return cuttOffDateTime.AddDays(-1 * commissionCycle.Lateness - 7);
+        }
+
+        public DateTime GetCommissionDataCycleEndDate(CommissionCycleView commissionCycle, DateTime cuttOffDateTime, DateTime commissionDataCycleStartDate)
+        {
+            return commissionDataCycleStartDate.AddDays(7);
+        }
+
+        public DateTime GetCommissionNextRunDate(CommissionCycleView commissionCycle, DateTime lastRunDate)
+        {
+            return lastRunDate.AddDays(7);
+        }
+
+    }
+}

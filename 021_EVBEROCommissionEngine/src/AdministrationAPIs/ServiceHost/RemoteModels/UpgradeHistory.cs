@@ -1,0 +1,22 @@
+using EVBERO.CommissionEngine.Core.Domain.Data;
+
+namespace EVBERO.CommissionEngine.AdministrationAPIs.ServiceHost.RemoteModels
+{
+    public class UpgradeHistory
+    {
+        public long ID { get; set; }
+        public long CommissionInfoTypesRef { get; set; } = Convert.ToInt32(CommissionType.Upgrade);
+        public string RecordId { get; set; }
+        public string FDN_MSISDN { get; set; }
+        public string DealerCode { get; set; }
+        public string OldPlanName { get; set; }
+        public string OldPlanCode { get; set; }
+        public double? OldPlanPrice { get; set; }
+        public string PlanName { get; set; }
+        public string PlanCode { get; set; }
+        public double Amount { get; set; }
+        public DateTime RecordDate { get; set; }
+        public string UserId { get; set; }
+        public DateTime CreatedAt { get; set; } = DateTime.Now;
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using EVBERO.CommissionEngine.Core.Domain.Interfaces;
+
+namespace EVBERO.CommissionEngine.Core.Domain
+{
+    [Table("DataDumpsTrial")]
+    public class DataDumpsTrial : ITable
+    {
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public long ID { get; set; }
+        public string CreatedBy { get; set; }
+        public DateTime? ModifiedAt { get; set; }
+        public string ModifiedBy { get; set; } = null;
+
+
+
+        public string DataDumpType { get; set; }
+
+        public DateTime TargetDate { get; set; }
+
+        public DateTime? SyncStartDate { get; set; }
+
+        public DateTime? SyncEndDate { get; set; }
+
+        public DateTime CreatedAt { get; set; } = DateTime.Now;
+    }
+}

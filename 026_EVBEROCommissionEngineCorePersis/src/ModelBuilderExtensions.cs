@@ -1,0 +1,190 @@
+using EVBERO.CommissionEngine.Common.DataContract;
+using EVBERO.CommissionEngine.Core.Domain;
+using EVBERO.CommissionEngine.Core.Domain.Data;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+using System;
+using System.IO;
+
+namespace EVBERO.CommissionEngine.Core.Persistence
+{
+    public static class ModelBuilderExtensions
+    {
+        public static void Seed(this ModelBuilder modelBuilder)
+        {
+            DateTime seedDate = DateTime.Now;
+            var parentDirectory = Directory.GetParent("CommissionEngine-SalesPoint").Parent;
+            var practicalPath = parentDirectory != null ? parentDirectory.FullName : Directory.GetParent("CommissionEngine-SalesPoint").Parent.FullName;
+
+            //seed Frequency 
+            foreach (FrequencyEnum item in Enum.GetValues(typeof(FrequencyEnum)))
+            {
+                modelBuilder.Entity<Frequency>().HasData(
+              new Frequency { ID = (int)item, Name = item.ToString(), CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() }
+            );
+            }
+
+            //seed Status 
+            foreach (StatusEnum item in Enum.GetValues(typeof(StatusEnum)))
+            {
+                modelBuilder.Entity<EVBERO.CommissionEngine.Core.Domain.Status>().HasData(
+              new EVBERO.CommissionEngine.Core.Domain.Status { ID = (int)item, Name = item.ToString(), CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() }
+            );
+            }
+
+            //seed CycleType 
+            foreach (CycleTypeEnum item in Enum.GetValues(typeof(CycleTypeEnum)))
+            {
+                modelBuilder.Entity<CycleType>().HasData(
+              new CycleType { ID = (int)item, Name = item.ToString(), CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() }
+            );
+            }
+
+            //seed Payment Status 
+            foreach (PaymentStatusEnum item in Enum.GetValues(typeof(PaymentStatusEnum)))
+            {
+                modelBuilder.Entity<EVBERO.CommissionEngine.Core.Domain.PaymentStatus>().HasData(
+              new EVBERO.CommissionEngine.Core.Domain.PaymentStatus { ID = (int)item, Name = item.ToString(), CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() }
+            );
+            }
+
+            //seed Language 
+            modelBuilder.Entity<EVBERO.CommissionEngine.Core.Domain.Language>().HasData(
+              new EVBERO.CommissionEngine.Core.Domain.Language { ID = 1, Name = "English", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+              new EVBERO.CommissionEngine.Core.Domain.Language { ID = 2, Name = "Arabic", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() }
+            );
+
+            //Seed dumpTypes
+            foreach (DumpType dumpType in Enum.GetValues(typeof(DumpType)))
+            {
+                modelBuilder.Entity<DumpTypes>().HasData(
+                    new DumpTypes { ID = (int)dumpType, Type = dumpType.ToString() }
+                    );
+                string TargetDate = "2022-01-01";
+                modelBuilder.Entity<DumpTrials>().HasData(
+                    new DumpTrials { ID = (int)dumpType, DumpTypeID = (int)dumpType, TargetDate = DateTime.Parse(TargetDate) }
+                    );
+            }
+
+          
+            //Plugin 
+            modelBuilder.Entity<SchemaCalculationSpecification>().HasData(
+              new SchemaCalculationSpecification
+              {
+                  ID = 3,
+                  Name = "Payment History",
+                  SchemaHandlerType = nameof(SchemaHandlerEnum.PaymentHistory),
+                  BaseQuery = "Select Distinct {0}.* From \"PaymentHistories\" PHC " +                    
+                    $" Inner Join \"AchievedEvent\" AE " +
+                    $"on PHC.\"MasterDatumID\" = AE.\"MasterDatumID\" " +
+                    $"and (({{1}} is not null and PHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
+                  CreatedAt = seedDate,
+                  CreatedBy = CreatedByEnum.System.ToString(),
+                  ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.PaymentSchemaHandler.Plugin",
+                  BasePath = practicalPath.Replace(@"\", "/"),
+                    AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.PaymentSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.PaymentSchemaHandler.dll"
+              },
+                new SchemaCalculationSpecification
+                {
+                    ID = 4,
+                    Name = "Order History",
+                    SchemaHandlerType = nameof(SchemaHandlerEnum.OrderHistory),
+                    BaseQuery = "Select Distinct {0}.* From \"OrderHistories\" OHC " +
+                    $" Inner Join \"AchievedEvent\" AE " +
+                    $"on OHC.\"MasterDatumID\" = AE.\"MasterDatumID\" " +
+                    $"and (({{1}} is not null and OHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
+                    CreatedAt = seedDate,
+                    CreatedBy = CreatedByEnum.System.ToString(),
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.OrderHistoryCommissionSchemaHandler.Plugin",
+                    BasePath = practicalPath.Replace(@"\", "/"),
+                     AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.OrderSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.OrderSchemaHandler.dll"
+                },
+                new SchemaCalculationSpecification
+                {
+                    ID = 5,
+                    Name = "Upgrade History",
+                    SchemaHandlerType = nameof(SchemaHandlerEnum.UpgradeHistory),
+                    BaseQuery = "Select Distinct {0}.* From \"UpgradeHistories\" UHC " +
+                    $" Inner Join \"AchievedEvent\" AE " +
+                    $"on UHC.\"MasterDatumID\" = AE.\"MasterDatumID\" " +
+                    $"and (({{1}} is not null and UHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
+                    CreatedAt = seedDate,
+                    CreatedBy = CreatedByEnum.System.ToString(),
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.UpgradeHistoryCommissionSchemaHandler.Plugin",
+                    BasePath = practicalPath.Replace(@"\", "/"),
+                      AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.UpgradeSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.UpgradeSchemaHandler.dll"
+                },
+                new SchemaCalculationSpecification
+                {
+                    ID = 6,
+                    Name = "Scheduled Payment History",
+                    SchemaHandlerType = nameof(SchemaHandlerEnum.PaymentHistory),
+                    BaseQuery = "Select Distinct {0}.* From \"PaymentHistories\" PHC " +
+                    $" Inner Join \"AchievedEvent\" AE " +
+                    $"on PHC.\"MasterDatumID\" = AE.\"MasterDatumID\" " +
+                    $"and (({{1}} is not null and PHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
+                    CreatedAt = seedDate,
+                    CreatedBy = CreatedByEnum.System.ToString(),
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledPaymentSchemaHandler.Plugin",
+                    BasePath = practicalPath.Replace(@"\", "/"),
+                      AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledPaymentSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledPaymentSchemaHandler.dll"
+                },
+                new SchemaCalculationSpecification
+                {
+                    ID = 7,
+                    Name = "Scheduled Order History",
+                    SchemaHandlerType = nameof(SchemaHandlerEnum.OrderHistory),
+                    BaseQuery = "Select Distinct {0}.* From \"OrderHistories\" OHC " +
+                    $" Inner Join \"AchievedEvent\" AE " +
+                    $"on OHC.\"MasterDatumID\" = AE.\"MasterDatumID\" " +
+                    $"and (({{1}} is not null and OHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
+                    CreatedAt = seedDate,
+                    CreatedBy = CreatedByEnum.System.ToString(),
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledOrderSchemaHandler.Plugin",
+                    BasePath = practicalPath.Replace(@"\", "/"),
+                      AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledOrderSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledOrderSchemaHandler.dll"
+                },
+                new SchemaCalculationSpecification
+                {
+                    ID = 8,
+                    Name = "Scheduled Upgrade History",
+                    SchemaHandlerType = nameof(SchemaHandlerEnum.UpgradeHistory),
+                    BaseQuery = "Select Distinct {0}.* From \"UpgradeHistories\" UHC " +
+                    $" Inner Join \"AchievedEvent\" AE " +
+                    $"on UHC.\"MasterDatumID\" = AE.\"MasterDatumID\" " +
+                    $"and (({{1}} is not null and UHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
+                    CreatedAt = seedDate,
+                    CreatedBy = CreatedByEnum.System.ToString(),
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledUpgradeSchemaHandler.Plugin",
+                    BasePath = practicalPath.Replace(@"\", "/"),
+                    AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledUpgradeSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledUpgradeSchemaHandler.dll"
+
+              }
+            );
+
+            modelBuilder.Entity<EventType>().HasData(
+              new EventType { ID = 6, Name = "Payment History", Code = "PHC", IsActive = true, IsDynamicEvent = false, CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+                new EventType { ID = 7, Name = "Order History", Code = "OHC", IsActive = true, IsDynamicEvent = false, CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+                new EventType { ID = 8, Name = "Upgrade History", Code = "UHC", IsActive = true, IsDynamicEvent = false, CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() }
+
+
+
+            );
+            
+             modelBuilder.Entity<SystemConfiguration>().HasData(
+              new SystemConfiguration {ID = 1, Key = SystemConfigurationEnums.StopCommissionCalculatorAmount.ToString(), Value="27000000000", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+              new SystemConfiguration { ID = 2,  Key = SystemConfigurationEnums.UpdatedAmountFactor.ToString(), Value = "100", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+              new SystemConfiguration { ID = 3, Key = SystemConfigurationEnums.PartnerName.ToString(), Value = "Cymevik", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+              new SystemConfiguration { ID= 4,Key = SystemConfigurationEnums.OutputFormatFile.ToString(), Value = "968", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+             new SystemConfiguration {ID= 5, Key = SystemConfigurationEnums.CSVCommissionPayoutFilePath.ToString(), Value = @"C:\Integration\CreditCommissionByEReload.txt", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+             new SystemConfiguration {ID= 6, Key = SystemConfigurationEnums.CPSMSFilePath.ToString(), Value = @"C:\Integration\SendSMS.txt", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+             new SystemConfiguration {ID= 7, Key = SystemConfigurationEnums.CPRemovePointsFilePath.ToString(), Value = @"C:\Integration\RemovePoints.txt", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+                new SystemConfiguration {ID= 8, Key = SystemConfigurationEnums.CPAddPointsFilePath.ToString(), Value = @"C:\Integration\AddPoints.txt", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() },
+                new SystemConfiguration {ID= 9, Key = SystemConfigurationEnums.CPAdjustAccountBalanceFilePath.ToString(), Value = @"C:\Integration\AdjustAccountBalancePGW.txt", CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() }
+
+
+            );
+            
+        }
+    }
+}

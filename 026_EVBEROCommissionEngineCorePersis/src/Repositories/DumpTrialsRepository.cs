@@ -1,0 +1,21 @@
+using EVBERO.CommissionEngine.Core.Domain.Data;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
+using Microsoft.Extensions.Logging;
+using System.Linq;
+
+namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
+{
+    public class DumpTrialsRepository : BaseRepository<DumpTrials> , IDumpTrialsRepository
+    {
+        private readonly CommissionContext db;
+
+        public DumpTrialsRepository(CommissionContext db, ILogger<IDumpTrialsRepository> log)
+            : base(db, log) { this.db = db; }
+
+        public DumpTrials GetLastDumpTrial(int DumpType)
+        {
+            return db.DumpTrials.OrderByDescending(d => d.ID)
+                                .FirstOrDefault(d => d.DumpTypeID == DumpType);
+        }
+    }
+}
