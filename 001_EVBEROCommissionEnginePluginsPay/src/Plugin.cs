@@ -1,12 +1,11 @@
 using AutoMapper;
-using EVBERO.CommissionEngine.Persistence.Interfaces.OT;
-using EVBERO.CommissionEngine.Persistence.Interfaces.OT.Tables;
-using EVBERO.CommissionEngine.Persistence.Interfaces.OT.Tables.Data;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces.Tables;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces.Tables.Data;
 using EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch.OT.Dtos;
 using EVBERO.PluginHost.Common.DataContract;
 using EVBERO.PluginHost.Common.DataContract.Adapter;
 using EVBERO.PluginHost.Common.DataContract.Plugin;
-using EVBERO.PluginHost.Common.DataContract.Warehouse;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Concurrent;

@@ -196,12 +196,12 @@ namespace EVBERO.Utilities
 		public static Guid CreateGUID(int seq)
 		{
 			byte[] data = new byte[16];
-			BitConverter.GetBytes(seq).Reverse().ToArray().CopyTo(data, 12);
+			Enumerable.Reverse(BitConverter.GetBytes(seq)).ToArray().CopyTo(data, 12);
 
 			string timePart = DateTime.Now.ToString("yyyyMMddHHmmssfff");
 			long dateValue = long.Parse(timePart);
 
-			BitConverter.GetBytes(dateValue).Reverse().ToArray().CopyTo(data, 4);
+			Enumerable.Reverse(BitConverter.GetBytes(dateValue)).ToArray().CopyTo(data, 4);
 
 			Guid guid = new Guid(data);
 			return guid;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
+using EVBERO.Utilities.Extensions;
 
 
 namespace EVBERO.Utilities

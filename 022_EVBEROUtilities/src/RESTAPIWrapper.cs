@@ -11,6 +11,10 @@ namespace EVBERO.Utilities
         {
             GET = 1,
             POST = 2,
+            Get = GET,
+            Post = POST,
+            HttpGet = GET,
+            HttpPost = POST,
         }
 
         public static async Task<T> Call<T>(string BaseURL, string Api, string AuthToken, string UrlParam, object Body, RESTType Type, System.Collections.Generic.Dictionary<string, string> HeaderParameters = null, string authTokenSchema = "Basic")

@@ -54,7 +54,7 @@ namespace EVBERO.Utilities
             if (data != null)
             {
                 var settings = new JsonSerializerSettings { DateFormatHandling = DateFormatHandling.IsoDateFormat, DateTimeZoneHandling = DateTimeZoneHandling.Utc };
-                request.AddParameter("application/json", JsonConvert.SerializeObject(data, settings), ParameterType.RequestBody, true);
+                request.AddParameter("application/json", JsonConvert.SerializeObject(data, settings), RestSharp.ParameterType.RequestBody, true);
             }
 
             // execute the request
@@ -205,7 +205,7 @@ namespace EVBERO.Utilities
             if (data != null)
             {
                 var settings = new JsonSerializerSettings { DateFormatHandling = DateFormatHandling.IsoDateFormat, DateTimeZoneHandling = DateTimeZoneHandling.Utc };
-                request.AddParameter("application/json", JsonConvert.SerializeObject(data, settings), ParameterType.RequestBody, true);
+                request.AddParameter("application/json", JsonConvert.SerializeObject(data, settings), RestSharp.ParameterType.RequestBody, true);
             }
 
             // execute the request
@@ -235,7 +235,7 @@ namespace EVBERO.Utilities
             if (data != null)
             {
                 var settings = new JsonSerializerSettings { DateFormatHandling = DateFormatHandling.IsoDateFormat, DateTimeZoneHandling = DateTimeZoneHandling.Utc };
-                request.AddParameter("application/json", JsonConvert.SerializeObject(data, settings), ParameterType.RequestBody, true);
+                request.AddParameter("application/json", JsonConvert.SerializeObject(data, settings), RestSharp.ParameterType.RequestBody, true);
             }
 
             // execute the request
@@ -274,7 +274,7 @@ namespace EVBERO.Utilities
             if (data != null)
             {
                 var settings = new JsonSerializerSettings { DateFormatHandling = DateFormatHandling.IsoDateFormat, DateTimeZoneHandling = DateTimeZoneHandling.Utc };
-                request.AddParameter("application/json", JsonConvert.SerializeObject(data, settings), ParameterType.RequestBody, true);
+                request.AddParameter("application/json", JsonConvert.SerializeObject(data, settings), RestSharp.ParameterType.RequestBody, true);
             }
 
             client.ExecuteAsync(request);

@@ -57,6 +57,9 @@ namespace EVBERO.CommissionEngine.Core.Domain
         public string MaxWeight { get; set; }
 
         public string UpdateReason { get; set; }
+        public int ElementTypeID { get; set; }
+        public long? CalculatorConfigOidRef { get; set; }
+        public string Value { get; set; }
 
         [ForeignKey("SchemaId")]
         public virtual Schema Schema { get; set; } = null;

@@ -45,7 +45,7 @@ namespace EVBERO.CommissionEngine.Core.Domain
 
         public long StatusID { get; set; }
 
-        public long CycleTransactionID { get; set; }
+        public long? CycleTransactionID { get; set; }
 
         public bool IsPaymentTransfered { get; set; }
 
@@ -77,6 +77,18 @@ namespace EVBERO.CommissionEngine.Core.Domain
         [ForeignKey("StatusID")]
         public virtual Status Status { get; set; }= null;
 
+        public long? MasterDatumID { get; set; }
+        [ForeignKey("MasterDatumID")]
+        public virtual MasterDatum MasterDatum { get; set; }
+        public long? CycleID { get; set; }
+        public long? CycleTransactionsId { get; set; }
+        public long? CycleTransactionSchemasId { get; set; }
+        public double? ChildVat { get; set; }
+        public double? ParentVat { get; set; }
+        public double? ParentCommission { get; set; }
+        public string ParentDealerCode { get; set; }
+        public string TransactionId { get; set; }
+        public string PluginType { get; set; }
         public string ChannelMemberSalesType { get; set; }
 
         public string ChannelMemberType { get; set; }

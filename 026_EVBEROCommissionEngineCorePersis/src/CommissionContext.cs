@@ -95,6 +95,25 @@ namespace EVBERO.CommissionEngine.Core.Persistence
         public DbSet<OrderHistory> OrderHistories { get; set; }
         public DbSet<PaymentHistory> PaymentHistories { get; set; }
         public DbSet<UpgradeHistory> UpgradeHistories { get; set; }
+        public DbSet<Product> Products { get; set; }
+        public DbSet<ChannelMember> ChannelMember { get; set; }
+        public DbSet<ChannelMembersCriteria> ChannelMembersCriteria { get; set; }
+        public DbSet<CommissionInfoCapture> CommissionInfoCapture { get; set; }
+        public DbSet<CommissionInfoTypes> CommissionInfoTypes { get; set; }
+        public DbSet<CommissionRules> CommissionRules { get; set; }
+        public DbSet<CommissionRulesOperations> CommissionRulesOperations { get; set; }
+        public DbSet<CommissionRulesDataType> CommissionRulesDataType { get; set; }
+        public DbSet<CommissionRulesOperationsDataType> CommissionRulesOperationsDataType { get; set; }
+        public DbSet<HierarchyType> HierarchyTypes { get; set; }
+        public DbSet<DMSHayyakPlus> DMSHayyakPlus { get; set; }
+        public DbSet<DMSRechargeHistory> DMSRechargeHistory { get; set; }
+        public DbSet<DMSBillPaymentHistory> DMSBillPaymentHistory { get; set; }
+        public DbSet<UserAuthorization> UserAuthorizations { get; set; }
+        public DbSet<User> Users { get; set; }
+        public DbSet<PayoutTransactionActualization> PayoutTransactionActualizations { get; set; }
+        public DbSet<Events_Records> Events_Records { get; set; }
+        public DbSet<Calculator_Configuration> Calculator_Configurations { get; set; }
+        public DbSet<DTMCommand> DTMCommands { get; set; }
 
         /// <summary>
         /// Using store procedure to get Payout  command could not handle this type of query
@@ -114,9 +133,10 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                 if (parameters != null)
                     cmd.Parameters.AddRange(parameters);
 
-                using (SqlDataAdapter dataAdapter = new SqlDataAdapter((SqlCommand)cmd))
+                Database.OpenConnection();
+                using (DbDataReader reader = cmd.ExecuteReader())
                 {
-                    dataAdapter.Fill(dataTable);
+                    dataTable.Load(reader);
                     return dataTable;
                 }
             }

@@ -13,8 +13,9 @@ namespace EVBERO.CommissionEngine.Core.Persistence
         public static void Seed(this ModelBuilder modelBuilder)
         {
             DateTime seedDate = DateTime.Now;
-            var parentDirectory = Directory.GetParent("CommissionEngine-SalesPoint").Parent;
-            var practicalPath = parentDirectory != null ? parentDirectory.FullName : Directory.GetParent("CommissionEngine-SalesPoint").Parent.FullName;
+            // the handlers are 006's own classes, loaded from the calculator assembly in the application folder
+            const string calculatorAssembly = "EVBERO.CommissionEngine.Core.Calculator.dll";
+            const string handlerNamespace = "EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler.";
 
             //seed Frequency 
             foreach (FrequencyEnum item in Enum.GetValues(typeof(FrequencyEnum)))
@@ -71,6 +72,30 @@ namespace EVBERO.CommissionEngine.Core.Persistence
             modelBuilder.Entity<SchemaCalculationSpecification>().HasData(
               new SchemaCalculationSpecification
               {
+                  ID = 1,
+                  Name = "Instant Activation",
+                  SchemaHandlerType = "InstantActivation",
+                  BaseQuery = "Select A.* From \"Activation\" A Where A.\"ActivationDate\" between '{0}' and '{1}';",
+                  CreatedAt = seedDate,
+                  CreatedBy = CreatedByEnum.System.ToString(),
+                  ClassName = handlerNamespace + "InstantActivationCommissionSchemaHandler",
+                  BasePath = "",
+                  AssemblyPath = calculatorAssembly
+              },
+              new SchemaCalculationSpecification
+              {
+                  ID = 2,
+                  Name = "Dealer",
+                  SchemaHandlerType = "Dealer",
+                  BaseQuery = "Select D.* From \"DealerCommissionDatum\" D Where D.\"CreatedAt\" between '{0}' and '{1}';",
+                  CreatedAt = seedDate,
+                  CreatedBy = CreatedByEnum.System.ToString(),
+                  ClassName = handlerNamespace + "DealerBaseCommissionSchemaHandler",
+                  BasePath = "",
+                  AssemblyPath = calculatorAssembly
+              },
+              new SchemaCalculationSpecification
+              {
                   ID = 3,
                   Name = "Payment History",
                   SchemaHandlerType = nameof(SchemaHandlerEnum.PaymentHistory),
@@ -80,9 +105,9 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and PHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                   CreatedAt = seedDate,
                   CreatedBy = CreatedByEnum.System.ToString(),
-                  ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.PaymentSchemaHandler.Plugin",
-                  BasePath = practicalPath.Replace(@"\", "/"),
-                    AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.PaymentSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.PaymentSchemaHandler.dll"
+                  ClassName = handlerNamespace + "InstantActivationCommissionSchemaHandler",
+                  BasePath = "",
+                    AssemblyPath = calculatorAssembly
               },
                 new SchemaCalculationSpecification
                 {
@@ -95,9 +120,9 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and OHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.OrderHistoryCommissionSchemaHandler.Plugin",
-                    BasePath = practicalPath.Replace(@"\", "/"),
-                     AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.OrderSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.OrderSchemaHandler.dll"
+                    ClassName = handlerNamespace + "InstantActivationCommissionSchemaHandler",
+                    BasePath = "",
+                     AssemblyPath = calculatorAssembly
                 },
                 new SchemaCalculationSpecification
                 {
@@ -110,9 +135,9 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and UHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.UpgradeHistoryCommissionSchemaHandler.Plugin",
-                    BasePath = practicalPath.Replace(@"\", "/"),
-                      AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.UpgradeSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.UpgradeSchemaHandler.dll"
+                    ClassName = handlerNamespace + "InstantActivationCommissionSchemaHandler",
+                    BasePath = "",
+                      AssemblyPath = calculatorAssembly
                 },
                 new SchemaCalculationSpecification
                 {
@@ -125,9 +150,9 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and PHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledPaymentSchemaHandler.Plugin",
-                    BasePath = practicalPath.Replace(@"\", "/"),
-                      AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledPaymentSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledPaymentSchemaHandler.dll"
+                    ClassName = handlerNamespace + "ActivationBaseCommissionSchemaHandler",
+                    BasePath = "",
+                      AssemblyPath = calculatorAssembly
                 },
                 new SchemaCalculationSpecification
                 {
@@ -140,9 +165,9 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and OHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledOrderSchemaHandler.Plugin",
-                    BasePath = practicalPath.Replace(@"\", "/"),
-                      AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledOrderSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledOrderSchemaHandler.dll"
+                    ClassName = handlerNamespace + "ActivationBaseCommissionSchemaHandler",
+                    BasePath = "",
+                      AssemblyPath = calculatorAssembly
                 },
                 new SchemaCalculationSpecification
                 {
@@ -155,9 +180,9 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and UHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledUpgradeSchemaHandler.Plugin",
-                    BasePath = practicalPath.Replace(@"\", "/"),
-                    AssemblyPath = "/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledUpgradeSchemaHandler./bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.ScheduledUpgradeSchemaHandler.dll"
+                    ClassName = handlerNamespace + "ActivationBaseCommissionSchemaHandler",
+                    BasePath = "",
+                    AssemblyPath = calculatorAssembly
 
               }
             );

@@ -485,6 +485,184 @@ namespace EVBERO.CommissionEngine.Core.Persistence
             }
         }
 
+        private IChannelMemberRepository channelMembersRepository;
+        public IChannelMemberRepository ChannelMembers
+        {
+            get 
+            { 
+                if (channelMembersRepository == null) channelMembersRepository = new ChannelMemberRepository(context, loggerFactory.CreateLogger<ChannelMemberRepository>()); 
+                return channelMembersRepository; 
+            }
+        }
+
+        private IChannelMembersCriteriaRepository channelMembersCriteriaRepository;
+        public IChannelMembersCriteriaRepository ChannelMembersCriteria
+        {
+            get 
+            { 
+                if (channelMembersCriteriaRepository == null) channelMembersCriteriaRepository = new ChannelMembersCriteriaRepository(context, loggerFactory.CreateLogger<ChannelMembersCriteriaRepository>()); 
+                return channelMembersCriteriaRepository; 
+            }
+        }
+
+        private ICommissionInfoCaptureRepository commissionInfoCaptureRepository;
+        public ICommissionInfoCaptureRepository CommissionInfoCapture
+        {
+            get 
+            { 
+                if (commissionInfoCaptureRepository == null) commissionInfoCaptureRepository = new CommissionInfoCaptureRepository(context, loggerFactory.CreateLogger<CommissionInfoCaptureRepository>()); 
+                return commissionInfoCaptureRepository; 
+            }
+        }
+
+        private ICommissionInfoTypesRepository commissionInfoTypesRepository;
+        public ICommissionInfoTypesRepository CommissionInfoTypes
+        {
+            get 
+            { 
+                if (commissionInfoTypesRepository == null) commissionInfoTypesRepository = new CommissionInfoTypesRepository(context, loggerFactory.CreateLogger<CommissionInfoTypesRepository>()); 
+                return commissionInfoTypesRepository; 
+            }
+        }
+
+        private ICommissionRulesRepository commissionRulesRepository;
+        public ICommissionRulesRepository CommissionRules
+        {
+            get 
+            { 
+                if (commissionRulesRepository == null) commissionRulesRepository = new CommissionRulesRepository(context, loggerFactory.CreateLogger<CommissionRulesRepository>()); 
+                return commissionRulesRepository; 
+            }
+        }
+
+        private ICommissionRulesOperationsRepository commissionRulesOperationsRepository;
+        public ICommissionRulesOperationsRepository CommissionRulesOperations
+        {
+            get 
+            { 
+                if (commissionRulesOperationsRepository == null) commissionRulesOperationsRepository = new CommissionRulesOperationsRepository(context, loggerFactory.CreateLogger<CommissionRulesOperationsRepository>()); 
+                return commissionRulesOperationsRepository; 
+            }
+        }
+
+        private ICommissionRulesDataTypeRepository commissionRulesDataTypeRepository;
+        public ICommissionRulesDataTypeRepository CommissionRulesDataType
+        {
+            get 
+            { 
+                if (commissionRulesDataTypeRepository == null) commissionRulesDataTypeRepository = new CommissionRulesDataTypeRepository(context, loggerFactory.CreateLogger<CommissionRulesDataTypeRepository>()); 
+                return commissionRulesDataTypeRepository; 
+            }
+        }
+
+        private ICommissionRulesOperationsDataTypeRepository commissionRulesOperationsDataTypeRepository;
+        public ICommissionRulesOperationsDataTypeRepository CommissionRulesOperationsDataType
+        {
+            get 
+            { 
+                if (commissionRulesOperationsDataTypeRepository == null) commissionRulesOperationsDataTypeRepository = new CommissionRulesOperationsDataTypeRepository(context, loggerFactory.CreateLogger<CommissionRulesOperationsDataTypeRepository>()); 
+                return commissionRulesOperationsDataTypeRepository; 
+            }
+        }
+
+        private IHierarchyTypeRepository hierarchyTypeRepository;
+        public IHierarchyTypeRepository HierarchyType
+        {
+            get 
+            { 
+                if (hierarchyTypeRepository == null) hierarchyTypeRepository = new HierarchyTypeRepository(context, loggerFactory.CreateLogger<HierarchyTypeRepository>()); 
+                return hierarchyTypeRepository; 
+            }
+        }
+
+        private IDMSHayyakPlusRepository dMSHayyakPlusRepository;
+        public IDMSHayyakPlusRepository DMSHayyakPlus
+        {
+            get 
+            { 
+                if (dMSHayyakPlusRepository == null) dMSHayyakPlusRepository = new DMSHayyakPlusRepository(context, loggerFactory.CreateLogger<DMSHayyakPlusRepository>()); 
+                return dMSHayyakPlusRepository; 
+            }
+        }
+
+        private IUserAuthorizationRepository userAuthorizationRepository;
+        public IUserAuthorizationRepository UserAuthorization
+        {
+            get 
+            { 
+                if (userAuthorizationRepository == null) userAuthorizationRepository = new UserAuthorizationRepository(context, loggerFactory.CreateLogger<UserAuthorizationRepository>()); 
+                return userAuthorizationRepository; 
+            }
+        }
+
+        private IUserRepository users1Repository;
+        public IUserRepository Users1
+        {
+            get 
+            { 
+                if (users1Repository == null) users1Repository = new UserRepository(context, loggerFactory.CreateLogger<UserRepository>()); 
+                return users1Repository; 
+            }
+        }
+
+        private IPayoutTransactionActualizationRepository payoutTransactionActualizationsRepository;
+        public IPayoutTransactionActualizationRepository PayoutTransactionActualizations
+        {
+            get 
+            { 
+                if (payoutTransactionActualizationsRepository == null) payoutTransactionActualizationsRepository = new PayoutTransactionActualizationRepository(context, loggerFactory.CreateLogger<PayoutTransactionActualizationRepository>()); 
+                return payoutTransactionActualizationsRepository; 
+            }
+        }
+
+        private IEvents_RecordsRepository events_RecordsRepository;
+        public IEvents_RecordsRepository Events_Records
+        {
+            get 
+            { 
+                if (events_RecordsRepository == null) events_RecordsRepository = new Events_RecordsRepository(context, loggerFactory.CreateLogger<Events_RecordsRepository>()); 
+                return events_RecordsRepository; 
+            }
+        }
+
+        private IDTMCommandRepository dTMCommandRepository;
+        public IDTMCommandRepository DTMCommand
+        {
+            get 
+            { 
+                if (dTMCommandRepository == null) dTMCommandRepository = new DTMCommandRepository(context, loggerFactory.CreateLogger<DTMCommandRepository>()); 
+                return dTMCommandRepository; 
+            }
+        }
+
+        private IDMSRechargeHistoryRepository dMSRechargeHistoryRepository;
+        public IDMSRechargeHistoryRepository DMSRechargeHistory
+        {
+            get 
+            { 
+                if (dMSRechargeHistoryRepository == null) dMSRechargeHistoryRepository = new DMSRechargeHistoryRepository(context, loggerFactory.CreateLogger<DMSRechargeHistoryRepository>()); 
+                return dMSRechargeHistoryRepository; 
+            }
+        }
+        private IDMSBillPaymentHistoryRepository dMSBillPaymentHistoryRepository;
+        public IDMSBillPaymentHistoryRepository DMSBillPaymentHistory
+        {
+            get 
+            { 
+                if (dMSBillPaymentHistoryRepository == null) dMSBillPaymentHistoryRepository = new DMSBillPaymentHistoryRepository(context, loggerFactory.CreateLogger<DMSBillPaymentHistoryRepository>()); 
+                return dMSBillPaymentHistoryRepository; 
+            }
+        }
+        private ICalculatorConfigRepository calculatorConfigRepository;
+        public ICalculatorConfigRepository CalculatorConfig
+        {
+            get 
+            { 
+                if (calculatorConfigRepository == null) calculatorConfigRepository = new CalculatorConfigRepository(context, loggerFactory.CreateLogger<CalculatorConfigRepository>()); 
+                return calculatorConfigRepository; 
+            }
+        }
+
         #endregion
 
         public async Task<int> CompleteAsync()
@@ -516,11 +694,11 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                             {
                                 cmd.CommandText = storeProcedure;
                                 cmd.Connection = conn;
-                                cmd.CommandType = CommandType.StoredProcedure;
+                                cmd.CommandType = CommandType.Text;
 
                                 #region parameter
 
-                                if (parameters != null)
+                                if (parameters != null && parameters.Length > 0)
                                 {
                                     foreach (dynamic parameter in (dynamic)parameters[0])
                                     {
@@ -552,11 +730,11 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                         {
                             cmd.CommandText = storeProcedure;
                             cmd.Connection = conn;
-                            cmd.CommandType = CommandType.StoredProcedure;
+                            cmd.CommandType = CommandType.Text;
 
                             #region parameter
 
-                            if (parameters != null)
+                            if (parameters != null && parameters.Length > 0)
                             {
                                 foreach (dynamic parameter in (dynamic)parameters[0])
                                 {

@@ -5,7 +5,7 @@ namespace EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch.OT.Dtos
         /// <summary>
         /// Filled from the evaluation result's CycleTransactionID.
         /// </summary>
-        public long CycleRunId { get; set; }
+        public long? CycleRunId { get; set; }
         /// <summary>
         /// Nullable, so one cycle with and without a schema gives two separate pairs.
         /// </summary>

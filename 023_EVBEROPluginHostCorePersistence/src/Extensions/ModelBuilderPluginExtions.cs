@@ -29,7 +29,8 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             string DefTranslateDLL = baseSorce.Replace("\\", "/") + "/EVBERO.CommissionEngine.Plugins.DataManager.Translate/bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.DataManager.TranslateActivation.dll";
             string DefCalculatorDLL = baseSorce.Replace("\\", "/") + "/EVBERO.CommissionEngine.Plugins.Calculator.PrepareCycles/bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.Calculator.PrepareCycles.dll";
 
-            string DefPayDataFetchDLL = baseSorce.Replace("\\", "/") + "/EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch/bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch.dll";
+            // 001 is built as its own assembly; its folder comes from the setting Prefix (see the host's appsettings.json).
+            string DefPayDataFetchDLL = "EVBERO.CommissionEngine.Plugins.Payout.dll";
             string DefInsertPayoutDLL = baseSorce.Replace("\\", "/") + "/EVBERO.CommissionEngine.Plugins.PayoutManager.InsertPayout/bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.PayoutManager.InsertPayout.dll";
             string DefProcessPaymentDLL = baseSorce.Replace("\\", "/") + "/EVBERO.CommissionEngine.Plugins.PayoutManager.ProcessPayment/bin/Debug/net6.0/EVBERO.CommissionEngine.Plugins.PayoutManager.ProcessPayment.dll";
             //CalculatorDLL
@@ -58,7 +59,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                         Name = "DataFetch",
                         ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.ActivationFetch.Plugin",
                         TypeId = 1,
-                        Active = true,
+                        Active = false,
                         Path = DefDataFetchDLL
                     });
                 entity.HasData(
@@ -68,7 +69,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                         Name = "TranslateActivation",
                         ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.TranslateActivation.Plugin",
                         TypeId = 1,
-                        Active = true,
+                        Active = false,
                         Path = DefTranslateDLL
                     });
                 entity.HasData(
@@ -78,7 +79,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                         Name = "ActivationMap",
                         ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.ActivationMap.Plugin",
                         TypeId = 1,
-                        Active = true,
+                        Active = false,
                         Path = DefActivationMapDLL
                     });
                 entity.HasData(
@@ -88,7 +89,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                         Name = "EventRegistration",
                         ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.EventRegistration.Plugin",
                         TypeId = 1,
-                        Active = true,
+                        Active = false,
                         Path = DefEventRegistrationDLL
                     });
                 entity.HasData(
@@ -98,7 +99,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                        Name = "Store",
                        ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.Store.Plugin",
                        TypeId = 1,
-                       Active = true,
+                       Active = false,
                        Path = DefStoreDLL
                    });
                 entity.HasData(
@@ -117,7 +118,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                     {
                         Id = 7,
                         Name = "PayDataFetch",
-                        ClassName = "EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch.Plugin",
+                        ClassName = "EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch.OT.Plugin",
                         TypeId = 1,
                         Active = true,
                         Path = DefPayDataFetchDLL
@@ -129,7 +130,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                     Name = "InsertPayout",
                     ClassName = "EVBERO.CommissionEngine.Plugins.PayoutManager.InsertPayout.Plugin",
                     TypeId = 1,
-                    Active = true,
+                    Active = false,
                     Path = DefInsertPayoutDLL
                 });
                 entity.HasData(
@@ -139,7 +140,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                 Name = "ProcessPayment",
                 ClassName = "EVBERO.CommissionEngine.Plugins.PayoutManager.ProcessPayment.Plugin",
                 TypeId = 1,
-                Active = true,
+                Active = false,
                 Path = DefProcessPaymentDLL
             });
 
@@ -151,7 +152,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                   Name = "OrderHistoryFetch",
                   ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.OrderHistoryFetch.Plugin",
                   TypeId = (int)PluginTypeConst.BuiltIn,
-                  Active = true,
+                  Active = false,
                   Path = OrderHistoryFetchDLL,
                   BasePath = baseSorce.Replace("\\", "/")
               });
@@ -162,7 +163,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "TranslateOrderHistory",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.TranslateOrderHistory.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = TranslateOrderHistoryDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -173,7 +174,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "OrderHistoryMap",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.OrderHistoryMap.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = OrderHistoryMapDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -184,7 +185,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "OrderHistoryEventRegistration",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.OrderHistoryEventRegistration.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = OrderHistoryEventRegistrationDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -195,7 +196,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "OrderHistoryEventStore",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.OrderHistoryEventStore.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = OrderHistoryEventStoreDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -206,7 +207,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                         Name = "PaymentHistoryFetch",
                         ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.PaymentHistoryFetch.Plugin",
                         TypeId = (int)PluginTypeConst.BuiltIn,
-                        Active = true,
+                        Active = false,
                         Path = PaymentHistoryFetchDLL,
                         BasePath = baseSorce.Replace("\\", "/")
                     });
@@ -217,7 +218,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "TranslatePaymentHistory",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.TranslatePaymentHistory.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = TranslatePaymentHistoryDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -228,7 +229,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "PaymentHistoryMap",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.PaymentHistoryMap.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = PaymentHistoryMapDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -239,7 +240,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "PaymentHistoryEventRegistration",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.PaymentHistoryEventRegistration.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = PaymentHistoryEventRegistrationDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -250,7 +251,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "PaymentHistoryEventStore",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.PaymentHistoryEventStore.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = PaymentHistoryEventStoreDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -261,7 +262,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                         Name = "UpgradeHistoryFetch",
                         ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.UpgradeHistoryFetch.Plugin",
                         TypeId = (int)PluginTypeConst.BuiltIn,
-                        Active = true,
+                        Active = false,
                         Path = UpgradeHistoryFetchDLL,
                         BasePath = baseSorce.Replace("\\", "/")
                     });
@@ -272,7 +273,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "TranslateUpgradeHistory",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.TranslateUpgradeHistory.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = TranslateUpgradeHistoryDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -283,7 +284,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "UpgradeHistoryMap",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.UpgradeHistoryMap.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = UpgradeHistoryMapDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -294,7 +295,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "UpgradeHistoryEventRegistration",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.UpgradeHistoryEventRegistration.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = UpgradeHistoryEventRegistrationDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -305,7 +306,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                  Name = "UpgradeHistoryEventStore",
                  ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.UpgradeHistoryEventStore.Plugin",
                  TypeId = (int)PluginTypeConst.BuiltIn,
-                 Active = true,
+                 Active = false,
                  Path = UpgradeHistoryEventStoreDLL,
                  BasePath = baseSorce.Replace("\\", "/")
              });
@@ -317,7 +318,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "ActivationFetch",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.ActivationFetch.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = ActivationFetchDLL
         });
                 entity.HasData(
@@ -327,7 +328,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "TranslateActivation",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.TranslateActivation.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = ActivationTranslateDLL
         });
                 entity.HasData(
@@ -337,7 +338,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                 Name = "ActivationMap",
                 ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.ActivationMap.KW.Plugin",
                 TypeId = (int)PluginTypeConst.Coustom,
-                Active = true,
+                Active = false,
                 Path = ActivationMapDLL
             });
                 entity.HasData(
@@ -347,7 +348,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "ActivationEventRegistration",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.ActivationEventRegistration.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = ActivationEventRegistrationDLL
         });
                 entity.HasData(
@@ -357,7 +358,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "ActivationStore",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.ActivationStore.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = ActivationStoreDLL
         });
                 entity.HasData(
@@ -367,7 +368,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "SpecialNumberFetch",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.SpecialNumberFetch.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = SpecialNumberFetchDLL
         });
                 entity.HasData(
@@ -377,7 +378,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "TranslateSpecialNumber",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.TranslateSpecialNumber.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = SpecialNumberTranslateDLL
         });
                 entity.HasData(
@@ -387,7 +388,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                 Name = "SpecialNumberMap",
                 ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.SpecialNumberMap.KW.Plugin",
                 TypeId = (int)PluginTypeConst.Coustom,
-                Active = true,
+                Active = false,
                 Path = SpecialNumberMapDLL
             });
                 entity.HasData(
@@ -397,7 +398,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "SpecialNumberEventRegistration",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.SpecialNumberEventRegistration.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = SpecialNumberEventRegistrationDLL
         });
                 entity.HasData(
@@ -407,7 +408,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "SpecialNumberStore",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.SpecialNumberStore.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = SpecialNumberStoreDLL
         });
                 entity.HasData(
@@ -417,7 +418,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "SubscriptionPlanFetch",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.SubscriptionPlanFetch.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = SubscriptionPlanFetchDLL
         });
                 entity.HasData(
@@ -427,7 +428,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "TranslateSubscriptionPlan",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.TranslateSubscriptionPlan.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = SubscriptionPlanTranslateDLL
         });
                 entity.HasData(
@@ -437,7 +438,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                 Name = "SubscriptionPlanMap",
                 ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.SubscriptionPlanMap.KW.Plugin",
                 TypeId = (int)PluginTypeConst.Coustom,
-                Active = true,
+                Active = false,
                 Path = SubscriptionPlanMapDLL
             });
                 entity.HasData(
@@ -447,7 +448,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "SubscriptionPlanEventRegistration",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.SubscriptionPlanEventRegistration.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = SubscriptionPlanEventRegistrationDLL
         });
                 entity.HasData(
@@ -457,7 +458,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "SubscriptionPlanStore",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.SubscriptionPlanStore.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = SubscriptionPlanStoreDLL
         });
                 entity.HasData(
@@ -467,7 +468,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "VASFetch",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.VASFetch.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = VASFetchDLL
         });
                 entity.HasData(
@@ -477,7 +478,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "TranslateVAS",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.TranslateVAS.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = VASTranslateDLL
         });
                 entity.HasData(
@@ -487,7 +488,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                 Name = "VASMap",
                 ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.VASMap.KW.Plugin",
                 TypeId = (int)PluginTypeConst.Coustom,
-                Active = true,
+                Active = false,
                 Path = VASMapDLL
             });
                 entity.HasData(
@@ -497,7 +498,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "VASEventRegistration",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.VASEventRegistration.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = VASEventRegistrationDLL
         });
                 entity.HasData(
@@ -507,7 +508,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "VASStore",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.VASStore.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = VASStoreDLL
         });
                 entity.HasData(
@@ -517,7 +518,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "DealerCommissionFetch",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.DealerCommissionFetch.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = DealerCommissionFetchDLL
         });
                 entity.HasData(
@@ -527,7 +528,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "TranslateDealerCommission",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.TranslateDealerCommission.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = DealerCommissionTranslateDLL
         });
                 entity.HasData(
@@ -537,7 +538,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                 Name = "DealerCommissionMap",
                 ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.DealerCommissionMap.KW.Plugin",
                 TypeId = (int)PluginTypeConst.Coustom,
-                Active = true,
+                Active = false,
                 Path = DealerCommissionMapDLL
             });
                 entity.HasData(
@@ -547,7 +548,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "DealerCommissionEventRegistration",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.DealerCommissionEventRegistration.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = DealerCommissionEventRegistrationDLL
         });
                 entity.HasData(
@@ -557,7 +558,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
             Name = "DealerCommissionStore",
             ClassName = "EVBERO.CommissionEngine.Plugins.DataManager.DealerCommissionStore.KW.Plugin",
             TypeId = (int)PluginTypeConst.Coustom,
-            Active = true,
+            Active = false,
             Path = DealerCommissionStoreDLL
         });
 
@@ -579,7 +580,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                         Name = "PayDataFetch",
                         ClassName = "EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch.KW.Plugin",
                         TypeId = (int)PluginTypeConst.Coustom,
-                        Active = true,
+                        Active = false,
                         Path = PayDataFetchKWDLL
                     });
                 entity.HasData(
@@ -589,7 +590,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                       Name = "InsertPayout",
                       ClassName = "EVBERO.CommissionEngine.Plugins.PayoutManager.InsertPayout.KW.Plugin",
                       TypeId = (int)PluginTypeConst.Coustom,
-                      Active = true,
+                      Active = false,
                       Path = InsertPayoutKWDLL
                   });
                 entity.HasData(
@@ -599,7 +600,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
                 Name = "ProcessPayment",
                 ClassName = "EVBERO.CommissionEngine.Plugins.PayoutManager.ProcessPayment.KW.Plugin",
                 TypeId = (int)PluginTypeConst.Coustom,
-                Active = true,
+                Active = false,
                 Path = ProcessPaymentKWDLL
             });
                 #endregion

@@ -1,5 +1,8 @@
+using EVBERO.PluginHost.Core.Domain.Models;
 using EVBERO.PluginHost.Core.Persistence.Interfaces;
 using Microsoft.Extensions.Logging;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace EVBERO.PluginHost.Core.Persistence.Repositories
 {
@@ -12,5 +15,10 @@ namespace EVBERO.PluginHost.Core.Persistence.Repositories
             logger = Logger;
         }
         public ILogger<PluginRepository> logger { get; }
+
+        public List<Plugin> GetActivePlugins()
+        {
+            return context.Plugins.Where(plugin => plugin.Active == true).ToList();
+        }
     }
 }

@@ -1,5 +1,5 @@
 using EVBERO.PluginHost.Common.DataContract;
-using EVBERO.PluginHost.Common.DataContract.Constant;
+using static EVBERO.PluginHost.Common.DataContract.Constant;
 using EVBERO.PluginHost.Core.Domain.Models;
 using EVBERO.PluginHost.Core.Persistence.Interfaces;
 using Microsoft.Extensions.Logging;
@@ -30,7 +30,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Repositories
                                         task => task.ProcessId,
                                         process => process.Id,
                                         (task, process) => new { task, process })
-                                   .Where(h => h.task.StatusId == Task_Process_Status.Task_Process_Status_Pending
+                                   .Where(h => h.task.StatusId == Task_Process_Status_Pending
                                          && h.task.Active == true
                                          && h.task.RunDateTime < System.DateTime.Now // Tasks That have been programmed  buf time not is now
                                          && h.process.Active == true)
@@ -52,12 +52,12 @@ namespace EVBERO.PluginHost.Core.Persistence.Repositories
                     ProcessId = task.ProcessID
                 });
 
-                return context.SaveChanges() > 0 ? ResultCode.Success : ResultCode.AddTaskFailed;
+                return context.SaveChanges() > 0 ? ResultCode.Success : ResultCode.ErrorCode_TaskNotAdded;
             }
             catch (Exception ex)
             {
                 Logger.LogError(null, ex);
-                return ResultCode.InternalError;
+                return ResultCode.ErrorCode_Unhandled;
             }
         }
 
@@ -69,12 +69,12 @@ namespace EVBERO.PluginHost.Core.Persistence.Repositories
                 {
                     item.Active = false;
                 });
-                return context.SaveChanges() > 0 ? ResultCode.Success : ResultCode.SuspendTaskFailed;
+                return context.SaveChanges() > 0 ? ResultCode.Success : ResultCode.ErrorCode_NoTaskHasbeenSuspended;
             }
             catch (Exception ex)
             {
                 Logger.LogError(null, ex);
-                return ResultCode.InternalError;
+                return ResultCode.ErrorCode_Unhandled;
             }
         }
 

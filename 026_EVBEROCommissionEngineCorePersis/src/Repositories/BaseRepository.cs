@@ -1,3 +1,4 @@
+using EFCore.BulkExtensions;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -134,6 +135,54 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
         public async Task<int> CountAsync(Expression<Func<T, bool>> func)
         {
             return await _db.Set<T>().CountAsync(func);
+        }
+
+        /// <summary>
+        /// Upsert: rows whose UpdateByProperties values (the primary key when none are given) match a stored row
+        /// update that row, the others are inserted.
+        /// </summary>
+        public async Task BatchInsertOrUpdate(List<T> entities, BulkConfig bulkConfig)
+        {
+            var entityType = _db.Model.FindEntityType(typeof(T));
+            var keyNames = bulkConfig?.UpdateByProperties?.Count > 0
+                ? bulkConfig.UpdateByProperties
+                : entityType.FindPrimaryKey().Properties.Select(p => p.Name).ToList();
+            var keyProperties = keyNames.Select(name => typeof(T).GetProperty(name)).ToList();
+
+            // one query for the stored rows whose key values all occur in the batch
+            var parameter = Expression.Parameter(typeof(T), "x");
+            Expression filter = Expression.Constant(true);
+            foreach (var property in keyProperties)
+            {
+                var values = entities.Select(e => property.GetValue(e)).Distinct().ToArray();
+                var typedValues = Array.CreateInstance(property.PropertyType, values.Length);
+                Array.Copy(values, typedValues, values.Length);
+                var contains = Expression.Call(typeof(Enumerable), nameof(Enumerable.Contains), new[] { property.PropertyType },
+                    Expression.Constant(typedValues), Expression.Property(parameter, property));
+                filter = Expression.AndAlso(filter, contains);
+            }
+            var stored = await _db.Set<T>().Where(Expression.Lambda<Func<T, bool>>(filter, parameter)).ToListAsync();
+
+            string KeyOf(T entity) => string.Join("\u001f", keyProperties.Select(p => Convert.ToString(p.GetValue(entity))));
+            var storedByKey = stored.GroupBy(KeyOf).ToDictionary(g => g.Key, g => g.First());
+            var toInsert = new List<T>();
+            foreach (var entity in entities)
+            {
+                if (storedByKey.TryGetValue(KeyOf(entity), out var existing))
+                {
+                    var entry = _db.Entry(existing);
+                    foreach (var property in entry.Properties.Where(p => !p.Metadata.IsPrimaryKey() && p.Metadata.PropertyInfo != null))
+                    {
+                        property.CurrentValue = property.Metadata.PropertyInfo.GetValue(entity);
+                    }
+                }
+                else
+                {
+                    toInsert.Add(entity);
+                }
+            }
+            await _db.Set<T>().AddRangeAsync(toInsert);
+            await _db.SaveChangesAsync();
         }
     }
 }

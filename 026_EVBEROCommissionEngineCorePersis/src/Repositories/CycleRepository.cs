@@ -36,7 +36,8 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
         /// </summary>
         public async Task<List<Cycle>> GetOnDemandCycles()
         {
-            return await db.Cycles
+            return await db.Cycles.Include(cycle => cycle.Schemas).ThenInclude(schema => schema.Elements)
+                .Include(cycle => cycle.Schemas).ThenInclude(schema => schema.CalculationSpecification)
                 .Where(cycle => cycle.IsEnabled == true && cycle.CycleTypeId == (int)TypeOfCycle.OnDemand)
 
                 .AsNoTracking().ToListAsync()
@@ -98,6 +99,20 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
                 return response;
             }
             return null;
+        }
+
+        public async Task<List<Cycle>> GetScheduledCycle(long id)
+        {
+            return await db.Cycles.Include(cycle => cycle.Schemas).ThenInclude(schema => schema.Elements)
+                .Include(cycle => cycle.Schemas).ThenInclude(schema => schema.CalculationSpecification)
+                .Where(cycle => cycle.ID == id && cycle.IsEnabled == true && cycle.CycleTypeId == (int)TypeOfCycle.Scheduled)
+                .AsNoTracking().ToListAsync();
+        }
+
+        public async Task<List<Cycle>> ListAllCyclesAndRelationsAsNoTracking()
+        {
+            return await db.Cycles.Include(cycle => cycle.Schemas).ThenInclude(schema => schema.Elements)
+                .AsNoTracking().ToListAsync();
         }
 
         /// <summary>

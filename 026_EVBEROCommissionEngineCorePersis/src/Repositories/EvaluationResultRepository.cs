@@ -39,7 +39,8 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
                     .Include(x => x.MasterDatum).ThenInclude(x => x.UpgradeHistory)
                     .Include(x => x.MasterDatum).ThenInclude(x => x.PaymentHistory)
                     .Include(x => x.CycleTransaction)
-                    .Where(x => x.CreationDate >= dateform && x.CreationDate <= dateto);
+                    .Where(x => x.CreationDate >= dateform && x.CreationDate <= dateto
+                                && (string.IsNullOrEmpty(channelMemberCode) || x.Dealer == channelMemberCode));
 
             return  await result.ToListAsync();
         }

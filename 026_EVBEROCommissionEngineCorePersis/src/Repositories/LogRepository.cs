@@ -6,7 +6,8 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SqlClient;
+using System.Data.Common;
+using Microsoft.Data.SqlClient;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -331,10 +332,18 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
                 {
                     command.CommandText = storeProcedure;
                     command.CommandType = CommandType.StoredProcedure;
-                    if(parameters != null)  command.Parameters.AddRange(parameters);
-                    using (var da = new SqlDataAdapter((SqlCommand)command))
+                    if(parameters != null)
+                        foreach (DbParameter parameter in parameters)
+                        {
+                            var providerParameter = command.CreateParameter();
+                            providerParameter.ParameterName = parameter.ParameterName;
+                            providerParameter.Value = parameter.Value ?? DBNull.Value;
+                            command.Parameters.Add(providerParameter);
+                        }
+                    db.Database.OpenConnection();
+                    using (var reader = command.ExecuteReader())
                     {
-                        da.Fill(dataTable);
+                        dataTable.Load(reader);
                         return dataTable;
                     }
                 }

@@ -1,7 +1,7 @@
 using EVBERO.PluginHost.Core.Persistence.Interfaces;
 using System.Collections.Generic;
 using EVBERO.PluginHost.Common.DataContract.Plugin;
-using EVBERO.PluginHost.Logic.OT.Models;
+using EVBERO.PluginHost.Core.Persistence;
 using EVBERO.PluginHost.Common.DataContract;
 using Microsoft.EntityFrameworkCore;
 using System.Linq;

@@ -1,6 +1,6 @@
 using EVBERO.PluginHost.Common.DataContract;
 using EVBERO.PluginHost.Core.Persistence.Interfaces;
-using EVBERO.PluginHost.Logic.OT.Models;
+using EVBERO.PluginHost.Core.Persistence;
 using System.Linq;
 
 namespace EVBERO.PluginHost.Logic.OT.Manager

@@ -1,5 +1,5 @@
 using EVBERO.PluginHost.Common.DataContract;
-using EVBERO.PluginHost.Common.DataContract.Constant;
+using static EVBERO.PluginHost.Common.DataContract.Constant;
 using EVBERO.PluginHost.Core.Domain.Models;
 using EVBERO.PluginHost.Core.Persistence.Interfaces;
 using System;

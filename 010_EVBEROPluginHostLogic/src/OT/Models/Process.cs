@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace EVBERO.PluginHost.Logic.OT.Models
+namespace EVBERO.PluginHost.Core.Domain.Models
 {
     public class Process
     {

@@ -1,4 +1,4 @@
-namespace EVBERO.PluginHost.Logic.OT.Models
+namespace EVBERO.PluginHost.Core.Domain.Models
 {
     public class ProcessAdapter
     {

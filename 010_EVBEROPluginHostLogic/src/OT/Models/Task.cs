@@ -1,6 +1,6 @@
 using System;
 
-namespace EVBERO.PluginHost.Logic.OT.Models
+namespace EVBERO.PluginHost.Core.Domain.Models
 {
     public class Task
     {

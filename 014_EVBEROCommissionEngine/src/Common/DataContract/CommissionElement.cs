@@ -1,4 +1,3 @@
-using EVBERO.CommissionEngine.Common.DataContract.Enums;
 
 
 namespace EVBERO.CommissionEngine.Common.DataContract

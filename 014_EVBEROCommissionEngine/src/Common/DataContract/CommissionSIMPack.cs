@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
+using EVBERO.CommissionEngine.BackendAPIs.DataContract;
 
 namespace EVBERO.CommissionEngine.Common.DataContract
 {

@@ -1,4 +1,3 @@
-using EVBERO.CommissionEngine.Common.DataContract.Enums;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;

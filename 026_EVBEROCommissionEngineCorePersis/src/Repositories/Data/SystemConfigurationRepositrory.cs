@@ -9,7 +9,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories.Data
     using Microsoft.Extensions.Logging;
 
     using System;
-    using System.Data.Entity;
+    using Microsoft.EntityFrameworkCore;
     using System.Linq;
     using System.Threading.Tasks;
 

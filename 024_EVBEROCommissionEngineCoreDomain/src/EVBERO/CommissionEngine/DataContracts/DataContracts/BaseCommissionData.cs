@@ -1,10 +1,10 @@
 using System.ComponentModel;
 
-namespace EVBERO.CommissionEngine.DataContracts.DataContracts
+namespace EVBERO.CommissionEngine.Common.DataContract
 {
     public class BaseCommissionData
     {
-        public int ID { get; set; }
+        public long ID { get; set; }
 
         public string ComissionMerited { get; set; }
 

@@ -1,0 +1,6 @@
+namespace EVBERO.PluginHost.Core.Persistence.Interfaces
+{
+    public interface IBasePluginRepository
+    {
+    }
+}

@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using EVBERO.CommissionEngine.Core.Domain.Interfaces;
+
+namespace EVBERO.CommissionEngine.Core.Domain.Data
+{
+    [Table("CommissionRules")]
+    public class CommissionRules : ITable
+    {
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public long ID { get; set; }
+        public DateTime CreatedAt { get; set; } = DateTime.Now;
+        public string CreatedBy { get; set; }
+        public DateTime? ModifiedAt { get; set; }
+        public string ModifiedBy { get; set; }
+        public long RefCommissionInfoTypesId { get; set; }
+        public string FiledName { get; set; }
+        public string DisplayName { get; set; }
+        public int RefDataTypeId { get; set; }
+        public int IsCondition { get; set; }
+        public bool IsVisible { get; set; }
+    }
+}

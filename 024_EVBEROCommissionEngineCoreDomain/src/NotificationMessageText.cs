@@ -1,0 +1,25 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using EVBERO.CommissionEngine.Core.Domain.Interfaces;
+
+namespace EVBERO.CommissionEngine.Core.Domain
+{
+    [Table("NotificationMessageText")]
+    public class NotificationMessageText : ITable
+    {
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public long ID { get; set; }
+        public DateTime CreatedAt { get; set; } = DateTime.Now;
+        public string CreatedBy { get; set; }
+        public DateTime? ModifiedAt { get; set; }
+        public string ModifiedBy { get; set; }
+        public long NotificationMessageId { get; set; }
+        [ForeignKey("NotificationMessageId")]
+        public virtual NotificationMessage NotificationMessage { get; set; }
+        public long LanguageId { get; set; }
+        public string Text { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Threading.Tasks;
+using EVBERO.CommissionEngine.Core.Domain;
+
+namespace EVBERO.CommissionEngine.Core.Persistence.Interfaces
+{
+    public interface ICacheUpdatedTableRepository : IAsyncRepository<CacheUpdatedTable>
+    {
+        List<CacheUpdatedTable> ListOfCacheUpdatedTable();
+        CacheUpdatedTable? FirstOrDefaultEntryNametableName(string tableName);
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Threading.Tasks;
+using EVBERO.CommissionEngine.Core.Domain;
+
+namespace EVBERO.CommissionEngine.Core.Persistence.Interfaces
+{
+    public interface IEventTypeRepository : IAsyncRepository<EventType>
+    {
+        Task<EventType> CreateIfNotExist(string name);
+        Task<long> GetIdByNameAsync(string name);
+        List<EventType> ListOfEventTypeAsNoTracking();
+    }
+}

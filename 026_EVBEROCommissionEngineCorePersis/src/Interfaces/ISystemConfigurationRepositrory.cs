@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Threading.Tasks;
+using EVBERO.CommissionEngine.Core.Domain.Data;
+using EVBERO.CommissionEngine.Common.DataContract;
+
+namespace EVBERO.CommissionEngine.Core.Persistence.Interfaces
+{
+    public interface ISystemConfigurationRepositrory : IAsyncRepository<SystemConfiguration>
+    {
+        Task<String> GetSystemConfigurationValue(SystemConfigurationEnums key);
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using EVBERO.CommissionEngine.Core.Domain.Data;
+
+namespace EVBERO.CommissionEngine.Core.Persistence.Interfaces
+{
+    public interface IUserAuthorizationRepository : IAsyncRepository<UserAuthorization>
+    {
+        Task<UserAuthorization> GetByEmail(string email);
+    }
+}

@@ -1,0 +1,15 @@
+using EVBERO.CommissionEngine.Core.Domain.Data;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace EVBERO.CommissionEngine.Core.Persistence.Repositories.Data
+{
+    public class DTMCommandRepository : BaseRepository<DTMCommand>, IDTMCommandRepository
+    {
+        public DTMCommandRepository(CommissionContext db, ILogger<DTMCommandRepository> log) : base(db, log) { }
+    }
+}
