@@ -20,6 +20,11 @@ using System.Reflection;
 using System.Threading.Tasks;
 using static EVBERO.Utilities.RESTAPIWrapper;
 using CommissionCycleView = EVBERO.CommissionEngine.Common.DataContract.CommissionCycleView;
+using CommissionSummary = EVBERO.CommissionEngine.UI.Web.Models.CommissionSummary;
+using CommissionSummaryPopup = EVBERO.CommissionEngine.UI.Web.Models.CommissionSummaryPopup;
+using CommissionSchemaView = EVBERO.CommissionEngine.Common.DataContract.CommissionSchemaView;
+using CommissionSIMPack = EVBERO.CommissionEngine.Common.DataContract.CommissionSIMPack;
+using CommissionDealerData = EVBERO.CommissionEngine.Common.DataContract.CommissionDealerData;
 
 namespace EVBERO.CommissionEngine.UI.Web.Controllers
 {
@@ -44,9 +49,16 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         {
             // Create your dynamic key-value pairs here.
             var headerParameters = new Dictionary<string, string>();
-            apiKey = Environment.GetEnvironmentVariable("ApiKey");
+            apiKey = System.Environment.GetEnvironmentVariable("ApiKey");
             headerParameters.Add("api-key", apiKey);
             return headerParameters;
+        }
+
+        // The backend sends the summary as CommissionSumary objects; the page and the export read rows of
+        // "column:value" pairs under the names GetCommissionSummaryColumns gives (Code, Status, <element>Total).
+        private static string[] SummaryRows(List<CommissionSumary> data)
+        {
+            return data.Select(s => "Code:" + s.Code + ",Status:" + s.Status + string.Concat((s.SumaryElements ?? new List<SumaryElementDetails>()).Select(e => "," + e.Name + "Total:" + e.Amount))).ToArray();
         }
 
         private static string QueryValue(object value)
@@ -54,8 +66,8 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             return Uri.EscapeDataString(value?.ToString() ?? string.Empty);
         }
 
-        protected readonly int[] PostpaidSchemaIDs = Environment.GetEnvironmentVariable("PostpaidSchemaIDs").Split(',').Select(int.Parse).ToArray();
-        protected readonly string[] TrapStatuses = Environment.GetEnvironmentVariable("TrapStatuses").Split(',').Select(id => ((StatusEnum)int.Parse(id)).ToString()).ToArray();
+        protected readonly int[] PostpaidSchemaIDs = System.Environment.GetEnvironmentVariable("PostpaidSchemaIDs").Split(',').Select(int.Parse).ToArray();
+        protected readonly string[] TrapStatuses = System.Environment.GetEnvironmentVariable("TrapStatuses").Split(',').Select(id => ((StatusEnum)int.Parse(id)).ToString()).ToArray();
 
         public CommissionController(IHostingEnvironment environment, Microsoft.Extensions.Options.IOptions<BackendAppSettings> appSettings) : base(environment)
         {
@@ -66,8 +78,8 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         {
             List<LookupView> lockups = new List<LookupView>();
 
-            string apiKey = Environment.GetEnvironmentVariable("ApiKey");
-            string api = Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL");
+            string apiKey = System.Environment.GetEnvironmentVariable("ApiKey");
+            string api = System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL");
             string apiUrl = api + url;
 
             using (HttpClientHandler httpClientHandler = new HttpClientHandler())
@@ -105,8 +117,8 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             var headerParameters = GetAuthorizationKey();
 
-            var Areas = await RESTAPIWrapper.Call<List<LookupView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAreas", GetAuthorization(), "", null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
-            var Regions = await RESTAPIWrapper.Call<List<LookupView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRegions", GetAuthorization(), "", null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var Areas = await RESTAPIWrapper.Call<List<LookupView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAreas", GetAuthorization(), "", null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var Regions = await RESTAPIWrapper.Call<List<LookupView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRegions", GetAuthorization(), "", null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             var Statuses = new List<Lookup>();
             for (int i = 0; i < statuses.Length; i++)
@@ -120,7 +132,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                 Statuses.Add(lu);
             }
 
-            var DistributionChannels = await RESTAPIWrapper.Call<List<LookupView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAllSchemas", GetAuthorization(), "", null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var DistributionChannels = await RESTAPIWrapper.Call<List<LookupView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAllSchemas", GetAuthorization(), "", null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             ViewBag.DistributionChannels = DistributionChannels == null ? new List<LookupView>() : DistributionChannels;
 
@@ -159,7 +171,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionCycleTransactions = await RESTAPIWrapper.Call<List<EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionCycleView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionCycleTransactions = await RESTAPIWrapper.Call<List<EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionCycleView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             return Json(commissionCycleTransactions);
         }
@@ -175,7 +187,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var schemata = await RESTAPIWrapper.Call<List<CommissionSchemaView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAllSchemasPerCommissionCycle", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var schemata = await RESTAPIWrapper.Call<List<CommissionSchemaView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAllSchemasPerCommissionCycle", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             return Json(schemata);
         }
@@ -189,7 +201,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var colNames = await RESTAPIWrapper.Call<ElementView>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummaryColumns", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var colNames = await RESTAPIWrapper.Call<ElementView>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummaryColumns", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             return Json(colNames);
         }
@@ -204,7 +216,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<ElementView>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummaryColumns", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<ElementView>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummaryColumns", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             List<string> Params2 = new List<string>();
 
@@ -216,10 +228,9 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams2 = "?" + String.Join('&', Params2);
 
-            var data = await RESTAPIWrapper.Call<string>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummary", GetAuthorization(), apiParams2, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
-            var dataJson = JsonConvert.DeserializeObject<List<CommissionSumary>>(data);
+            var data = await RESTAPIWrapper.Call<List<CommissionSumary>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummary", GetAuthorization(), apiParams2, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
-            return Json(dataJson);
+            return Json(SummaryRows(data));
         }
 
         public ActionResult CommissionSummaryPopup()
@@ -233,13 +244,13 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             List<string> Params = new List<string>();
 
-            Params.Add("commissionCycleTransactionId=" + request.commissionCycleTransactionId.ToString());
+            Params.Add("commissionCycle=" + request.commissionCycleTransactionId.ToString());
             Params.Add("schemaId=" + request.schemaId.ToString());
             Params.Add("dealer=" + QueryValue(request.dealer));
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionData", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionData", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
             return Json(new { elements = result.SelectMany(cd => cd.ElementAmounts.Keys).Distinct(), results = result });
         }
 
@@ -254,7 +265,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<List<ResponseResult>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ApproveCommissionTransaction", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<ResponseResult>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ApproveCommissionTransaction", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
         }
 
         public async Task RejectCommissionTransaction([FromBody] RejectCommissionTransaction request)
@@ -265,7 +276,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<List<ResponseResult>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/RejectCommissionTransaction", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<ResponseResult>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/RejectCommissionTransaction", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
         }
 
         public async Task ApproveCycleTransactionSchema([FromBody] ApproveCycleTransactionSchema request)
@@ -279,7 +290,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ApproveCycleTransactionSchema", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<ResponseResult>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ApproveCycleTransactionSchema", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
         }
 
         public async Task RejectCycleTransactionSchema([FromBody] RejectCycleTransactionSchema request)
@@ -291,7 +302,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/RejectCycleTransactionSchema", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<ResponseResult>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/RejectCycleTransactionSchema", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
         }
 
         public async Task SuspendCommissionTransaction([FromBody] RejectCommissionTransaction request)
@@ -302,7 +313,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/SuspendCommissionTransaction", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<ResponseResult>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/SuspendCommissionTransaction", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
         }
 
         public async Task SuspendCycleTransactionSchema([FromBody] SuspendCycleTransactionSchema request)
@@ -314,7 +325,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/SuspendCycleTransactionSchema", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<ResponseResult>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/SuspendCycleTransactionSchema", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
         }
 
         [HttpPost]
@@ -324,12 +335,12 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             if (!string.IsNullOrEmpty(request.dateFrom))
             {
-                Params.Add("dateFrom=" + DateTime.ParseExact(request.dateFrom, "dd/MM/yyyy", null).ToString());
+                Params.Add("dateFrom=" + DateTime.ParseExact(request.dateFrom, "dd/MM/yyyy", null).ToString("dd/MM/yyyy"));
             }
 
             if (!string.IsNullOrEmpty(request.dateTo))
             {
-                Params.Add("dateTo=" + DateTime.ParseExact(request.dateTo, "dd/MM/yyyy", null).ToString());
+                Params.Add("dateTo=" + DateTime.ParseExact(request.dateTo, "dd/MM/yyyy", null).ToString("dd/MM/yyyy"));
             }
 
             Params.Add("approvalStatus=" + request.approvalStatus.ToString());
@@ -342,7 +353,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionCycleTransactions = await RESTAPIWrapper.Call<List<CommissionCycleView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionCycleTransactions = await RESTAPIWrapper.Call<List<CommissionCycleView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
             var ignoredProps = new List<string>() { "CommissionCycleId", "NextExecutionDate", "ExecutionDate", "CreationDate", "UpdatedOn", "CreatedBy" };
             var dummyBytes = ExportToExcelDummy(commissionCycleTransactions.ToArray(), "Commission cycles", null, ignoredProperties: ignoredProps);
             return File(dummyBytes, "multipart/mixed");
@@ -357,7 +368,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionCycleTransactions = await RESTAPIWrapper.Call<List<CommissionCycleView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPendingCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionCycleTransactions = await RESTAPIWrapper.Call<List<CommissionCycleView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPendingCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
             var ignoredProps = new List<string>() { "CommissionCycleId", "NextExecutionDate", "ExecutionDate", "CreationDate", "UpdatedOn", "CreatedBy" };
             var dummyBytes = ExportToExcelDummy(commissionCycleTransactions.ToArray(), "Commission cycles", null, ignoredProperties: ignoredProps);
 
@@ -376,7 +387,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var schemata = await RESTAPIWrapper.Call<List<CommissionSchemaView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAllSchemasPerCommissionCycle", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var schemata = await RESTAPIWrapper.Call<List<CommissionSchemaView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAllSchemasPerCommissionCycle", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
             var ignoredProps = new List<string>() { "CommissionCycleTransactionId", "SchemaId", "BasedOn", "ApplicableFrom", "ApplicableTo" };
             var dummyBytes = ExportToExcelDummy(schemata.ToArray(), "Commission execution schemas", null, ignoredProperties: ignoredProps);
             return File(dummyBytes, "multipart/mixed");
@@ -392,7 +403,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<ElementView>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummaryColumns", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<ElementView>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummaryColumns", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             List<string> Params2 = new List<string>();
 
@@ -404,12 +415,13 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams2 = "?" + String.Join('&', Params2);
 
-            var data = await RESTAPIWrapper.Call<List<string>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummary", GetAuthorization(), apiParams2, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var data = await RESTAPIWrapper.Call<List<CommissionSumary>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSummary", GetAuthorization(), apiParams2, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
-            var dummyBytes = ExportDictionaryToExcel(result.Name, data.ToArray(), "Commission execution summary");
+            var dummyBytes = ExportDictionaryToExcel(result.Name, SummaryRows(data), "Commission execution summary");
             return File(dummyBytes, "multipart/mixed");
         }
 
+        [NonAction]
         public byte[] ExportToExcelDummy(object[] data, string sheetName, String type, List<string> ignoredProperties = null, bool includeElementsDates = true, bool includeElementVolums = false)
         {
             if (data == null || data.Length == 0) { return new byte[] { }; }
@@ -536,6 +548,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             return filebytes;
         }
 
+        [NonAction]
         public byte[] ExportDictionaryToExcel(string[] colNames, string[] data, string sheetName)
         {
             var workbook = new XSSFWorkbook();
@@ -597,12 +610,12 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         {
             List<string> Params = new List<string>();
 
-            Params.Add("schemaId=" + request.cycleTransactionId.ToString());
-            Params.Add("includeNonAchived=" + request.statusId.ToString());
+            Params.Add("cycleTransactionID=" + request.cycleTransactionId.ToString());
+            Params.Add("statusId=" + request.statusId.ToString());
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/CheckCycleEligiblility", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<bool>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/CheckCycleEligiblility", GetAuthorization(), apiParams, null, RESTType.POST, GetAuthorizationKey(), ("Basic"));
 
             return result;
         }
@@ -622,7 +635,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionCycleTransactions = await RESTAPIWrapper.Call<List<CommissionCycleView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPendingCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionCycleTransactions = await RESTAPIWrapper.Call<List<CommissionCycleView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPendingCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             return Json(commissionCycleTransactions);
         }
@@ -632,15 +645,15 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         {
             List<string> Params = new List<string>();
 
-            Params.Add("commissionCycleTransactionId=" + request.commissionCycleTransactionId.ToString());
+            Params.Add("commissionCycle=" + request.commissionCycleTransactionId.ToString());
             Params.Add("schemaId=" + request.schemaId.ToString());
             Params.Add("dealerCode=" + QueryValue(request.dealerCode));
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionSimPacks = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSimsPack", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionSimPacks = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSimsPack", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
-            return Json(commissionSimPacks);
+            return Json(new { GridHeaders = commissionSimPacks.SelectMany(cd => cd.ElementAmounts?.Keys ?? Enumerable.Empty<string>()).Distinct(), List = commissionSimPacks });
         }
 
         [HttpPost]
@@ -655,7 +668,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionSimPacks = await RESTAPIWrapper.Call<List<CommissionDealerData>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetDealerCommissionDetails", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionSimPacks = await RESTAPIWrapper.Call<List<CommissionDealerData>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetDealerCommissionDetails", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             return Json(commissionSimPacks);
         }
@@ -665,13 +678,13 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         {
             List<string> Params = new List<string>();
 
-            Params.Add("commissionCycleTransactionId=" + request.commissionCycleTransactionId.ToString());
+            Params.Add("commissionCycle=" + request.commissionCycleTransactionId.ToString());
             Params.Add("schemaId=" + request.schemaId.ToString());
             Params.Add("dealerCode=" + QueryValue(request.dealerCode));
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionSimPacks = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSimsPack", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionSimPacks = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionSimsPack", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             var dummyBytes = ExportToExcelDummy(commissionSimPacks.ToArray(), "Commission SIM Pack", "SIMPack", null, true, false);
             return File(dummyBytes, "multipart/mixed");
@@ -682,13 +695,13 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         {
             List<string> Params = new List<string>();
 
-            Params.Add("commissionCycleTransactionId=" + request.commissionCycleTransactionId.ToString());
+            Params.Add("commissionCycle=" + request.commissionCycleTransactionId.ToString());
             Params.Add("schemaId=" + request.schemaId.ToString());
             Params.Add("dealer=" + QueryValue(request.dealer));
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionSimPacks = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionData", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionSimPacks = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionData", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             var dummyBytes = ExportToExcelDummy(commissionSimPacks.ToArray(), "Commission SIM Pack", "SIMPack", null, true, false);
             return File(dummyBytes, "multipart/mixed");
@@ -706,11 +719,11 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ChangeEvaluationResultStatus", GetAuthorization(), apiParams, request.dealerCodes, RESTType.POST, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<bool>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ChangeEvaluationResultStatus", GetAuthorization(), apiParams, request.dealerCodes, RESTType.POST, GetAuthorizationKey(), ("Basic"));
 
             bool isSuccess = result;
 
-            return Json(request.dealerCodes.Select(d => new { dealerCode = d, isSuccess = isSuccess }).ToList());
+            return Json(request.dealerCodes.Select(d => new { Dealer = d, IsSuccess = isSuccess }).ToList());
         }
 
         [HttpPost]
@@ -725,11 +738,11 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ChangeEvaluationResultStatus", GetAuthorization(), apiParams, request.dealerCodes, RESTType.POST, GetAuthorizationKey(), ("Basic"));
+            var result = await RESTAPIWrapper.Call<bool>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ChangeEvaluationResultStatus", GetAuthorization(), apiParams, request.dealerCodes, RESTType.POST, GetAuthorizationKey(), ("Basic"));
 
             bool isSuccess = result;
 
-            return Json(request.dealerCodes.Select(d => new { dealerCode = d, isSuccess = isSuccess }).ToList());
+            return Json(request.dealerCodes.Select(d => new { Dealer = d, IsSuccess = isSuccess }).ToList());
         }
 
         [HttpPost]
@@ -743,7 +756,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionEarningsDetails = await RESTAPIWrapper.Call<List<DealerEarningDetails>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionEarningsDetails", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionEarningsDetails = await RESTAPIWrapper.Call<List<DealerEarningDetails>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionEarningsDetails", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             return Json(commissionEarningsDetails);
         }
@@ -759,7 +772,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionEarningsDetails = await RESTAPIWrapper.Call<List<DealerEarningDetails>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionEarningsDetails", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionEarningsDetails = await RESTAPIWrapper.Call<List<DealerEarningDetails>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionEarningsDetails", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             var dummyBytes = ExportToExcelDummy(commissionEarningsDetails.ToArray(), "Commission Earnings Details", "", null, true, false);
             return File(dummyBytes, "multipart/mixed");

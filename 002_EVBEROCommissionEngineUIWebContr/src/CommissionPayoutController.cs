@@ -24,7 +24,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         private Dictionary<string, string> GetAuthorizationKey()
         {
             Dictionary<string, string> dictAuth = new Dictionary<string, string>();
-            apiKey = Environment.GetEnvironmentVariable("ApiKey");
+            apiKey = System.Environment.GetEnvironmentVariable("ApiKey");
             dictAuth.Add("api-key", apiKey);
             return dictAuth;
         }
@@ -40,9 +40,9 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         public async Task<ActionResult> Index()
         {
             // Get requester types
-            List<LookupView> lstRequesters = await RESTAPIWrapper.Call<List<LookupView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRequesterClasses", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
-            List<LookupView> lstAreas = await RESTAPIWrapper.Call<List<LookupView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAreas", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
-            List<LookupView> lstRegions = await RESTAPIWrapper.Call<List<LookupView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRegions", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            List<LookupView> lstRequesters = await RESTAPIWrapper.Call<List<LookupView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRequesterClasses", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            List<LookupView> lstAreas = await RESTAPIWrapper.Call<List<LookupView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAreas", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            List<LookupView> lstRegions = await RESTAPIWrapper.Call<List<LookupView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRegions", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
             lstRequesters.ForEach(r => r.Name = r.Name.Replace("_", " "));
             ViewBag.Channels = lstRequesters;
             ViewBag.Areas = lstAreas;
@@ -70,9 +70,9 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
         public async Task<ActionResult> CommissionResubmissionPayout()
         {
-            List<LookupView> lstRequesters = await RESTAPIWrapper.Call<List<LookupView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRequesterClasses", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
-            List<LookupView> lstAreas = await RESTAPIWrapper.Call<List<LookupView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAreas", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
-            List<LookupView> lstRegions = await RESTAPIWrapper.Call<List<LookupView>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRegions", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            List<LookupView> lstRequesters = await RESTAPIWrapper.Call<List<LookupView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRequesterClasses", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            List<LookupView> lstAreas = await RESTAPIWrapper.Call<List<LookupView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAreas", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            List<LookupView> lstRegions = await RESTAPIWrapper.Call<List<LookupView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetRegions", GetAuthorization(), "", null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
             lstRequesters.ForEach(r => r.Name = r.Name.Replace("_", " "));
             ViewBag.Channels = lstRequesters;
             ViewBag.Areas = lstAreas;
@@ -86,7 +86,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             var Params = new List<string>();
             Params.Add("payoutTransactionID=" + request.payoutTransactionID.ToString());
             string apiParams = "?" + string.Join('&', Params);
-            await RESTAPIWrapper.Call<ResponseResult>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ResubmitPayoutCommission", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            await RESTAPIWrapper.Call<ResponseResult>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/ResubmitPayoutCommission", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
         }
 
         [HttpPost]
@@ -109,7 +109,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             Params.Add("dealer=" + request.dealer);
             Params.Add("requesterId=" + request.requesterId.ToString());
             string apiParams = "?" + string.Join('&', Params);
-            var result = await RESTAPIWrapper.Call<List<FailedPayoutCommissionReport>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetFailedPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            var result = await RESTAPIWrapper.Call<List<FailedPayoutCommissionReport>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetFailedPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
             return Json(result);
         }
 
@@ -136,7 +136,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             Params.Add("requesterId=" + request.requesterId.ToString());
             Params.Add("cycleFrequencyId=" + request.cycleFrequencyId.ToString());
             string apiParams = "?" + string.Join('&', Params);
-            var commisisonPayouts = await RESTAPIWrapper.Call<List<dynamic>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            var commisisonPayouts = await RESTAPIWrapper.Call<List<dynamic>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
             var listToExport = commisisonPayouts.Select(p => new
             {
                 Dealer = p.Dealer,
@@ -175,7 +175,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             Params.Add("requesterId=" + request.requesterId.ToString());
             Params.Add("cycleFrequencyId=" + request.cycleFrequencyId.ToString());
             string apiParams = "?" + string.Join('&', Params);
-            var commisisonPayouts = await RESTAPIWrapper.Call<List<EVBERO.CommissionEngine.Common.DataContract.PayoutCommissionReport>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            var commisisonPayouts = await RESTAPIWrapper.Call<List<EVBERO.CommissionEngine.Common.DataContract.PayoutCommissionReport>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
             return Json(commisisonPayouts);
         }
 
@@ -198,7 +198,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             Params.Add("dealer=" + request.dealer);
             Params.Add("requesterId=" + request.requesterId.ToString());
             string apiParams = "?" + string.Join('&', Params);
-            var commisisonPayouts = await RESTAPIWrapper.Call<List<FailedPayoutCommissionReport>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetFailedPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            var commisisonPayouts = await RESTAPIWrapper.Call<List<FailedPayoutCommissionReport>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetFailedPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
             var listToExport = commisisonPayouts.Select(p => new
             {
                 Dealer = p.Dealer,
@@ -216,6 +216,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             return File(dummyBytes, "multipart/mixed");
         }
 
+        [NonAction]
         public byte[] ExportToExcelDummy(object[] data, string _className)
         {
             if (data == null || data.Length == 0)

@@ -9,5 +9,10 @@ namespace EVBERO.CommissionEngine.UI.Web.Common
         {
             Url = url;
         }
+
+        public override void ExecuteResult(ActionContext context)
+        {
+            context.HttpContext.Response.Redirect(Url);
+        }
     }
 }

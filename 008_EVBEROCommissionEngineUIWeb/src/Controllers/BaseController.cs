@@ -17,7 +17,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 {
     public abstract class BaseController : Controller
     {
-        public static readonly string ExportTempFolder = "C:\\CommissionEngine\\ExportTemp\\";
+        public static readonly string ExportTempFolder = System.Environment.GetEnvironmentVariable("ExportTempFolder") ?? "C:\\CommissionEngine\\ExportTemp\\";
 
         public IHostingEnvironment Environment;
         public BaseController(IHostingEnvironment environment)
@@ -52,6 +52,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             base.OnActionExecuted(filterContext);
         }
+        [NonAction]
         public void DoLogin(string UserName, string Password = null)
         {
             var user = new DRMSSession();
@@ -71,6 +72,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             return base.RedirectToAction(actionName, controllerName, routeValues);
         }
+        [NonAction]
         public void SetThemeURL()
         {
             ViewBag.ThemeURL = string.Format("~/css/Themes/{0}/jquery-ui-1.10.3.custom.css", "LightBlue");
@@ -142,6 +144,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             else
                 return string.Empty;
         }
+        [NonAction]
         public void AddValidationError(string Message)
         {
             if (ErrorMessages == null)
@@ -187,6 +190,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             }
             return HTML.ToString();
         }
+        [NonAction]
         public List<Lookup> GetIntEnumAsList(Type enumType)
         {
             var ListOfValues = new List<Lookup>();

@@ -1,3 +1,4 @@
+using EVBERO.CommissionEngine.Common.DataContract;
 using EVBERO.CommissionEngine.BackendAPIs.DataContract;
 using EVBERO.CommissionEngine.UI.Web.Common;
 using EVBERO.CommissionEngine.UI.Web.Models;
@@ -42,7 +43,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         {
             var PendingRequests = await RESTAPIWrapper.Call<List<RedeemRequest>>(
                 System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"),
-                "Commission/GetRequestedToRedeemPointsList", GetAuthorization(), "", null,
+                "CommissionBackEnd/GetRequestedToRedeemPointsList", GetAuthorization(), "", null,
                 RESTAPIWrapper.RESTType.GET,
                 _headerParams, "Basic");
             
@@ -70,7 +71,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                 apiParams += "agent=T";
                 var response = await RESTAPIWrapper.Call<bool>(
                     System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"),
-                    "Commission/SubmitPointRedemption", GetAuthorization(), apiParams, req,
+                    "CommissionBackEnd/SubmitPointRedemption", GetAuthorization(), apiParams, req,
                     RESTAPIWrapper.RESTType.POST,
                     _headerParams, "Basic");
                 isSuccess = response;
@@ -100,7 +101,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                 apiParams += "agent=T";
                 var response = await RESTAPIWrapper.Call<bool>(
                     System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"),
-                    "Commission/SubmitPointRedemption", GetAuthorization(), apiParams, JsonConvert.SerializeObject(req),
+                    "CommissionBackEnd/SubmitPointRedemption", GetAuthorization(), apiParams, req,
                     RESTAPIWrapper.RESTType.POST,
                     _headerParams, "Basic");
                 isSuccess = response;

@@ -8,7 +8,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using System;
 using System.Collections.Generic;
-using static EVBERO.Utilities.Serializer;
 using static LPWeb.SessionManager;
 
 namespace EVBERO.CommissionEngine.UI.Web.Controllers

@@ -38,9 +38,11 @@ namespace EVBERO.CommissionEngine.DummyData
         public bool IsDirect { get; set; }
         public string HierarchyType { get; set; }
         public string HierarchyTypeId { get; set; }
+        public string SalespersonRequester { get; set; }
     }
     public class RequesterParent
     {
+        public int? id { get; set; }
         public string ParentType { get; set; }
         public string Code { get; set; }
         public string Name { get; set; }
@@ -48,6 +50,7 @@ namespace EVBERO.CommissionEngine.DummyData
     }
     public class CommissionCriteria
     {
+        public int ID { get; set; }
         public DateTime? StartDate { get; set; }
         public DateTime? EndDate { get; set; }
         public string SchemaName { get; set; }

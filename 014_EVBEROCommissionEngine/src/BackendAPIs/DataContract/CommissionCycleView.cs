@@ -49,6 +49,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.DataContract
         public double Vat { get; set; }
         [Display(Name = "Child Vat")]
         public double ChildVat { get; set; }
+        public bool IsScheduled { get; set; }
         /// <summary>
         /// Holds per-schema detail for this cycle. The count of this list may differ from
         /// NumberOfSchemata, which is set separately.

@@ -52,6 +52,17 @@ namespace EVBERO.CommissionEngine.Common.DataContract
     /// </summary>
     public class ListCommissionReport
     {
+        public ListCommissionReport() { }
+
+        /// <summary>Fills the plan and activity columns from the captured record of the commission.</summary>
+        public ListCommissionReport(EVBERO.CommissionEngine.Core.Domain.Data.CommissionInfoCapture info)
+        {
+            PlanName = info?.PlanName;
+            PlanPrice = info?.Amount ?? 0;
+            DataId = info?.RecordId;
+            Activity = ((ActivityTypeEnums)(info?.CommissionInfoTypesRef ?? 0)).ToString();
+        }
+
         public string ChannelMemberCode { get; set; }
         /// <summary>
         /// Unlike the other report rows, this Date is a real DateTime.

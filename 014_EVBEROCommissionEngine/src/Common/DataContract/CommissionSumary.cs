@@ -26,6 +26,28 @@ namespace EVBERO.CommissionEngine.Common.DataContract
         public double Vat { get; set; }
 
         public double ChildVat { get; set; }
+
+        public string Trx_Type { get; set; }
+        public string IsPaymentTransfered { get; set; }
+        public string SchemaType { get; set; }
+        public object Activities { get; set; }
+
+        public CommissionSumary() { }
+
+        /// <summary>Per-element summary with room for the given number of column values.</summary>
+        public CommissionSumary(int columnsCount) { ColumnValues = new object[columnsCount]; }
+
+        public long ElementId { get; set; }
+        public string Name { get; set; }
+        public bool IsAchived { get; set; }
+        public long ConfigId { get; set; }
+        public string Calculator { get; set; }
+        public object[] ColumnValues { get; set; }
+        public CommissionDetails[] Details { get; set; }
+        public EVBERO.CommissionEngine.Core.Domain.Data.CommissionInfoCapture[] CommissionInfoCapture { get; set; }
+        public EVBERO.CommissionEngine.Core.Domain.Data.Events_Records[] Events_Records { get; set; }
+        public EVBERO.CommissionEngine.Core.Domain.EvaluationResult[] EvaluationResults { get; set; }
+        public EVBERO.CommissionEngine.Core.Domain.Data.Calculator_Configuration Calculator_Configuration { get; set; }
     }
 
     /// <summary>
@@ -42,5 +64,9 @@ namespace EVBERO.CommissionEngine.Common.DataContract
         public double Vat { get; set; }
 
         public double ChildVat { get; set; }
+
+        public string ChildAmount { get; set; }
+        public string ParentAmount { get; set; }
+        public string ParentCode { get; set; }
     }
 }

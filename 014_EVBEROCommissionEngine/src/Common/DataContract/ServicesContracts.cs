@@ -8,7 +8,11 @@ namespace EVBERO.CommissionEngine.Common.DataContract
     public class RedeemRequest
     {
         public int ID { get; set; }
+        public string ReferenceID { get; set; }
+        public string Product { get; set; }
         public string DealerCode { get; set; }
+        public bool? IsApproved { get; set; }
+        public string Reason { get; set; }
         public int Quantity { get; set; }
     }
 
@@ -299,5 +303,35 @@ namespace EVBERO.CommissionEngine.Common.DataContract
     {
         public long ID { get; set; }
         public string Name { get; set; }
+    }
+
+    /// <summary>Status of an evaluation result written by the rule queries and not yet paid (a Status row id).</summary>
+    public enum EvaluationResultStatus
+    {
+        Stored = 1
+    }
+
+    /// <summary>Element type: a calculator element (ElementTypeID) is always achieved.</summary>
+    public enum ElementTypeEnum
+    {
+        Rule = 0,
+        Calculator = 1
+    }
+
+    /// <summary>Statistics shown per element in the commission summary.</summary>
+    public enum StatisticsEnum
+    {
+        TotalCount,
+        Sum,
+        Count,
+        Average
+    }
+
+    /// <summary>How a schema pays its commission (Schema.PaymentMethod).</summary>
+    public enum PaymentMethod
+    {
+        ERP = 1,
+        Direct = 2,
+        CashBag = 3
     }
 }

@@ -1,0 +1,28 @@
+// Enums of the dealer portal's filters (002/008 controllers list them as lookups), written from their callers.
+namespace EVBERO.CommissionEngine.Common.DataContract
+{
+    /// <summary>Cycle-transaction statuses offered by the commission list filter (ids of the Status rows).</summary>
+    public enum StatusEnumUI
+    {
+        UNAPPROVED = 2,
+        SUSPENDED = 3,
+        APPROVED = 4,
+        Rejected = 5
+    }
+
+    /// <summary>Dealer segments offered by the report filters (ChannelMember.SegmentId).</summary>
+    public enum DealerSegment
+    {
+        A = 1,
+        B = 2,
+        C = 3
+    }
+
+    /// <summary>Payout statuses offered by the payout report; names are GeneralResources keys, ids those of PaymentStatusEnum.</summary>
+    public enum PaymentStatusUI
+    {
+        Pending = 1,
+        Paid = 2,
+        Failed = 3
+    }
+}
