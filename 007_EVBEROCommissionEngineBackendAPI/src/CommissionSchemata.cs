@@ -30,5 +30,8 @@ namespace EVBERO.CommissionEngine.BackendAPIs.DataContract
         public Double Vat { get; set; }
         [Display(Name = "Child Vat")]
         public Double ChildVat { get; set; }
+        public long SchemaTransactionId { get; set; }
+        public long CycleTransactionId { get; set; }
+        public System.Collections.Generic.List<EVBERO.CommissionEngine.Common.DataContract.CommissionSumary> Summaries { get; set; }
     }
 }

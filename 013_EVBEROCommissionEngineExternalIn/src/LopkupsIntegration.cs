@@ -418,6 +418,20 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
             }
         }
 
+        public static async Task<List<HierarchyTypeWithParent>> GetAllHierarchyTypes()
+        {
+            var resultAPI = await CallSalespointAPI("GetAvailableHierarchyTypes", null);
+            var responseString = await resultAPI.Content.ReadAsStringAsync();
+            var responceList = JsonConvert.DeserializeObject<List<HierarchyTypeResponse>>(responseString) ?? new List<HierarchyTypeResponse>();
+            return responceList.Select(item => new HierarchyTypeWithParent
+            {
+                DisplayName = item.display_name,
+                Name = item.name,
+                ID = item.id,
+                ParentId = item.parent_id
+            }).ToList();
+        }
+
         private static async Task<List<HierarchyType>> ParseHierarchyData(HttpResponseMessage responce)
         {
             var hierarchyTypes = new List<HierarchyType>();

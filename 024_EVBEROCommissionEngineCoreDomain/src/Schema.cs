@@ -34,6 +34,8 @@ namespace EVBERO.CommissionEngine.Core.Domain
         public DateTime? ApplicableTo { get; set; }
         public long? NotificationID { get; set; }
         public string UpdateReason { get; set; }
+        /// <summary>The schema's change log: a JSON list of change-log entries.</summary>
+        public string ChangeLog { get; set; }
         public virtual ICollection<Element> Elements { get; set; } = new HashSet<Element>();
         public virtual ICollection<DealerSuspension> DealerSuspensions { get; set; } = new HashSet<DealerSuspension>();
         /// <summary>An inactive schema is never applicable; the set bounds add the date limits (both ends inclusive).</summary>

@@ -209,6 +209,25 @@ namespace EVBERO.CommissionEngine.Core.Persistence
 
 
             );
+
+            // seed CommissionInfoTypes (ids as ActivityTypeEnums): each Command is the select of one captured-record type that the
+            // rule builder (GenerateResultQueries) completes and the calculator runs under its INSERT INTO "EvaluationResult"
+            // column list ({0} cycle, {1} cycle transaction, {2} cycle-transaction schema, {3} element); the rule's actions
+            // replace the amount placeholder and its conditions are added before the closing ';'
+            foreach (ActivityTypeEnums item in Enum.GetValues(typeof(ActivityTypeEnums)))
+            {
+                if (item == ActivityTypeEnums.All) continue;
+                modelBuilder.Entity<CommissionInfoTypes>().HasData(new CommissionInfoTypes
+                {
+                    ID = (long)item, Description = item.ToString(), IsVisible = true, CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString(),
+                    Command = "select now(), 'System', null::timestamp, null, {3}, e.\"SchemaId\", 0.0 as \"Amount\", now(), null::timestamp, \"CIC\".\"DealerCode\", 1, {0}, false, " +
+                              "c.\"ChannelMemberSalesType\", c.\"ChannelMemberType\", 0, 0, cm.\"ParentChannelMemberCode\", \"CIC\".\"ID\", {1}, {2}, \"CIC\".\"RecordId\" " +
+                              "from public.\"CommissionInfoCapture\" \"CIC\" join public.\"Element\" e on e.\"ID\" = {3} join public.\"Cycle\" c on c.\"ID\" = {0} " +
+                              "left join public.\"ChannelMember\" cm on cm.\"ChannelMemberCode\" = \"CIC\".\"DealerCode\" " +
+                              $"where \"CIC\".\"CommissionInfoTypesRef\" = {(long)item} and not exists (select 1 from public.\"EvaluationResult\" er " +
+                              "where er.\"CommissionInfOidRef\" = \"CIC\".\"ID\" and er.\"ElementID\" = {3});"
+                });
+            }
             
         }
     }

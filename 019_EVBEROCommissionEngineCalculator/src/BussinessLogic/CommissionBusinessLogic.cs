@@ -2,19 +2,19 @@ using System;
 using System.Threading.Tasks;
 
 using EVBERO.Utilities;
-using EVBERO.CommissionEngine.Persistence.OT;
+using EVBERO.CommissionEngine.Core.Persistence;
 using EVBERO.CommissionEngine.Common.DataContract;
-using EVBERO.CommissionEngine.Calculator.Interfaces.OT;
-using EVBERO.CommissionEngine.Domain.OT;
-using EVBERO.CommissionEngine.Persistence.Interfaces.OT.Tables.Data;
-using EVBERO.CommissionEngine.Calculator.Implementation.OT.CalculatorManager;
+using EVBERO.CommissionEngine.Core.Calculator.Interfaces;
+using EVBERO.CommissionEngine.Core.Domain;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
+using EVBERO.CommissionEngine.BusinessLogic.CalculatorManager;
 using AutoMapper;
 using System.Linq;
-using EVBERO.CommissionEngine.Calculator.Implementation.OT;
+using EVBERO.CommissionEngine.Core.Calculator.Implementation;
 using EVBERO.CommissionEngine.DummyData;
 using EVBERO.CommissionEngine.ExternalIntegrations;
 
-namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
+namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic
 {
     public class CommissionBusinessLogic
     {
@@ -32,6 +32,17 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
             commissionCycleManager = CommissionCycleManager;
             commissionInstantManager = CommissionInstantManager;
             Converters = new Converters(unitOfWork, Mapper, serviceProvider);
+        }
+
+        // Runs the scheduled cycles that are due (the host's daily job calls it): the cycle handlers decide what is due
+        // from the cycle's LastRunDate and move it on with GetCommissionNextRunDate.
+        public static async Task RunDueScheduledCycles(IServiceProvider serviceProvider)
+        {
+            var unitOfWork = (IUnitOfWork)serviceProvider.GetService(typeof(IUnitOfWork));
+            var businessLogic = Microsoft.Extensions.DependencyInjection.ActivatorUtilities.CreateInstance<CommissionBusinessLogic>(serviceProvider,
+                new CommissionCycleManager(unitOfWork),
+                Microsoft.Extensions.DependencyInjection.ActivatorUtilities.CreateInstance<CommissionInstantManager>(serviceProvider));
+            await businessLogic.RunCommissionCaculation();
         }
 
         public async Task RunCommissionCaculation()

@@ -1,9 +1,9 @@
-using EVBERO.CommissionEngine.Persistence.Interfaces.OT.Tables.Data;
-using EVBERO.CommissionEngine.Calculator.Interfaces.OT;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
+using EVBERO.CommissionEngine.Core.Calculator.Interfaces;
 using EVBERO.CommissionEngine.Common.DataContract;
-using EVBERO.CommissionEngine.Calculator.Implementation.OT.FrequencyHandler;
+using EVBERO.CommissionEngine.BusinessLogic.FrequencyHandler;
 
-namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
+namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic
 {
     public class CommissionCycleHandlerFactory : ICommissionCycleHandlerFactory
     {

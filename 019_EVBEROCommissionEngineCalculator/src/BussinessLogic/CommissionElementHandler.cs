@@ -1,16 +1,16 @@
-using EVBERO.CommissionEngine.Persistence.Interfaces.OT.Tables.Data;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Workflow.Activities.Rules;
-using EVBERO.CommissionEngine.Calculator.Implementation.OT.SchemaHandler;
+using EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler;
 using EVBERO.CommissionEngine.Common.DataContract;
-using EVBERO.CommissionEngine.Persistence.OT;
-using EVBERO.CommissionEngine.Domain.OT;
+using EVBERO.CommissionEngine.Core.Persistence;
+using EVBERO.CommissionEngine.Core.Domain;
 
 
-namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
+namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic
 {
     public class CommissionElementHandler : CommissionElement
     {
@@ -28,6 +28,13 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
 
         public RuleValidation Validation { get; set; }
         public RuleSet RuleSet { get; set; }
+        public long? NotificationMessageId { get; set; }
+        public List<NotificationMessages> NotificationMessage { get; set; }
+
+        // The rule set is read from Rules by Converters when the handler is built; nothing is left to load.
+        public void LoadRules()
+        {
+        }
         protected bool IsTrail { get; set; }
         public void SetTrial(bool _isTrail)
         {
@@ -87,7 +94,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
                 MasterDatumID = CommissionElementData.ID,
                 CreationDate = DateTime.Now,
                 ElementID = this.ID,
-                StatusID = CommissionElementData.IsComissionMeritedSuspended ? (long)DataContract.StatusEnum.SUSPENDED : (long)DataContract.StatusEnum.UNAPPROVED,
+                StatusID = CommissionElementData.IsComissionMeritedSuspended ? (long)Common.DataContract.StatusEnum.SUSPENDED : (long)Common.DataContract.StatusEnum.UNAPPROVED,
                 Amount = CommissionElementData.CustomWeight == 0 ? Weight : CommissionElementData.CustomWeight,
                 Dealer = CommissionElementData.ComissionMerited,
                 CycleTransactionID = commissionCycleTransaction,
@@ -119,7 +126,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
                 MasterDatumID = CommissionElementData.ID,
                 CreationDate = DateTime.Now,
                 ElementID = this.ID,
-                StatusID = CommissionElementData.IsComissionMeritedSuspended ? (long)DataContract.StatusEnum.SUSPENDED : (long)DataContract.StatusEnum.UNAPPROVED,
+                StatusID = CommissionElementData.IsComissionMeritedSuspended ? (long)Common.DataContract.StatusEnum.SUSPENDED : (long)Common.DataContract.StatusEnum.UNAPPROVED,
                 Amount = weight,
                 Dealer = CommissionElementData.ComissionMerited,
                 CycleTransactionID = commissionCycleTransaction,
@@ -139,7 +146,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
         {
             if (ApprovalSkipSchemas.Contains(SchemaID))
             {
-                evaluationResult.StatusID = (long)DataContract.StatusEnum.APPROVED;
+                evaluationResult.StatusID = (long)Common.DataContract.StatusEnum.APPROVED;
                 evaluationResult.UpdateDate = DateTime.Now;
                 evaluationResult.UpdatedBy = "System";
             }

@@ -1,17 +1,17 @@
 #region References
-using EVBERO.CommissionEngine.Calculator.Interfaces.OT;
+using EVBERO.CommissionEngine.Core.Calculator.Interfaces;
 using EVBERO.CommissionEngine.Common.DataContract;
-using EVBERO.CommissionEngine.Domain.OT;
+using EVBERO.CommissionEngine.Core.Domain;
 using System;
 using System.Collections.Generic;
-using EVBERO.CommissionEngine.Persistence.Interfaces.OT.Tables.Data;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using System.Threading.Tasks;
 using EVBERO.Utilities;
 using System.Linq;
 using EVBERO.CommissionEngine.DummyData;
 #endregion
 
-namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.CalculatorManager
+namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
 {
     public class CommissionCycleManager
     {

@@ -66,7 +66,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
             var cycle = db.Cycles.FirstOrDefault(x => x.ID == id);
 
             if (cycle is null) return null;
-            var MaxEventId = db.AchievedEvents.Max(x => x.ID);
+            var MaxEventId = db.AchievedEvents.Max(x => (long?)x.ID) ?? 0;
             var CycleLastEventId = cycle.LastAchievedCommissionableEventId.HasValue ? cycle.LastAchievedCommissionableEventId.Value : 0;
 
             if (cycle.FrequencyId == (int)CommissionFrequency.Daily)

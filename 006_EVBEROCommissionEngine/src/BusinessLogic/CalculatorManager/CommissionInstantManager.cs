@@ -2,6 +2,7 @@ using AutoMapper;
 using EVBERO.CommissionEngine.Common.DataContract;
 using EVBERO.CommissionEngine.Core.Calculator.Implementation;
 using EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic;
+using EVBERO.CommissionEngine.Core.Calculator.Interfaces;
 using EVBERO.CommissionEngine.Core.Domain;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using EVBERO.Utilities;
@@ -146,7 +147,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                 List<string> parameter = new List<string>();
                 parameter.Add("cycleTransactionID=" + commCycleTransaction.CycleTransactionID.ToString());
                 string ApiParam = "?" + string.Join("&", parameter);
-                await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/UnlockCommission", "", ApiParam, null, RESTAPIWrapper.RESTType.GET, null, "Basic");
+                await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/UnlockCommission", "", ApiParam, null, RESTAPIWrapper.RESTType.GET, GetHeaderParams(), "Basic");
                 unitOfWork.Logs.LogToDbNONAsync(null, unitOfWork.Logs.SourceName, LogType.INFORMATION, "Unlock commission, an exception occured for CycleTransaction=" + commCycleTransaction.CycleTransactionID.ToString());
             }
 
@@ -196,9 +197,9 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
 
             foreach (dynamic achvdEvent in divideAchievedEventsIntoPeriods_Result)
             {
-                long FromEventID = (long)achvdEvent.GetType().GetProperty("FromEventID").GetValue(achvdEvent, null);
-                long ToEventID = (long)achvdEvent.GetType().GetProperty("ToEventID").GetValue(achvdEvent, null);
-                DateTime PeriodStartDate = (DateTime)achvdEvent.GetType().GetProperty("PeriodStartDate").GetValue(achvdEvent, null);
+                long FromEventID = (long)achvdEvent.GetType().GetProperty("MinEventId").GetValue(achvdEvent, null);
+                long ToEventID = (long)achvdEvent.GetType().GetProperty("MaxEventID").GetValue(achvdEvent, null);
+                DateTime PeriodStartDate = (DateTime)achvdEvent.GetType().GetProperty("Date").GetValue(achvdEvent, null);
 
                 CycleEventTransaction cycleEventTransaction = new CycleEventTransaction();
                 cycleEventTransaction.FromEventID = FromEventID;
@@ -273,7 +274,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                 List<string> paramete = new List<string>();
                 paramete.Add("cycleTransactionID=" + cycleEventTransaction.CycleTransactionID.ToString());
                 string ApiPara = "?" + string.Join("&", paramete);
-                bool ConfirmCommission = RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/ConfirmCommission", "", ApiPara, null, RESTAPIWrapper.RESTType.GET, null, "Basic").Result;
+                bool ConfirmCommission = RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/ConfirmCommission", "", ApiPara, null, RESTAPIWrapper.RESTType.GET, GetHeaderParams(), "Basic").Result;
 
                 if (ConfirmCommission)
                 {
@@ -292,14 +293,14 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
 
                         await unitOfWork.Logs.LogToDb("WindowsService-Process", LogType.INFORMATION, "End processing the commission for CycleTransactionID = " + cycleEventTransaction.CycleTransactionID.ToString());
 
-                        var unlock = RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/UnlockCommission", "", ApiPara, null, RESTAPIWrapper.RESTType.GET, null, "Basic").Result;
+                        var unlock = RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/UnlockCommission", "", ApiPara, null, RESTAPIWrapper.RESTType.GET, GetHeaderParams(), "Basic").Result;
                         await unitOfWork.Logs.LogToDb("WindowsService-UnlockCommission", LogType.INFORMATION, "Unlock commission for CycleTransaction=" + cycleEventTransaction.CycleTransactionID.ToString());
 
                     }
                     catch (Exception)
                     {
                         // if commission is confirmed and exception occured in processing then unlock return.
-                        await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/UnlockCommission", "", ApiPara, null, RESTAPIWrapper.RESTType.GET, null, "Basic");
+                        await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/UnlockCommission", "", ApiPara, null, RESTAPIWrapper.RESTType.GET, GetHeaderParams(), "Basic");
                         await unitOfWork.Logs.LogToDb("WindowsService-UnlockCommission", LogType.INFORMATION, "Unlock commission, an exception occured for CycleTransaction=" + cycleEventTransaction.CycleTransactionID.ToString());
                     }
                 }
@@ -310,6 +311,14 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
             }
 
             return cycleEventTransactions.Select(x => x.CycleTransactionID).ToList();
+        }
+
+        // The extension API answers only with its api-key header.
+        private Dictionary<string, string> GetHeaderParams()
+        {
+            Dictionary<string, string> headerParams = new Dictionary<string, string>();
+            headerParams.Add("api-key", Environment.GetEnvironmentVariable("ApiKey"));
+            return headerParams;
         }
         
         #region CommOperational

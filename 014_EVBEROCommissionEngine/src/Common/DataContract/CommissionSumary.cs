@@ -8,6 +8,18 @@ namespace EVBERO.CommissionEngine.Common.DataContract
     /// </summary>
     public class CommissionSumary
     {
+        public CommissionSumary()
+        {
+        }
+
+        /// <summary>
+        /// A summary row of an element with room for the given number of column values.
+        /// </summary>
+        public CommissionSumary(int columnCount)
+        {
+            ColumnValues = new object[columnCount];
+        }
+
         public string? CommissionDataID { get; set; }
         public string? Code { get; set; }
         public string? Distributor { get; set; }
@@ -31,11 +43,6 @@ namespace EVBERO.CommissionEngine.Common.DataContract
         public string IsPaymentTransfered { get; set; }
         public string SchemaType { get; set; }
         public object Activities { get; set; }
-
-        public CommissionSumary() { }
-
-        /// <summary>Per-element summary with room for the given number of column values.</summary>
-        public CommissionSumary(int columnsCount) { ColumnValues = new object[columnsCount]; }
 
         public long ElementId { get; set; }
         public string Name { get; set; }

@@ -12,6 +12,7 @@ using EVBERO.Utilities;
 using Newtonsoft.Json;
 using System.Diagnostics;
 using Microsoft.EntityFrameworkCore;
+using Schema = EVBERO.CommissionEngine.Core.Domain.Schema;
 
 namespace EVBERO.CommissionEngine.Core.Calculator.Implementation
 {

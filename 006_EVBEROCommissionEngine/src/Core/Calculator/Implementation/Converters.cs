@@ -2,7 +2,6 @@ using AutoMapper;
 using EVBERO.CommissionEngine.Common.DataContract;
 using EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic;
 using EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler;
-using EVBERO.CommissionEngine.Core.Calculator.Interfaces.DataContract;
 using EVBERO.CommissionEngine.Core.Domain;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using System;

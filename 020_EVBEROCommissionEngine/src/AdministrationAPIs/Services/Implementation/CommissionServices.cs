@@ -7,6 +7,7 @@ using EVBERO.CommissionEngine.DummyData;
 using EVBERO.CommissionEngine.ExternalIntegrations;
 using Newtonsoft.Json;
 using System.Text;
+using Schema = EVBERO.CommissionEngine.Core.Domain.Schema;
 
 namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
 {
@@ -78,11 +79,11 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                         ID = _schema.ID,
                         Name = _schema.Name,
                         Query = _schema.Query,
-                        NotificationID = _schema.NotificationId,
+                        NotificationID = long.TryParse(_schema.NotificationId, out var schemaNotificationId) ? schemaNotificationId : null,
                         ApplicableFrom = _schema.ApplicableFrom,
                         ApplicableTo = _schema.ApplicableTo,
                         CreatedBy = "System",
-                        CreationDate = DateTime.Now,
+                        CreatedAt = DateTime.Now,
                     };
                     Schemas.Add(schema);
                 }
@@ -251,9 +252,102 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
         {
             await Task.Delay(1);
         }
-        public Task<BusinessResponse> AddDealerCode(string code)
+        public async Task<List<SchemaCalculationSpecification>> GetSchemaCalculationSpecifications()
         {
-            return Task.FromResult<BusinessResponse>(null);
+            var schemaCalculationSpecifications = await unityOfWork.SchemaCalculationSpecifications.ListAllAsync();
+            return schemaCalculationSpecifications.ToList();
+        }
+
+        public async Task<BusinessResponse> DeleteSuspendedDealers(List<string> deletedCodesList, int schemaId)
+        {
+            try
+            {
+                if (deletedCodesList == null || deletedCodesList.Count <= 0)
+                {
+                    return new BusinessResponse(ResponseCode.Fail);
+                }
+
+                var dealerSuspensionsList = await unityOfWork.DealerSuspensions.ListAllAsync(s => s.SchemaId == schemaId && deletedCodesList.Contains(s.DealerCode));
+                if (dealerSuspensionsList != null && dealerSuspensionsList.Count > 0)
+                {
+                    foreach (var dealerSuspension in dealerSuspensionsList)
+                    {
+                        await unityOfWork.DealerSuspensions.DeleteAsync(dealerSuspension);
+                    }
+
+                    return new BusinessResponse(ResponseCode.Success, "Dealer has been deleted.");
+                }
+                return new BusinessResponse(ResponseCode.ExceptionError, "Dealer has not been deleted.");
+            }
+            catch (Exception ex)
+            {
+                return new BusinessResponse(ex);
+            }
+        }
+
+        public async Task<BusinessResponse> AddSuspensionList(List<SuspensionList> suspensionList)
+        {
+            try
+            {
+                if (suspensionList == null || suspensionList.Count == 0)
+                {
+                    return new BusinessResponse(ResponseCode.Fail);
+                }
+                foreach (SuspensionList item in suspensionList)
+                {
+                    DealerSuspension suspension = new DealerSuspension();
+                    suspension.IsActive = item.IsActive;
+                    suspension.SchemaId = item.SchemaId;
+                    suspension.Reason = item.Reason;
+                    suspension.DealerCode = item.DealerCode;
+                    suspension.StartDate = item.StartDate;
+                    suspension.EndDate = item.EndDate;
+
+                    await unityOfWork.DealerSuspensions.AddAsync(suspension);
+                }
+                return new BusinessResponse(ResponseCode.Success, "Suspension list saved successfully.");
+            }
+            catch (Exception ex)
+            {
+                return new BusinessResponse(ex);
+            }
+        }
+
+        /// <summary>Checks that the dealer code added to a suspension list is a known channel member.</summary>
+        public async Task<BusinessResponse> AddDealerCode(string code)
+        {
+            try
+            {
+                if (string.IsNullOrWhiteSpace(code))
+                {
+                    return new BusinessResponse(ResponseCode.Invalid);
+                }
+                var members = await LopkupsIntegration.GetChannelMembersByCode(code);
+                if (members != null && members.Any(m => code.Equals(m.Code, StringComparison.OrdinalIgnoreCase)))
+                {
+                    return new BusinessResponse(ResponseCode.Success);
+                }
+                return new BusinessResponse(ResponseCode.Fail, "Dealer code not found.");
+            }
+            catch (Exception ex)
+            {
+                return new BusinessResponse(ex);
+            }
+        }
+
+        public async Task<List<SuspensionList>> GetDealerSuspensionList(int schemaId)
+        {
+            var suspensions = await unityOfWork.DealerSuspensions.ListAllAsync(s => s.SchemaId == schemaId);
+            return suspensions.Select(s => new SuspensionList
+            {
+                ID = s.ID,
+                SchemaId = s.SchemaId,
+                DealerCode = s.DealerCode,
+                IsActive = s.IsActive,
+                StartDate = s.StartDate,
+                EndDate = s.EndDate,
+                Reason = s.Reason
+            }).ToList();
         }
 
         public async Task<BusinessResponse> AddElement(CommissionElement element)
@@ -361,7 +455,7 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                     ApplicableFrom = oSchema.ApplicableFrom,
                     ApplicableTo = oSchema.ApplicableTo,
                     CreatedBy = "User.Identity.Name",
-                    CreationDate = DateTime.Now
+                    CreatedAt = DateTime.Now
                 };
                 Schema savedSchema = await unityOfWork.Schemas.AddAsync(schema);
                 await unityOfWork.CompleteAsync();
@@ -472,14 +566,14 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                             CalculationSpecificationID = schema.CalculationSpecificationID,
                             ApplicableFrom = schema.ApplicableFrom,
                             ApplicableTo = schema.ApplicableTo,
-                            CreationDate = schema.CreationDate,
+                            CreationDate = schema.CreatedAt,
                             CreatedBy = schema.CreatedBy,
-                            LastUpdateDate = schema.LastUpdateDate,
-                            LastUpdatedBy = schema.LastUpdatedBy,
+                            LastUpdateDate = schema.ModifiedAt,
+                            LastUpdatedBy = schema.ModifiedBy,
                             ChangeLog = schema.ChangeLog,
                             UpdateReason = schema.UpdateReason,
                             ChangeLogs = string.IsNullOrWhiteSpace(schema.ChangeLog) ? new List<ChangeLogEntry>() : (JsonConvert.DeserializeObject<List<ChangeLogEntry>>(schema.ChangeLog)),
-                            NotificationId = schema.NotificationID ?? null,
+                            NotificationId = schema.NotificationID?.ToString(),
                         };
                         commissionSchema.Add(schemaObj);
                     }
@@ -601,7 +695,7 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                     schemaDC.ApplicableFrom = schema.ApplicableFrom;
                     schemaDC.ApplicableTo = schema.ApplicableTo;
                     schemaDC.UpdateReason = schema.UpdateReason;
-                    schemaDC.NotificationID = schema.NotificationId;
+                    schemaDC.NotificationID = long.TryParse(schema.NotificationId, out var notificationId) ? notificationId : null;
                     await unityOfWork.Schemas.UpdateAsync(schemaDC);
                     await unityOfWork.CompleteAsync();
                     return new BusinessResponse(ResponseCode.Success, "Schema updated successfully.");

@@ -11,9 +11,6 @@ using EVBERO.CommissionEngine.Core.Domain.Data;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 
 using System.Transactions;
-using EVBERO.CommissionEngine.Core.AutomatedTasks;
-using Utilities.AzureStorage;
-using Utilities.Notification.Client;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using EVBERO.CommissionEngine.ExternalIntegrations;
@@ -21,6 +18,7 @@ using System.ServiceModel;
 using System.Security.Principal;
 using Newtonsoft.Json;
 using Microsoft.Extensions.Options;
+using Schema = EVBERO.CommissionEngine.Core.Domain.Schema;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 {
@@ -56,8 +54,8 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 
             bool isAggregate = false;
             List<string> parentsCodesInEvaluations = evaluationResults.Select(x => x.ParentDealerCode).Distinct().ToList();
-            var filterResults = channelMemerbers.Where(x => parentsCodesInEvaluations.Contains(x.Code)).ToList();
-            var StatusTypenotAggrigated = filterResults.FindAll(x => x.StatusID == (int)EVBERO.CommissionEngine.Core.Domain.StatusTypes.NotAggregated).ToList();
+            var filterResults = channelMemerbers.Where(x => parentsCodesInEvaluations.Contains(x.ChannelMemberCode)).ToList();
+            var StatusTypenotAggrigated = filterResults.FindAll(x => x.LpHierarchyTypeId.HasValue && cycle != null && x.LpHierarchyTypeId.ToString().Equals(cycle.ChannelMemberType)).ToList();
             if (StatusTypenotAggrigated.Any())
             {
                 isAggregate = true;
@@ -102,7 +100,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 var commissionDataIds = evaluations.ToList().Select(x => x.CommissionInfOidRef).ToList();
                 var commissionDatas = await unityOfWork.CommissionInfoCapture.ListAllAsync(p => commissionDataIds.Contains(p.ID));
 
-                var actualDealer = channelMemerbers.Where(x => x.Code == channelMember).FirstOrDefault();
+                var actualDealer = channelMemerbers.Where(x => x.ChannelMemberCode == channelMember).FirstOrDefault();
 
 
                 if (commissionDatas != null)
@@ -144,7 +142,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 
                 CommissionSumary commissionSumary = new CommissionSumary()
                 {
-                    CommissionDataID = evaluations.First().ID,
+                    CommissionDataID = evaluations.First().ID.ToString(),
                     Code = channelMember,
                     Distributor = "",
                     Achievements = "0",

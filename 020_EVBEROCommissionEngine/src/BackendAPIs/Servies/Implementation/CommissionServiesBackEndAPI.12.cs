@@ -11,8 +11,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Requester = EVBERO.CommissionEngine.Common.DataContract.Requester;
 using EVBERO.CommissionEngine.DummyData;
-using Utilities.Common.Enums;
+using EVBERO.Utilities.Common.Enums;
 using System.Runtime;
+using EVBERO.CommissionEngine.BackendAPIs.DataContract;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 {
@@ -104,14 +105,15 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 if (schema.Query.Contains(requesterId.ToString()) || requesterId == 0)
                 {
                     PaymentMethod paymentMethod = (PaymentMethod)schema.PaymentMethod;
+                    var cycle = transaction.CycleID.HasValue ? unityOfWork.Cycles.GetById(transaction.CycleID.Value) : null;
                     FailedPayoutCommissionReport report = new FailedPayoutCommissionReport()
                     {
                         PayoutTransactionID = transaction.ID,
                         Amount = string.Format("{0:0.000}", transaction.Amount),
                         GrossAmount = string.Format("{0:0.000}", transaction.GrossAmount),
-                        Cycle = transaction.Cycle.Name,
+                        Cycle = cycle?.Name,
                         Schema = schema.Name,
-                        CycleDate = transaction.Cycle.CreationDate,
+                        CycleDate = cycle?.CreationDate,
                         Dealer = transaction.DealerCode,
                         Reason = ((PaymentStatusEnum)transaction.PaymentStatusId).ToString(),
                         ReasonDetails = transaction.Payload,

@@ -79,7 +79,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                             main.CycleTransactionSchema = payoutEvaluation?.CycleTransactionSchemasId == null ? "" : payoutEvaluation?.CycleTransactionSchemasId.ToString();
                             main.Cycle = payoutEvaluation != null ? payoutEvaluation.CycleID.ToString() : "";
                             main.Schema = sche.Name;
-                            main.CycleDate = tr.CreatedDate;
+                            main.CycleDate = tr.CreatedDate.ToString("yyyy-MM-dd");
                             main.Dealer = tr.DealerCode;
                             main.Status = ((PaymentStatusEnum)tr.PaymentStatusId).ToString();
                             main.DistributionChannel =
@@ -119,7 +119,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                                 }
 
                                 CommissionInfoTypes? commissionInfoType = sche == null ? null
-                                    : infoTypes.FirstOrDefault(x => x.ID == sche.CommissionInfoTypeId);
+                                    : infoTypes.FirstOrDefault(x => x.ID == sche.CalculationSpecificationID);
 
                                 List<EvaluationDataDetails> evaluationDataDetails = new List<EvaluationDataDetails>();
 
@@ -151,7 +151,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 
                                 CommissionSumary commission = new CommissionSumary()
                                 {
-                                    CommissionDataID = evaluationByDealer.First().ID,
+                                    CommissionDataID = evaluationByDealer.First().ID.ToString(),
                                     Code = dealer,
                                     Distributor = "",
                                     Achievements = "0",

@@ -10,6 +10,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
+using CommissionCycleView = EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionCycleView;
+using CommissionSchemaView = EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionSchemaView;
 
 #endregion Using Directives
 
@@ -135,7 +137,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                                 CommissionSumary summary =
                                 new CommissionSumary()
                                 {
-                                    CommissionDataID = dealerEvaluations.First().ID,
+                                    CommissionDataID = dealerEvaluations.First().ID.ToString(),
                                     Code = channelMember,
                                     Distributor = "",
                                     Achievements = "0",

@@ -1,8 +1,6 @@
 using EVBERO.CommissionEngine.Common.DataContract;
 using EVBERO.CommissionEngine.Core.Domain;
-using EVBERO.CommissionEngine.Core.Domain.Base;
 using EVBERO.CommissionEngine.Core.Domain.Data;
-using EVBERO.CommissionEngine.Core.Domain.Types;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using EVBERO.CommissionEngine.BackendAPIs.Servies.Interface;
 using EVBERO.Utilities;
@@ -10,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using CommissionSchemaView = EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionSchemaView;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 {
@@ -37,13 +36,13 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             var sumaryElements = elementEvaluations.Select(x => new ListCommissionReport(commisionOfCaptures.FirstOrDefault(capture=>capture.ID==x.CommissionInfOidRef))
             {
                 Id = x.ID,
-                CycleId = x.CycleID,
+                CycleId = x.CycleID ?? 0,
                 Date = x.CreationDate,
                 BillAmount = x.Amount,
                 ChannelMemberCode = x.Dealer,
                 EarnedCommission = x.Amount,
                 NumberActivity = 1,
-                CycleTransactionId = x.CycleID,
+                CycleTransactionId = x.CycleID ?? 0,
                 StatusCode = x.StatusID
             })
             .ToList();
@@ -141,15 +140,14 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 elementId =elements.Where(x=>x.ElementTypeID== (int)ElementTypeEnum.Calculator).Select(x=>x.ID).FirstOrDefault();
             }
 
-            var evaluationIds = cycleEvaluations.Select(x => x.ID).ToList();
-            var captureCommissions = await unityOfWork.CommissionInfoCapture.ListAllAsync(x => evaluationIds.Contains(x.EvaluationOidRef));
-            var eventIDs = captureCommissions.Select(x => x.Event_RecordOidRef).ToList();
-            var eventsRecord = await unityOfWork.Events_Records.ListAllAsync(x => eventIDs.Contains(x.ID));
+            var captureIds = cycleEvaluations.Select(x => x.CommissionInfOidRef).Distinct().ToList();
+            var captureCommissions = await unityOfWork.CommissionInfoCapture.ListAllAsync(x => captureIds.Contains(x.ID));
+            var infoTypes = await unityOfWork.CommissionInfoTypes.ListAllAsync();
             var orderedElements = elements.OrderBy(p => p.Ordinal);
 
             for (int el = 0; el < orderedElements.Count(); el++)
             {
-                var element = elements.ElementAt(el);
+                var element = orderedElements.ElementAt(el);
                 var cycleElConfig = cycleElConfigs.Where(config => element.CalculatorConfigOidRef.Equals(config.ID)).FirstOrDefault();
                 var isElAchived = element.ElementTypeID == (int)ElementTypeEnum.Calculator;
 
@@ -178,40 +176,35 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                             
                         if (includeNonAchived)
                         {
-                            var elementCapturedCommissions = captureCommissions.Where(capture => elementEvaluations.Select(x => x.ID).Contains(capture.EvaluationOidRef)).ToList();
-                            tempSummary.Details = elementCapturedCommissions
-                                .Select(x => new CommissionDetails
+                            tempSummary.Details = elementEvaluations
+                                .Join(captureCommissions, e => e.CommissionInfOidRef, x => x.ID, (e, x) => new CommissionDetails
                                 {
-                                    ChannelMemberCode = x.Dealer,
+                                    ChannelMemberCode = e.Dealer,
                                     ID = x.ID,
-                                    EventOrRecordOid = x.EventOrRecordOid,
-                                    EvaluationOidRef = x.EvaluationOidRef,
-                                    Data_In = x.Data_In,
-                                    ElementOidRef = x.ElementOidRef,
-                                    Data_Out = x.Data_Out,
-                                    Error_Out = x.Error_Out,
-                                    EventOrRecordIdentifier = x.EventOrRecordIdentifier,
-                                    BillingId = x.BillingId,
-                                    ContractualActionId = x.ContractualActionId,
-                                    Plugin_Trace_Out = x.Plugin_Trace_Out,
-                                    StatusOidRef = x.StatusOidRef,
-                                    StatusDescription = x.StatusDescription,
+                                    EventOrRecordOid = x.ID,
+                                    EvaluationOidRef = e.ID,
+                                    ElementOidRef = e.ElementID,
+                                    EventOrRecordIdentifier = x.RecordId,
+                                    BillingId = x.BillNo,
+                                    ContractualActionId = x.ContractId,
+                                    StatusOidRef = e.StatusID,
+                                    StatusDescription = Enum.IsDefined(typeof(StatusEnum), (int)e.StatusID) ? ((StatusEnum)e.StatusID).ToString() : e.StatusID.ToString(),
                                     Event_RecordOidRef = x.Event_RecordOidRef,
-                                    RowNumber = x.RowNumber,
                                     Amount = x.Amount,
-                                    Attribute1 = x.Title1,
-                                    Attribute2 = x.Title2,
-                                    Attribute3 = x.Title3,
-                                    Attribute4 = x.Title4,
-                                    Attribute5 = x.Title5,
-                                    Attribute6 = x.Title6,
-                                    CreationDate = x.CreationDate,
-                                    StatusCode = x.StatusID,
-                                    ChannelMemberTitle = x.Dealer,
-                                    CycleTransactionName = x.CycleTransactionName,
-                                    EarnedCommission = x.Amount,
-                                    EventType = x.EventOrRecordType
+                                    Attribute1 = x.FDN_MSISDN,
+                                    Attribute2 = x.PlanName,
+                                    Attribute3 = x.PlanCode,
+                                    Attribute4 = x.AccountId,
+                                    Attribute5 = x.OldPlanName,
+                                    Attribute6 = x.SubscriptionType,
+                                    CreationDate = e.CreationDate,
+                                    StatusCode = e.StatusID,
+                                    ChannelMemberTitle = e.Dealer,
+                                    CycleTransactionName = Convert.ToString(e.CycleTransactionsId),
+                                    EarnedCommission = e.Amount,
+                                    EventType = infoTypes.FirstOrDefault(t => t.ID == x.CommissionInfoTypesRef)?.Description
                                 }).ToArray();
+                            for (int row = 0; row < tempSummary.Details.Length; row++) { tempSummary.Details[row].RowNumber = row + 1; }
 
                             var collection = tempSummary.Details.Select(x => x).GroupBy(x => x.Attribute1).ToList();
                             var grouped = new List<CommissionDetails>();

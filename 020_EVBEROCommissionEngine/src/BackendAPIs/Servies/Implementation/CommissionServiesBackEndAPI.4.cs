@@ -14,6 +14,10 @@ using System.Threading.Tasks;
 using System.Transactions;
 using EVBERO.CommissionEngine.BackendAPIs.DataContract;
 using Npgsql;
+using CommissionCycleView = EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionCycleView;
+using CommissionSIMPack = EVBERO.CommissionEngine.Common.DataContract.CommissionSIMPack;
+using CommissionDealerData = EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionDealerData;
+using Schema = EVBERO.CommissionEngine.Core.Domain.Schema;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation;
 
@@ -159,15 +163,84 @@ public partial class CommissionServiesBackEndAPI : ICommissionServiesBackEndAPI
         return commissionDetails;
     }
 
+    /// <summary>The commission cycles (with their schemas) that still hold evaluations of the dealer not finalized nor rejected.</summary>
     public async Task<List<CommissionCycleView>> GetPendingCommissionCycles(string dealerCode)
     {
-        return null;
+        bool anyDealer = string.IsNullOrWhiteSpace(dealerCode);
+        var pending = await unityOfWork.EvaluationResults.ListAllAsync(x => x.StatusID != (long)StatusEnum.Finalized && x.StatusID != (long)StatusEnum.Rejected
+                                                                            && (anyDealer || x.Dealer == dealerCode));
+        var pendingTransactions = pending.Select(x => x.CycleTransactionsId).Distinct().ToList();
+        if (pendingTransactions.Count == 0)
+        {
+            return new List<CommissionCycleView>();
+        }
+        var from = pending.Min(x => x.CreationDate).Date;
+        var cycles = await GetCommissionCycles(from, DateTime.Now, 0, 0, dealerCode, null, "0", 0, 0);
+        return cycles.Where(x => pendingTransactions.Contains(x.CommissionCycleId)).ToList();
     }
 
+    /// <summary>One row per captured record of the cycle-transaction schema (of the dealer), with its amount per element.</summary>
     public async Task<List<CommissionSIMPack>> GetCommissionSimsPack(long commissionCycle, long schemaId, string dealerCode)
     {
         List<CommissionSIMPack> commissionSimPack = new List<CommissionSIMPack>();
+        bool anyDealer = string.IsNullOrWhiteSpace(dealerCode);
+        var evaluations = (await unityOfWork.EvaluationResults.ListAllAsync(e => e.CycleTransactionsId == commissionCycle && e.CycleTransactionSchemasId == schemaId
+                                                                                 && (anyDealer || e.Dealer == dealerCode))).ToList();
+        if (evaluations.Count == 0)
+        {
+            return commissionSimPack;
+        }
+        var captureIds = evaluations.Select(e => e.CommissionInfOidRef).Distinct().ToList();
+        var captures = await unityOfWork.CommissionInfoCapture.ListAllAsync(c => captureIds.Contains(c.ID));
+        var elementIds = evaluations.Where(e => e.ElementID.HasValue).Select(e => e.ElementID.Value).Distinct().ToList();
+        var elements = await unityOfWork.Elements.ListAllAsync(el => elementIds.Contains(el.ID));
+        var payoutIds = evaluations.Where(e => e.PayoutTransactionID.HasValue).Select(e => e.PayoutTransactionID.Value).Distinct().ToList();
+        var payouts = await unityOfWork.PayoutTransactions.ListAllAsync(p => payoutIds.Contains(p.ID));
+
+        foreach (var capture in captures.OrderBy(c => c.RecordDate))
+        {
+            var captureEvaluations = evaluations.Where(e => e.CommissionInfOidRef == capture.ID).ToList();
+            commissionSimPack.Add(new CommissionSIMPack
+            {
+                ActivationDate = capture.RecordDate,
+                FirstPayableEventDate = captureEvaluations.Min(e => e.CreationDate),
+                ImsiOrKitCode = capture.AccountId,
+                MSISDN = capture.FDN_MSISDN,
+                SalesChannel = capture.SoldToParty,
+                ActivationDealerCode = capture.DealerCode,
+                ElementAmounts = captureEvaluations
+                    .GroupBy(e => elements.FirstOrDefault(el => el.ID == e.ElementID)?.Name ?? Convert.ToString(e.ElementID))
+                    .ToDictionary(g => g.Key, g => new EvaluatedElementDetails
+                    {
+                        ElementName = g.Key,
+                        Amount = g.Sum(e => e.Amount),
+                        Volume = g.Count(),
+                        PayoutDate = payouts.Where(p => g.Any(e => e.PayoutTransactionID == p.ID)).Select(p => p.CreatedDate).DefaultIfEmpty().Max()
+                    })
+            });
+        }
         return commissionSimPack;
+    }
+
+    /// <summary>The dealer figures (customer base, recharges, targets) the dealer-based calculation kept for the cycle-transaction schema.</summary>
+    public async Task<List<CommissionDealerData>> GetDealerCommissionDetails(long commissionCycleTransactionID, long schemaID, string dealerCode, bool includeNonAchived)
+    {
+        bool anyDealer = string.IsNullOrWhiteSpace(dealerCode);
+        var evaluations = await unityOfWork.EvaluationResults.ListAllAsync(e => e.CycleTransactionsId == commissionCycleTransactionID && e.CycleTransactionSchemasId == schemaID
+                                                                                && (anyDealer || e.Dealer == dealerCode));
+        var masterIds = evaluations.Where(e => e.MasterDatumID.HasValue).Select(e => e.MasterDatumID.Value).Distinct().ToList();
+        var dealerData = await unityOfWork.DealerCommissionDatum.ListAllAsync(d => masterIds.Contains(d.MasterDatumID));
+        return dealerData.Select(d => new CommissionDealerData
+        {
+            ID = d.ID,
+            DealerCode = d.DealerCode,
+            CustomerBaseCount = d.CustomerBase,
+            TotalRecharges = (double)d.TotalRecharges,
+            AverageRecharges = d.AverageRecharges,
+            PrepaidTarget = d.PrepaidTarget,
+            PostpaidTarget = d.PostpaidTarget,
+            Segment = d.Segment
+        }).ToList();
     }
 
     public async Task<List<SchemaView>> GetAllSchemas()

@@ -9,11 +9,11 @@ using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using System.Linq.Expressions;
 using EVBERO.CommissionEngine.Common.DataContract;
 using System.Numerics;
-using Npgsql.Internal.TypeHandlers.DateTimeHandlers;
 using Npgsql;
 using EVBERO.CommissionEngine.ExternalIntegrations;
 using EVBERO.CommissionEngine.ExternalIntegrations.Models.Response;
 using EVBERO.CommissionEngine.ExternalIntegrations.Models;
+using EVBERO.CommissionEngine.BackendAPIs.DataContract;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 {
@@ -144,6 +144,77 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 
         }
 
+
+        private async Task<bool> PayChildCommission(CycleTransactionSchema cycleTransactionSchema, List<string> channelMembers)
+        {
+            if (cycleTransactionSchema == null) { throw new Exception("No Cycle transaction schema provided"); }
+            var resultsEvaluationResults = await unityOfWork.EvaluationResults.ListAllAsync(x => x.CycleTransactionSchemasId == cycleTransactionSchema.ID
+                                                    && channelMembers.Contains(x.Dealer) && !x.IsPaymentTransfered && x.PayoutTransactionID == null
+                                                    && x.StatusID != (long)EncentivizeStatus.REJECTED && x.StatusID != (long)EncentivizeStatus.SUSPENDED);
+            if (resultsEvaluationResults == null || !resultsEvaluationResults.Any()) { return false; }
+
+            var groupResult = resultsEvaluationResults.GroupBy(x => new { x.Dealer, x.CycleID, x.SchemaID }).ToList();
+            var res = true;
+            foreach (var item in groupResult)
+            {
+                var payoutResult = new CommissionPayoutReponse();
+                var strGuid = Convert.ToString(Guid.NewGuid());
+                var total = item.Sum(o => o.Amount + (o.ChildVat ?? 0));
+                #region Add to Payout
+                var payoutTrnxInserted = await unityOfWork.PayoutTransactions.AddAsync(new PayoutTransaction()
+                {
+                    RefTrxId = strGuid,
+                    GrossAmount = total,
+                    Amount = item.Sum(o => o.Amount),
+                    DealerCode = item.Key.Dealer,
+                    SalesPersonCode = item.Key.Dealer,
+                    CycleID = item.Key.CycleID ?? 0,
+                    CreatedAt = DateTime.Now,
+                    CreatedDate = DateTime.Now,
+                    PaymentStatusId = (byte)PaymentStatusEnum.Payment_In_progress,
+                    SchemaID = item.Key.SchemaID ?? cycleTransactionSchema.SchemaID ?? 0,
+                    CreatedBy = "System"
+                });
+                await unityOfWork.CompleteAsync();
+                foreach (var itemEv in item)
+                {
+                    itemEv.PayoutTransactionID = payoutTrnxInserted.ID;
+                    await unityOfWork.EvaluationResults.UpdateAsync(itemEv);
+                }
+                await unityOfWork.CompleteAsync();
+                #endregion
+
+                try
+                {
+                    payoutResult = await PayoutIntegration.CommissionPayout(item.Key.Dealer, string.Format("{0:0.000}", total), Convert.ToString(payoutTrnxInserted.SchemaID), strGuid);
+                }
+                catch (Exception ex)
+                {
+                    unityOfWork.Logs.LogToDbNONAsync(0, "Error Payout", Common.DataContract.LogType.Info, $"Proceed salespoint payout : {payoutResult?.message},{ex.Message} ");
+                }
+
+                if (payoutResult != null && !string.IsNullOrEmpty(payoutResult.message) && payoutResult.message.ToLower() == ("Commission Payout Posted Successfully.").ToLower())
+                {
+                    payoutTrnxInserted.PaymentStatusId = (byte)PaymentStatusEnum.Payment_Transfered_Successfully;
+                    foreach (var itemEva in item)
+                    {
+                        itemEva.StatusID = (long)PaymentStatusIDEnum.Finalized;
+                        itemEva.IsPaymentTransfered = true;
+                        await unityOfWork.EvaluationResults.UpdateAsync(itemEva);
+                    }
+                }
+                else
+                {
+                    payoutTrnxInserted.PaymentStatusId = (byte)PaymentStatusEnum.Payment_Failed;
+                    payoutTrnxInserted.PaymentDescription = payoutResult?.message;
+                    res = false;
+                }
+                await unityOfWork.PayoutTransactions.UpdateAsync(payoutTrnxInserted);
+                await unityOfWork.CompleteAsync();
+            }
+            return res;
+        }
+
         #endregion
 
 
@@ -220,6 +291,18 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     IEnumerable<IGrouping<string, EvaluationResult>> dealerGroupedData = evalResults.GroupBy<EvaluationResult, string>(er => er.Dealer);
                     foreach (IGrouping<string, EvaluationResult> dealerData in dealerGroupedData)
                     {
+                        var earnings = dealerData.Where(er => er.MasterDatum != null).SelectMany(er => er.MasterDatum.EarningCommissionData).Distinct().ToList();
+                        var earningSchema = earnings.Select(e => e.Schema).FirstOrDefault(sc => sc != null);
+                        result.Add(new DealerEarningDetails
+                        {
+                            DealerCode = dealerData.Key,
+                            CycleID = earningSchema?.CycleID ?? dealerData.First().CycleID ?? 0,
+                            SchemaID = schemaId,
+                            Cycle = earningSchema?.Cycle?.Name,
+                            Schema = earningSchema?.Name,
+                            MonthlyEarnings = (double)earnings.Sum(e => e.Amount),
+                            CommissionAmount = dealerData.Sum(er => er.Amount)
+                        });
                     }
                 }
             }
@@ -240,22 +323,16 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             toDate = toDate ?? null;
             try
             {
-            }
-            catch (Exception ex)
-            {
-                result = null;
-            }
-            return result;
-        }
-        public async Task<List<DealerEarningsReportItem>> GetDealerEarningsReport(int? channel, string dealerCode, DateTime? fromDate, DateTime? toDate)
-        {
-            List<DealerEarningsReportItem> result = new List<DealerEarningsReportItem>();
-            channel = channel > 0 ? channel : null;
-            dealerCode = String.IsNullOrWhiteSpace(dealerCode) ? null : dealerCode;
-            fromDate = fromDate ?? null;
-            toDate = toDate ?? null;
-            try
-            {
+                foreach (var dealer in await GetDealerReportRows(channel, dealerCode, fromDate, toDate))
+                {
+                    result.Add(new DealerGeneralReportItem
+                    {
+                        DealerCode = dealer.Code,
+                        Channel = dealer.Channel,
+                        TotalCommission = dealer.Evaluations.Sum(x => x.Amount),
+                        ElementAmounts = dealer.ElementAmounts
+                    });
+                }
             }
             catch (Exception ex)
             {
@@ -265,7 +342,63 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
         }
         public async Task<List<DealerRevenueShareReportItem>> GetDealerRevenueShareReport(int? channel, string dealerCode, DateTime? fromDate, DateTime? toDate)
         {
-            return null;
+            List<DealerRevenueShareReportItem> result = new List<DealerRevenueShareReportItem>();
+            channel = channel > 0 ? channel : null;
+            dealerCode = String.IsNullOrWhiteSpace(dealerCode) ? null : dealerCode;
+            try
+            {
+                foreach (var dealer in await GetDealerReportRows(channel, dealerCode, fromDate, toDate))
+                {
+                    result.Add(new DealerRevenueShareReportItem
+                    {
+                        DealerCode = dealer.Code,
+                        Channel = dealer.Channel,
+                        TotalCommission = dealer.Evaluations.Sum(x => x.Amount),
+                        CustomerBase = dealer.Captures.Select(c => c.FDN_MSISDN).Where(m => !string.IsNullOrEmpty(m)).Distinct().Count(),
+                        CumulativeRecharges = dealer.Captures.Sum(c => c.Amount),
+                        ElementAmounts = dealer.ElementAmounts
+                    });
+                }
+            }
+            catch (Exception ex)
+            {
+                result = null;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Rows of the dealer reports: per dealer (of the channel, i.e. hierarchy type id, when given) the evaluation results
+        /// created in the period, their captured records and their amounts per element.
+        /// </summary>
+        private async Task<List<(string Code, string Channel, List<EvaluationResult> Evaluations, List<EVBERO.CommissionEngine.Core.Domain.Data.CommissionInfoCapture> Captures, Dictionary<string, EvaluatedElementDetails> ElementAmounts)>> GetDealerReportRows(int? channel, string dealerCode, DateTime? fromDate, DateTime? toDate)
+        {
+            var from = fromDate ?? DateTime.MinValue;
+            var to = toDate.HasValue ? toDate.Value.Date.AddDays(1).AddTicks(-1) : DateTime.MaxValue;
+            var evaluations = (await unityOfWork.EvaluationResults.ListAllAsync(x => x.CreationDate >= from && x.CreationDate <= to
+                                                                                     && (dealerCode == null || x.Dealer == dealerCode))).ToList();
+            var channelMembers = await unityOfWork.ChannelMembers.ListAllAsync();
+            var captureIds = evaluations.Select(x => x.CommissionInfOidRef).Distinct().ToList();
+            var captures = await unityOfWork.CommissionInfoCapture.ListAllAsync(x => captureIds.Contains(x.ID));
+            var elementIds = evaluations.Where(x => x.ElementID.HasValue).Select(x => x.ElementID.Value).Distinct().ToList();
+            var elements = await unityOfWork.Elements.ListAllAsync(x => elementIds.Contains(x.ID));
+
+            var rows = new List<(string, string, List<EvaluationResult>, List<EVBERO.CommissionEngine.Core.Domain.Data.CommissionInfoCapture>, Dictionary<string, EvaluatedElementDetails>)>();
+            foreach (var dealerEvaluations in evaluations.GroupBy(x => x.Dealer))
+            {
+                var member = channelMembers.FirstOrDefault(m => m.ChannelMemberCode == dealerEvaluations.Key);
+                if (channel.HasValue && member?.LpHierarchyTypeId != channel)
+                {
+                    continue;
+                }
+                var dealerCaptureIds = dealerEvaluations.Select(x => x.CommissionInfOidRef).Distinct().ToList();
+                var elementAmounts = dealerEvaluations
+                    .GroupBy(x => elements.FirstOrDefault(el => el.ID == x.ElementID)?.Name ?? Convert.ToString(x.ElementID))
+                    .ToDictionary(g => g.Key, g => new EvaluatedElementDetails { ElementName = g.Key, Amount = g.Sum(x => x.Amount), Volume = g.Count() });
+                rows.Add((dealerEvaluations.Key, member?.LpHierarchyType, dealerEvaluations.ToList(),
+                          captures.Where(c => dealerCaptureIds.Contains(c.ID)).ToList(), elementAmounts));
+            }
+            return rows;
         }
         public async Task<List<RedeemRequest>> GetRequestedToRedeemPointsList()
         {
@@ -344,7 +477,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     RequesterID = String.IsNullOrEmpty(dealer)==false ? requesterId : ((new List<long>() { requesterId, 4 }).Contains(requesterId) ? requesterId : -1),
                 })).FirstOrDefault();
 
-                IList<PayoutTransaction> PayoutTransactions = (await this.unityOfWork.PayoutTransactions.ListAllAsync(p => p.PaymentStatusId == 3)) ?? new List<PayoutTransaction>();
+                IReadOnlyList<PayoutTransaction> PayoutTransactions = (await this.unityOfWork.PayoutTransactions.ListAllAsync(p => p.PaymentStatusId == 3)) ?? new List<PayoutTransaction>();
                 if(PayoutTransactions.Count !=0)
                 {
                     foreach(var items in PayoutTransactions)
@@ -396,6 +529,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 {
                         transaction.PaymentStatusId = (byte)PaymentStatusEnum.Payment_In_progress;
                         await this.unityOfWork.PayoutTransactions.UpdateAsync(transaction);
+                        await this.unityOfWork.CompleteAsync();
                         result.IsSuccess = true;
                 }
                 else

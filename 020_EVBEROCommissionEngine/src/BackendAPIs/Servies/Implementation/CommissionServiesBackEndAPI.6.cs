@@ -15,12 +15,13 @@ using System.Linq.Expressions;
 using EVBERO.CommissionEngine.DummyData;
 using EVBERO.CommissionEngine.ExternalIntegrations;
 using Npgsql;
+using EVBERO.CommissionEngine.BackendAPIs.DataContract;
+using ChannelMemberPerformanc = EVBERO.CommissionEngine.Common.DataContract.ChannelMemberPerformanc;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 {
-    public class CommissionServiesBackEndAPI : ICommissionServiesBackEndAPI
+    public partial class CommissionServiesBackEndAPI : ICommissionServiesBackEndAPI
     {
-        IUnitOfWork unityOfWork;
 
 
         public async Task<List<InstantCommissionDetails>> GetInstantCommissionReport(DateTime dateFrom, DateTime dateTo, string dealerCode, ReportGroupTypeEnum groupType)
@@ -28,7 +29,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             var instantCommissionDetails = new List<InstantCommissionDetails>();
             try
             {
-                var resultSP = unityOfWork.ExecuteStoreProcedure($"select * from public.\"GetInstantCommissionPivotReport\"('{dateFrom.ToString("yyyy-MM-dd")}','{dateTo.ToString("yyyy-MM-dd")}',@dealerCode)",
+                var resultSP = ExecuteStoreProcedure($"select * from public.\"GetInstantCommissionPivotReport\"('{dateFrom.ToString("yyyy-MM-dd")}','{dateTo.ToString("yyyy-MM-dd")}',@dealerCode)",
                     new List<NpgsqlParameter> { new NpgsqlParameter("dealerCode", dealerCode ?? string.Empty) });
                 var result = resultSP.ToList<GetInstantCommissionPivotReportResult>();
                 if (result != null)
@@ -118,7 +119,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             var commissionSummaries = new List<CommissionSummary>();
             try
             {
-                var resultSP = unityOfWork.ExecuteStoreProcedure($"select * from public.\"GetDealerCommissionData\"('{dateFrom.ToString("yyyy-MM-dd")}','{dateTo.ToString("yyyy-MM-dd")}',@dealerCode)",
+                var resultSP = ExecuteStoreProcedure($"select * from public.\"GetDealerCommissionData\"('{dateFrom.ToString("yyyy-MM-dd")}','{dateTo.ToString("yyyy-MM-dd")}',@dealerCode)",
                     new List<NpgsqlParameter> { new NpgsqlParameter("dealerCode", dealerCode ?? string.Empty) });
                 var result = resultSP.ToList<GetDealerCommissionDataResult>();
 
@@ -137,8 +138,8 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                                 TotalCustomerBase = item.TotalCustomerBase,
                                 PrepaidTarget = item.PrepaidTarget,
                                 PostpaidTarget = item.PostpaidTarget,
-                                CalculatedAmount = item.CalculatedAmount,
-                                PayoutAmount = item.PayoutAmount
+                                CalculatedAmount = (decimal?)item.CalculatedAmount,
+                                PayoutAmount = (decimal?)item.PayoutAmount
                             });
 
 
@@ -198,7 +199,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
         {
             var resultSet = new List<PayoutCommissionReport>();
 
-            var resultSP = unityOfWork.ExecuteStoreProcedure($"select * from public.\"GetPayoutCommissionBySegmentandRegion\"('{dateFrom?.ToString("yyyy-MM-dd")}','{dateTo?.ToString("yyyy-MM-dd")}',@distributor,@area,{regionId},{segmentId},@dealer,{requesterId},{paymentStatus},{cycleFrequencyId})",
+            var resultSP = ExecuteStoreProcedure($"select * from public.\"GetPayoutCommissionBySegmentandRegion\"('{dateFrom?.ToString("yyyy-MM-dd")}','{dateTo?.ToString("yyyy-MM-dd")}',@distributor,@area,{regionId},{segmentId},@dealer,{requesterId},{paymentStatus},{cycleFrequencyId})",
                 new List<NpgsqlParameter>
                 {
                     new NpgsqlParameter("distributor", distributor ?? string.Empty),
@@ -239,17 +240,17 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             return resultSet;
         }
 
-        private decimal RoundDouble(double input)
+        private double RoundDouble(double input)
         {
             var result = Convert.ToDecimal(input);
-            return decimal.Round(result, 3, MidpointRounding.AwayFromZero);
+            return (double)decimal.Round(result, 3, MidpointRounding.AwayFromZero);
         }
 
         public async Task<List<TotalPayoutCommissions>> GetTotalPayoutCommissionsByStatus(DateTime? dateFrom, DateTime? dateTo, string distributor, string area, int regionId, int segmentId, string dealer, int paymentStatus, int requesterId, long cycleFrequencyId)
         {
             var resultSet = new List<TotalPayoutCommissions>();
 
-            var resultSP = unityOfWork.ExecuteStoreProcedure(
+            var resultSP = ExecuteStoreProcedure(
                  $"select * from public.\"GetTotalPayoutCommissionsByStatus\"('{dateFrom?.ToString("yyyy-MM-dd")}','{dateTo?.ToString("yyyy-MM-dd")}',@distributor,@area,{regionId},{segmentId},@dealer,{requesterId},{paymentStatus},{cycleFrequencyId});",
                  new List<NpgsqlParameter>
                  {
@@ -334,6 +335,19 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
         public async Task<RealTimeCalculationResult> RealTimeCalculation(DateTime dateform, DateTime dateto, string channelMemberCode)
         {
             var result = new RealTimeCalculationResult();
+            try
+            {
+                dateto = dateto.Date.AddDays(1).AddTicks(-1);
+                var evaluations = await unityOfWork.EvaluationResults.GetCommissionReport(dateform, dateto, channelMemberCode);
+                result.OrderAchievedCommission = evaluations.Where(x => x.MasterDatum?.OrderHistory != null).Sum(x => x.Amount);
+                result.PaymentAchievedCommission = evaluations.Where(x => x.MasterDatum?.PaymentHistory != null).Sum(x => x.Amount);
+                result.UpgradeAchievedCommission = evaluations.Where(x => x.MasterDatum?.UpgradeHistory != null).Sum(x => x.Amount);
+            }
+            catch (Exception ex)
+            {
+                result.IsSuccess = false;
+                result.ErrorMessage = ex.Message;
+            }
             return result;
         }
 

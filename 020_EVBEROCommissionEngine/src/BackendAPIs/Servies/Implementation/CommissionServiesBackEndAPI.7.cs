@@ -7,6 +7,11 @@ using EVBERO.CommissionEngine.Core.Domain.Data;
 using EVBERO.CommissionEngine.Core.Domain;
 using EVBERO.CommissionEngine.DummyData;
 using EVBERO.CommissionEngine.ExtentionServices.Services.Interface;
+using EVBERO.CommissionEngine.BackendAPIs.DataContract;
+using CommissionReport = EVBERO.CommissionEngine.Common.DataContract.CommissionReport;
+using ListCommissionReport = EVBERO.CommissionEngine.Common.DataContract.ListCommissionReport;
+using PayOutListReport = EVBERO.CommissionEngine.Common.DataContract.PayOutListReport;
+using TargetAchievementReport = EVBERO.CommissionEngine.Common.DataContract.TargetAchievementReport;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 {
@@ -154,7 +159,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             var result = await unityOfWork.EvaluationResults.GetCommissionReport(dateform, dateto, channelMemberCode);
             var commisisonInfoIds = result.Select(x => x.CommissionInfOidRef).ToList();
             var commissionInfoData = await unityOfWork.CommissionInfoCapture.ListAllAsync(x => commisisonInfoIds.Contains(x.ID));
-            var comm = result.Select(x => new ListCommissionReport(commissionInfoData.FirstOrDefault(y => y.ID.Equals(x.CommissionInfOidRef))) { Id = x.ID, CycleId = x.CycleID, Date = x.CreationDate, BillAmount = x.Amount, ChannelMemberCode = x.Dealer, EarnedCommission = x.Amount, NumberActivity = 1, StatusCode = x.StatusID }).ToList();
+            var comm = result.Select(x => new ListCommissionReport(commissionInfoData.FirstOrDefault(y => y.ID.Equals(x.CommissionInfOidRef))) { Id = x.ID, CycleId = x.CycleID ?? 0, Date = x.CreationDate, BillAmount = x.Amount, ChannelMemberCode = x.Dealer, EarnedCommission = x.Amount, NumberActivity = 1, StatusCode = x.StatusID }).ToList();
 
             return comm;
         }
@@ -223,7 +228,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             try
             {
                 if (_upgradeHistories.IsNullOrEmpty()) _upgradeHistories = await UpgradeHistoryIntegration.GetUpgradeHistoriesByRangeDate(unityOfWork, filterFromDate, filterToDate);
-                var channelMemberData = _upgradeHistories.FindAll(x => x.UserId == ChannelCode);
+                var channelMemberData = _upgradeHistories.FindAll(x => x.UpgradeBy == ChannelCode);
                 List<Dictionary<string, string>> dataDictionary = UpgradeHistoryIntegration.ConvertObjectsToDictionaryList(unityOfWork, channelMemberData);
                 result.Orders.UpgradeHistories = await processHistoryDataCalculation(dataDictionary, InstantCommissionTypeEnum.UpgradeHistory, isCommission);
             }

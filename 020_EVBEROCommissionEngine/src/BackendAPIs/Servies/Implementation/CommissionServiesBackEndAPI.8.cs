@@ -1,7 +1,6 @@
 using EFCore.BulkExtensions;
 using EVBERO.CommissionEngine.BackendAPIs.Servies.Interface;
 using EVBERO.CommissionEngine.Common.DataContract;
-using EVBERO.CommissionEngine.ConfigurationAPIs.Servies.Implementation;
 using EVBERO.CommissionEngine.Core.Domain.Data;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using EVBERO.CommissionEngine.ExternalIntegrations;
@@ -12,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using HierarchyType = EVBERO.CommissionEngine.Core.Domain.Data.HierarchyType;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 {

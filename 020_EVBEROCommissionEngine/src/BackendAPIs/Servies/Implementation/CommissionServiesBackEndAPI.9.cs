@@ -2,11 +2,8 @@ using EFCore.BulkExtensions;
 using EVBERO.CommissionEngine.BackendAPIs.Servies.Interface;
 using EVBERO.CommissionEngine.Core.Domain;
 using EVBERO.CommissionEngine.Core.Domain.Data;
-using EVBERO.CommissionEngine.Core.Domain.Dtos;
-using EVBERO.CommissionEngine.Core.Domain.Dtos.Cycle;
-using EVBERO.CommissionEngine.Core.Domain.Dtos.Dealer;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
-using EVBERO.CommissionEngine.ExtentionServices.Implementation;
+using static EVBERO.CommissionEngine.ExtentionServices.Services.Implementation.InstantCommissionService;
 using EVBERO.CommissionEngine.ExtentionServices.Services.Interface;
 using EVBERO.Utilities;
 using Microsoft.EntityFrameworkCore;
@@ -45,6 +42,18 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 var existRecordsIds = existRocords.Select(x => x.ID.ToString());
                 unityOfWork.Logs.LogToDbNONAsync(0, "StoreRechargeHistories", Common.DataContract.LogType.INFORMATION, $"Proceed Existing Recharge Histories IDs : {string.Join(",", existRecordsIds)}");
 
+                return await PayDMSRecords(existRecordsIds);
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        private async Task<bool> PayDMSRecords(IEnumerable<string> existRecordsIds)
+        {
+            try
+            {
                 List<CycleTransactionSchema> cycleSchemaTransaction = await _instantCommissionService.PayDMSOndemadCommission();
                 var evaluations = await unityOfWork.EvaluationResults.ListAllAsync(x => x.TransactionId != null && existRecordsIds.Contains(x.TransactionId));
                 bool res = false;
@@ -70,6 +79,70 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             {
                 throw;
             }
+        }
+
+        public async Task<bool> StoreRechargeHistories(List<DMSRechargeHistory> data)
+        {
+            if (data == null)
+            {
+                throw new Exception("Cannot insert Empty Data List");
+            }
+            var recordsIds = data.Select(d => d.TransactionId).Distinct().ToList();
+            var existRocords = await unityOfWork.DMSRechargeHistory.ListAllAsync(x => recordsIds.Contains(x.TransactionId));
+            var existRecordsTransactionIds = existRocords.Select(x => x.TransactionId);
+            data.RemoveAll(x => existRecordsTransactionIds.Contains(x.TransactionId));
+            if (data == null || data.IsNullOrEmpty())
+            {
+                throw new Exception("Cannot insert Duplicate Data");
+            }
+            BulkConfig bulkConfig = new BulkConfig()
+            {
+                UpdateByProperties = new() { "TransactionId", "SubscrNo" }
+            };
+
+            await unityOfWork.DMSRechargeHistory.BatchInsertOrUpdate(data, bulkConfig);
+            existRocords = await unityOfWork.DMSRechargeHistory.ListAllAsync(x => recordsIds.Contains(x.TransactionId));
+            var existRecordsIds = existRocords.Select(x => x.ID.ToString());
+            unityOfWork.Logs.LogToDbNONAsync(0, "StoreRechargeHistories", Common.DataContract.LogType.INFORMATION, $"Proceed Existing Recharge Histories IDs : {string.Join(",", existRecordsIds)}");
+
+            return await PayDMSRecords(existRecordsIds);
+        }
+
+        public async Task<bool> StorBillPaymentHistory(List<DMSBillPaymentHistory> data)
+        {
+            if (data == null)
+            {
+                throw new Exception("Cannot insert Empty Data List");
+            }
+            var recordsIds = data.Select(d => d.TransactionId).Distinct().ToList();
+            var existRocords = await unityOfWork.DMSBillPaymentHistory.ListAllAsync(x => recordsIds.Contains(x.TransactionId));
+            var existRecordsTransactionIds = existRocords.Select(x => x.TransactionId);
+            data.RemoveAll(x => existRecordsTransactionIds.Contains(x.TransactionId));
+            if (data == null || data.IsNullOrEmpty())
+            {
+                throw new Exception("Cannot insert Duplicate Data");
+            }
+            BulkConfig bulkConfig = new BulkConfig()
+            {
+                UpdateByProperties = new() { "TransactionId", "SubscrNo" }
+            };
+
+            await unityOfWork.DMSBillPaymentHistory.BatchInsertOrUpdate(data, bulkConfig);
+            existRocords = await unityOfWork.DMSBillPaymentHistory.ListAllAsync(x => recordsIds.Contains(x.TransactionId));
+            var existRecordsIds = existRocords.Select(x => x.ID.ToString());
+            unityOfWork.Logs.LogToDbNONAsync(0, "StorBillPaymentHistory", Common.DataContract.LogType.INFORMATION, $"Proceed Existing Bill Payment Histories IDs : {string.Join(",", existRecordsIds)}");
+
+            return await PayDMSRecords(existRecordsIds);
+        }
+
+        public async Task<List<CycleCalculationTemp>> ScheduledCycleCalculation()
+        {
+            return await _instantCommissionService.ScheduledCycleCalculation();
+        }
+
+        public async Task<List<string>> ScheduledCycleCalculationCommand()
+        {
+            return await _instantCommissionService.ScheduledCycleCalculationCommand();
         }
 
         public async Task<List<Cycle>> GetCyclesConfigurations()

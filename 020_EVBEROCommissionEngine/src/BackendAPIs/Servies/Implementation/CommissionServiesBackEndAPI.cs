@@ -1,14 +1,6 @@
-using CommissionEngine.Common.DataContract;
-using CommissionEngine.Common.Exceptions;
-using CommissionEngine.Core.Domain;
-using CommissionEngine.Core.Domain.Data;
-using CommissionEngine.Core.Infrastructure.Persitence;
-using EVBERO.CommissionEngine.Analytics.Common;
 using EVBERO.CommissionEngine.BackendAPIs.Servies.Interface;
 using EVBERO.CommissionEngine.Common.DataContract;
-using EVBERO.CommissionEngine.Common.DataContract.Rule.Schema;
 using EVBERO.CommissionEngine.Core.Domain;
-using EVBERO.CommissionEngine.Core.Domain.Common;
 using EVBERO.CommissionEngine.Core.Domain.Data;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using EVBERO.CommissionEngine.ExternalIntegrations;
@@ -22,7 +14,6 @@ using System.Dynamic;
 using System.Linq;
 using System.Threading.Tasks;
 using ResponseResult = EVBERO.CommissionEngine.Common.DataContract.ResponseResult;
-using ScheduleCommissionResponse = EVBERO.CommissionEngine.Common.DataContract.ScheduleCommissionResponse;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 {
@@ -150,7 +141,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 Amount = Amount,
                 CycleID = cycleTransactionID,
                 CreatedDate = DateTime.Now,
-                PaymentStatusId = (byte)PaymentStatus.INPROGRESS,
+                PaymentStatusId = (byte)PaymentStatusEnum.Payment_In_progress,
                 SchemaID = schemaID,
                 SalesPersonCode = "",
                 CreatedBy = "System"

@@ -11,6 +11,9 @@ using System.Threading.Tasks;
 using EVBERO.CommissionEngine.Common.DataContract;
 using static EVBERO.CommissionEngine.ExtentionServices.Services.Implementation.InstantCommissionService;
 using EVBERO.CommissionEngine.ExtentionServices.Services.Interface;
+using EVBERO.CommissionEngine.BusinessLogic.CalculatorManager;
+using EVBERO.CommissionEngine.Core.Domain.Data;
+using Schema = EVBERO.CommissionEngine.Core.Domain.Schema;
 
 namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation 
 {
@@ -34,6 +37,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
         readonly IUnitOfWork UnitOfWork;
         readonly ILogger logger;
+        readonly ICommissionInstantManager CommissionInstantManager;
 
         static bool _EnablePayInstantCommission = true;
         static bool _EnableInstantCommissionRequestInsertion = true;
@@ -44,10 +48,11 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
         static bool isDataFetched = true;
         static object commLockObj = new object();
         static object payoutLockObj = new object();
-        public InstantCommissionService(IUnitOfWork unitOfWork, ILogger log)
+        public InstantCommissionService(IUnitOfWork unitOfWork, ILogger log, ICommissionInstantManager commissionInstantManager)
         {
             this.UnitOfWork = unitOfWork;
             this.logger = log;
+            this.CommissionInstantManager = commissionInstantManager;
         }
 
         public async Task<List<CycleCalculationTemp>> ScheduledCycleCalculation()
@@ -390,7 +395,31 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
             try
             {
-           
+                if (!_EnableInstantCommissionRequestInsertion)
+                {
+                    throw new Exception("Instant Commission Service is null");
+                }
+
+                var requestDetails = JsonConvert.SerializeObject(parameters.ToDictionary(item => item.Key.ToString(),
+                                       item => item.Value.ToString()));
+
+                long logID = 0;
+                Tuple<bool, string> validationResult = Validate(instantCommissionType, parameters, null, out logID, out _);
+
+                if (!validationResult.Item1)
+                {
+                    throw new Exception("Result is not valid");
+                }
+
+                if (!_EnableDataRegistration)
+                {
+                    throw new Exception("Data registrasion is not enabled");
+                }
+
+                lstEvaluationResult = await CommissionInstantManager.ProcessInstant(HandlerType(instantCommissionType),
+                                                "", "",
+                                                0, 0, false, 0, requestDetails);
+
                 return lstEvaluationResult;
             }
             catch (Exception ex)
@@ -401,12 +430,41 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
         public async Task<bool> ConfirmCommission(long cycleTransactionID)
         {
-            return false;
+            var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+            if (cycleTransaction == null)
+            {
+                return false;
+            }
+
+            bool isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
+            if (isLocked)
+            {
+                System.Threading.Thread.Sleep(2000);
+                cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+                isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
+            }
+
+            if (isLocked)
+                return false;
+
+            cycleTransaction.CommissionLock = true;
+            await UnitOfWork.CompleteAsync();
+
+            return true;
         }
 
         public async Task<bool> UnlockCommission(long cycleTransactionID)
         {
-            return false;
+            var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+            if (cycleTransaction == null)
+            {
+                return false;
+            }
+
+            cycleTransaction.CommissionLock = false;
+            await UnitOfWork.CompleteAsync();
+
+            return true;
         }
 
         public async Task<bool> ConfirmPayout(long cycleTransactionID)
@@ -429,10 +487,185 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
         public async Task<PayInstantCommissionResult> ValidateAndAddCommissionData(InstantCommissionTypeEnum instantCommissionType, List<Dictionary<string, string>> parametersList)
         {
-           
-            return null;
+            PayInstantCommissionResult result = new PayInstantCommissionResult();
+            foreach (var parameters in parametersList)
+            {
+                result = await ValidateAndAddAddCommissionData(instantCommissionType, parameters);
+                result.DataInput = parameters;
+                // the data managers take the next dump date from the first record that failed
+                if (!result.IsSuccess)
+                    break;
+            }
+            return result;
         }
-        
 
+        /// <summary>
+        /// this function was used to process add validation to commision data 
+        /// </summary>
+        /// <returns></returns>
+        public async Task<PayInstantCommissionResult> ValidateAndAddAddCommissionData(InstantCommissionTypeEnum instantCommissionType, Dictionary<string, string> parameters)
+        {
+            PayInstantCommissionResult result = new PayInstantCommissionResult();
+
+            try
+            {
+                Guid guid = Guid.NewGuid();
+                result.GroupId = guid;
+
+                var startLogID = UnitOfWork.Logs.LogToDb("Start ValidateAndAddAddCommissionData",
+                            LogType.Informational, 0,
+                            0, "handling " + instantCommissionType.ToString() + " , Guid:" + guid.ToString());
+
+                if (!_EnableInstantCommissionRequestInsertion)
+                {
+                    result.IsSuccess = false;
+                    return result;
+                }
+
+                var requestDetails = JsonConvert.SerializeObject(parameters.ToDictionary(item => item.Key.ToString(),
+                                       item => item.Value.ToString()));
+
+                // the stored record (the data manager's store step), filled by the validation
+                object record = NewRecord(instantCommissionType);
+                long logID = 0;
+                Tuple<bool, string> validationResult = Validate(instantCommissionType, parameters, record, out logID, out string NotifyDate);
+
+                long? errorLogID = null;
+                if (!validationResult.Item1)
+                    errorLogID = logID;
+
+                InstantCommissionRequest instantCommissionRequest = new InstantCommissionRequest()
+                {
+                    IMSI = instantCommissionType == InstantCommissionTypeEnum.Activation ? parameters["IMSI"] : "",
+                    MSISDN = instantCommissionType == InstantCommissionTypeEnum.Activation ? parameters["MSISDN"] : "",
+                    InstantCommissionType = instantCommissionType.ToString(),
+                    RequestDetails = requestDetails,
+                    Evaluated = false,
+                    IsPaymentTransferred = false,
+                    EventRegistered = false,
+                    LogId = errorLogID,
+                    CreationDate = DateTime.Now
+                };
+
+                DateTime.TryParseExact(NotifyDate, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime NotifyDateTime);
+                result.NotifyDate = NotifyDateTime;
+
+                if (!validationResult.Item1)
+                {
+                    UnitOfWork.InstantCommissionRequests.Add(instantCommissionRequest);
+                    await UnitOfWork.CompleteAsync();
+                    UnitOfWork.Logs.ReclaimInstantCommissionRequestLogs(instantCommissionRequest.ID, instantCommissionRequest.CommissionDataId.GetValueOrDefault(), startLogID);
+                    result.IsSuccess = false;
+                    result.ErrorMessage = validationResult.Item2;
+                    return result;
+                }
+
+                if (!_EnableDataRegistration)
+                {
+                    result.IsSuccess = false;
+                    return result;
+                }
+
+                long activationCommissionDataID = -1;
+                if (record != null)
+                {
+                    var masterDatum = new MasterDatum { Name = instantCommissionType.ToString() };
+                    switch (record)
+                    {
+                        case OrderHistory order: order.MasterDatum = masterDatum; UnitOfWork.OrderHistories.Add(order); break;
+                        case PaymentHistory payment: payment.MasterDatum = masterDatum; UnitOfWork.PaymentHistories.Add(payment); break;
+                        case UpgradeHistory upgrade: upgrade.MasterDatum = masterDatum; UnitOfWork.UpgradeHistories.Add(upgrade); break;
+                    }
+                    UnitOfWork.InstantCommissionRequests.Add(instantCommissionRequest);
+                    await UnitOfWork.CompleteAsync();
+                    activationCommissionDataID = masterDatum.ID;
+                    instantCommissionRequest.CommissionDataId = activationCommissionDataID;
+                }
+                else
+                    UnitOfWork.InstantCommissionRequests.Add(instantCommissionRequest);
+                await UnitOfWork.CompleteAsync();
+                result.IsDataManagerCompleted = true;
+
+                InstantCommissionProcessRequest instantCommissionProcessRequest = new InstantCommissionProcessRequest(instantCommissionRequest.RequestDetails);
+
+                try
+                {
+                    List<long> cycleTransactionIDs = await CommissionInstantManager.Process(HandlerType(instantCommissionType),
+                                                instantCommissionRequest.IMSI, instantCommissionProcessRequest.DealerCode, instantCommissionProcessRequest.DealerPrepaidTarget, instantCommissionProcessRequest.DealerSegmentID,
+                                               instantCommissionProcessRequest.IsMonthlyCommission, instantCommissionRequest.ID, activationCommissionDataID, string.Empty, 0, string.Empty);
+                    result.IsCalculatorManagerCompleted = cycleTransactionIDs != null && cycleTransactionIDs.Any(x => x > 0);
+                    result.IsSuccess = true;
+                }
+                catch (Exception ex)
+                {
+                    UnitOfWork.Logs.LogToDbNONAsync(null, UnitOfWork.Logs.SourceName, LogType.Error, ex.Message, "");
+                    result.IsSuccess = false;
+                    result.ErrorMessage = ex.Message;
+                }
+                return result;
+            }
+
+            catch (Exception ex)
+            {
+                result.IsSuccess = false;
+                result.ErrorMessage = ex.Message;
+                return result;
+            }
+        }
+
+        // The data managers send their records as SIMActivationData (orders), OpenPaymentFieldSalesInfo (payments) and
+        // SIMUpgradeData (upgrades); the calculator's schema handler types are OrderHistory, PaymentHistory and UpgradeHistory.
+        private static InstantCommissionTypeEnum HandlerType(InstantCommissionTypeEnum instantCommissionType)
+        {
+            switch (instantCommissionType)
+            {
+                case InstantCommissionTypeEnum.Order:
+                case InstantCommissionTypeEnum.SIMActivationData:
+                    return InstantCommissionTypeEnum.OrderHistory;
+                case InstantCommissionTypeEnum.Payment:
+                case InstantCommissionTypeEnum.OpenPaymentFieldSalesInfo:
+                    return InstantCommissionTypeEnum.PaymentHistory;
+                case InstantCommissionTypeEnum.Upgrade:
+                case InstantCommissionTypeEnum.SIMUpgradeData:
+                    return InstantCommissionTypeEnum.UpgradeHistory;
+                default:
+                    return instantCommissionType;
+            }
+        }
+
+        private static object NewRecord(InstantCommissionTypeEnum instantCommissionType)
+        {
+            switch (HandlerType(instantCommissionType))
+            {
+                case InstantCommissionTypeEnum.OrderHistory: return new OrderHistory();
+                case InstantCommissionTypeEnum.PaymentHistory: return new PaymentHistory();
+                case InstantCommissionTypeEnum.UpgradeHistory: return new UpgradeHistory();
+                default: return null;
+            }
+        }
+
+        private Tuple<bool, string> Validate(InstantCommissionTypeEnum instantCommissionType, Dictionary<string, string> parameters, object record, out long logID, out string NotifyDate)
+        {
+            logID = 0;
+            NotifyDate = "";
+            switch (HandlerType(instantCommissionType))
+            {
+                case InstantCommissionTypeEnum.OrderHistory:
+                    NotifyDate = parameters.GetValueOrDefault("StartDate");
+                    return UnitOfWork.OrderHistories.ValidatOrderHistoryDictionaryBag(UnitOfWork.Logs, parameters, out logID, record);
+                case InstantCommissionTypeEnum.PaymentHistory:
+                    NotifyDate = parameters.GetValueOrDefault("Date");
+                    return UnitOfWork.PaymentHistories.ValidatPaymentHistoryDictionaryBag(UnitOfWork.Logs, parameters, out logID, record);
+                case InstantCommissionTypeEnum.UpgradeHistory:
+                    NotifyDate = parameters.GetValueOrDefault("UpgradeDate");
+                    return UnitOfWork.UpgradeHistories.ValidatUpgradeHistoryDictionaryBag(UnitOfWork.Logs, parameters, out logID, record);
+                case InstantCommissionTypeEnum.Dealer_Prepaid_Target:
+                    UnitOfWork.Logs.SourceName = "ProcessDealerTargetRngeSchema";
+                    NotifyDate = DateTime.Now.ToString();
+                    return Tuple.Create(true, string.Empty);
+                default:
+                    return Tuple.Create(true, string.Empty);
+            }
+        }
     }
 }

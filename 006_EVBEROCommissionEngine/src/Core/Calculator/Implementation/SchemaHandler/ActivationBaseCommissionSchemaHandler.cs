@@ -1,7 +1,5 @@
 using EVBERO.CommissionEngine.Common.DataContract;
-using EVBERO.CommissionEngine.Common.DataContract.Commission;
 using EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic;
-using EVBERO.CommissionEngine.Core.Calculator.Implementation.RuleEngineAction;
 using EVBERO.CommissionEngine.Core.Domain;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using EVBERO.CommissionEngine.DummyData;
@@ -71,7 +69,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
             dt = unitOfWork.ExecuteStoreProcedure(string.Format(BaseQuery,
                    startDate.ToString("yyyy-MM-dd HH:mm:ss"), endDate.ToString("yyyy-MM-dd HH:mm:ss"), Query, baseQueryExtension), null);
             
-            List<EVBERO.CommissionEngine.Core.Domain.Activation> lstCommissionData = dt != null ? dt.ToList<List<EVBERO.CommissionEngine.Core.Domain.Activation>>() : new List<EVBERO.CommissionEngine.Core.Domain.Activation>();
+            List<EVBERO.CommissionEngine.Core.Domain.Activation> lstCommissionData = dt != null ? dt.ToList<EVBERO.CommissionEngine.Core.Domain.Activation>().ToList() : new List<EVBERO.CommissionEngine.Core.Domain.Activation>();
             foreach (var items in lstCommissionData)
             {
                 var comissionMerited = base.CommissionMerited.ToLower().Contains(distibutorMertiedFieldName) ? items.SoldTo : items.ActivatedBy;
@@ -118,12 +116,12 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
             {
                 commElement.CommissionElementData = commissionElementData;
                 var result = commElement.EvaluateRules(commCycleTransactionID, unitOfWork, out EvaluationResult returnedEvaluationResutl, false);
-                if (commElement.IsEssential && result == Result.ConditionFailed)
+                if (commElement.IsEssential && result == Result.NOT_PASSED)
                 {
                     isAllEssentialElementsExecuted = false;
                     break;
                 }
-                if (result != Result.Successful)
+                if (result != Result.PASSED)
                 {
                     continue;
                 }

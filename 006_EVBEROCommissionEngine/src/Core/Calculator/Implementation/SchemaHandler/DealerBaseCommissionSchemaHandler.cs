@@ -69,7 +69,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
             var resultSalePersonCommissionData = unitOfWork.ExecuteStoreProcedure(query);
 
             var lstSalePersonCommissionData = resultSalePersonCommissionData != null
-                ? (List<CommissionDealerData>)(object)resultSalePersonCommissionData.ToList<List<CommissionDealerData>>()
+                ? resultSalePersonCommissionData.ToList<CommissionDealerData>().ToList()
                 : new List<CommissionDealerData>();
             unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName, LogType.Info, "GetCommissionData-FetchData", $"NumberOfRecords:{lstSalePersonCommissionData.Count}");
             List<DealerCommissionDatum> lstDealerCommissionData = lstSalePersonCommissionData.GroupBy(d => d.DealerCode).Select(p => new DealerCommissionDatum()
@@ -145,12 +145,12 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
                 EvaluationResult returnedEvaluationResutl;
                 Result result = commElement.EvaluateRules(commCycleTransactionID, unitOfWork, out returnedEvaluationResutl, false);
                 await unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName + " GetCommissionData-EvaluateRules", LogType.Info, $"Element:{commElement.Name},result:{result.ToString()},IsEssential:{commElement.IsEssential}", "");
-                if (commElement.IsEssential && result == Result.Failed)
+                if (commElement.IsEssential && result == Result.NOT_PASSED)
                 {
                     isAllEssentialElementsExecuted = false;
                     break;
                 }
-                if (result == Result.Success)
+                if (result == Result.PASSED)
                 {
                     isAllEssentialElementsExecuted = true;
                     evaluationResults.Add(returnedEvaluationResutl);

@@ -8,7 +8,6 @@ using EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
-using EVBERO.Utilities.Logging;
 
 namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
 {
@@ -87,7 +86,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
       unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName + " GetCommissionData-PrepareQuere", LogType.Info, instantCommissionRequestID, 0, query);
       ActivationWithOrder activationWithOrder = new ActivationWithOrder();
       DataTable dtbl = unitOfWork.ExecuteQuery(query);
-      List<ActivationWithOrder> lstCommissionData = dtbl != null && dtbl.Rows.Count > 0 ? EVBERO.Utilities.DataTableHelper.ToList<ActivationWithOrder>(dtbl) : new List<ActivationWithOrder>();
+      List<ActivationWithOrder> lstCommissionData = dtbl != null && dtbl.Rows.Count > 0 ? EVBERO.Utilities.DataTableHelper.ToList<ActivationWithOrder>(dtbl).ToList() : new List<ActivationWithOrder>();
       activationWithOrder = lstCommissionData != null && lstCommissionData.Count > 0 ? lstCommissionData.FirstOrDefault() : new ActivationWithOrder();
       return GetCommissionData(commissionCycleId, startDate, endDate, dealerCode, dealerPrepaidTarget, dealerSegmentID, dealerIsMonthlyCommission, activationWithOrder, unitOfWork, instantCommissionRequestID);
     }
@@ -152,7 +151,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
       var dealerSuspensionList = Suspensions.Where(x => x.IsActive && (currentDateTime >= x.StartDate && currentDateTime <= x.EndDate)).Select(p => p.DealerCode).ToList();
 
       var result = unitOfWork.ExecuteStoreProcedure(string.Format(BaseQuery, startDate.ToString("yyyy-MM-dd HH:mm:ss"), endDate.ToString("yyyy-MM-dd HH:mm:ss"), Query.Replace("'", "''"), null, null, from_AchievedEventTypeID.ToString(), to_AchievedEventTypeID.ToString(), null), null);
-      List<ActivationWithOrder> lstCommissionData = result != null && result.Rows.Count > 0 ? EVBERO.Utilities.DataTableHelper.ToList<List<ActivationWithOrder>>(result) : new List<ActivationWithOrder>();
+      List<ActivationWithOrder> lstCommissionData = result != null && result.Rows.Count > 0 ? EVBERO.Utilities.DataTableHelper.ToList<ActivationWithOrder>(result).ToList() : new List<ActivationWithOrder>();
       List<long> lstMasterDatumID = lstCommissionData.Select(x => x.MasterDatumID).ToList();
       List<Core.Domain.AchievedEvent> lstAchievedCommissionableEvents = unitOfWork.AchievedEvents.lstMasterDatumID(lstMasterDatumID);
       unitOfWork.CommandTimeOut(null); // reset Time Out
@@ -214,12 +213,12 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
         commElement.CommissionElementData = commissionElementData;
         var result = commElement.EvaluateRules(commCycleTransactionID, unitOfWork, out var returnedEvaluationResutl, false);
         if (instantCommissionRequestID != 0) unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName + " GetCommissionData-EvaluateRules-Evaluating", LogType.Info, instantCommissionRequestID, 0, $"Element:{commElement.Name},result:{result.ToString()},IsEssential:{commElement.IsEssential}");
-        if (commElement.IsEssential && result == Result.Failed)
+        if (commElement.IsEssential && result == Result.NOT_PASSED)
         {
           isAllEssentialElementsExecuted = false;
           break;
         }
-        else if (result == Result.Successful)
+        else if (result == Result.PASSED)
         {
           isAllEssentialElementsExecuted = true;
           evaluationResults.Add(returnedEvaluationResutl);

@@ -6,7 +6,6 @@ using EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
-using EVBERO.Utilities.Logging;
 using DomainSchema = EVBERO.CommissionEngine.Core.Domain.Schema;
 using EVBERO.CommissionEngine.Core.Calculator.Implementation.Manager;
 

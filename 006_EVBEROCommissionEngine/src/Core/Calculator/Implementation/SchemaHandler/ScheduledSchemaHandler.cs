@@ -7,8 +7,6 @@ using EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic;
 using EVBERO.CommissionEngine.Core.Domain;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using EVBERO.CommissionEngine.DummyData;
-using EVBERO.Utilities.Logging;
-using StringExtensions = EVBERO.CommissionEngine.ExternalIntegrations.DataExtensions.StringExtensions;
 using DomainSchema = EVBERO.CommissionEngine.Core.Domain.Schema;
 using EVBERO.CommissionEngine.Core.Calculator.Implementation.Manager;
 

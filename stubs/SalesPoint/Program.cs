@@ -1,0 +1,2 @@
+// Starts the SalesPoint stand-in (see SalesPointServer.cs).
+SalesPoint.StandIn.SalesPointServer.Build(args).Run();
