@@ -26,3 +26,16 @@ namespace EVBERO.CommissionEngine.Common.DataContract
         Failed = 3
     }
 }
+
+namespace EVBERO.CommissionEngine.BackendAPIs.DataContract.OT
+{
+    /// <summary>What a schema's evaluation is based on (type of the portal's CommissionSchema.EvaluationBasedOn).</summary>
+    public enum EvaluationBase
+    {
+    }
+
+    /// <summary>What a schema's payment is based on (type of the portal's CommissionSchema.PaymentBasedOn).</summary>
+    public enum PaymentBase
+    {
+    }
+}
