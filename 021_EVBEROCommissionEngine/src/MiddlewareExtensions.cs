@@ -58,7 +58,7 @@ namespace EVBERO.CommissionEngine
                     var versions = apiDesc
                                .ActionDescriptor
                                .EndpointMetadata
-                               .OfType<Microsoft.AspNetCore.Mvc.ApiVersionAttribute>()
+                               .OfType<Asp.Versioning.ApiVersionAttribute>()
                                .SelectMany(attr => attr.Versions);
                     var version = versions.FirstOrDefault();
                     if (version == null)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace EVBERO.CommissionEngine.Common.DataContract
 {
-    public class Enums
+    public partial class Enums
     {
         /// <summary>
         /// Builds a new list on each call, so callers may change it freely; ids are class column

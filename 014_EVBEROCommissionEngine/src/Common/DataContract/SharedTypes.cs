@@ -27,7 +27,9 @@ namespace EVBERO.CommissionEngine.Common.DataContract
         InvalidInputParameters,
         ValidationError,
         Error,
-        ExceptionError
+        ExceptionError,
+        GeneralError,
+        SchemaElementsAreMandatory
     }
 
     /// <summary>

@@ -1,12 +1,6 @@
 using EVBERO.CommissionEngine.Common.DataContract;
-using EVBERO.CommissionEngine.Common.DataContract.UIModels.Claims;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
-using EVBERO.CommissionEngine.Domain.Managers.Interfaces;
 using EVBERO.CommissionEngine.ExtentionServices.Services.Interface;
-using EVBERO.CommissionEngine.Services.Models;
-using EVBERO.CommissionEngine.WCFClients.OrderHistoryRef;
-using EVBERO.CommissionEngine.WCFClients.PaymentHistoryRef;
-using EVBERO.CommissionEngine.WCFClients.UpgradeHistoryRef;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using System.Collections.Generic;
@@ -133,10 +127,20 @@ namespace EVBERO.CommissionEngine.DataManager.Controllers
         [HttpPost]
         public async Task<IActionResult> PayoutManger()
         {
-
-                        return Ok(null);
-
-
+            try
+            {
+                // The payout process (2006) runs on the plug-in host; its answer is reported as given.
+                var tasks = new List<object> { new { ProcessId = 2006, GroupId = Guid.NewGuid() } };
+                var result = await EVBERO.Utilities.RESTAPIWrapper.Call<EVBERO.PluginHost.Core.DataContract.TaskProcessResponse>(Environment.GetEnvironmentVariable("PluginHostURL"), "Task/Run", "", null, tasks, EVBERO.Utilities.RESTAPIWrapper.RESTType.POST);
+                if (!(result != null && result.IsSuccess && result.Tasks != null && result.Tasks.Count > 0
+                    && result.Tasks[0].StatusId == EVBERO.PluginHost.Common.DataContract.Constant.Task_Process_Status_Completed))
+                    return BadRequest(result);
+                return Ok(result);
+            }
+            catch (Exception ex)
+            {
+                return BadRequest(ex.Message);
+            }
         }
 
         [HttpPost]

@@ -5,7 +5,9 @@
  */
 using EVBERO.CommissionEngine.Administration.Web.Helper;
 using EVBERO.CommissionEngine.Common.DataContract;
-using EVBERO.CommissionEngine.Common.DataContract.CommonViewModel;
+using static EVBERO.CommissionEngine.Common.DataContract.CommonViewModel;
+using EVBERO.CommissionEngine.Core.Domain;
+using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using EVBERO.Utilities;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Rendering;
@@ -19,6 +21,13 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
 {
     public class CrossSellingMappingConfigurationController : Controller
     {
+        private readonly IUnitOfWork unitOfWork;
+
+        public CrossSellingMappingConfigurationController(IUnitOfWork unitOfWork)
+        {
+            this.unitOfWork = unitOfWork;
+        }
+
         public ActionResult Index()
         {
             // GetRequesterClasses returns null, so the view receives the text null.
@@ -31,31 +40,44 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             return Json(JsonConvert.SerializeObject(GetActivatorSoldToClasses(activatorId)));
         }
 
-        public JsonResult SaveMapping(int activatorId, int[] soldTo)
+        public async Task<JsonResult> SaveMapping(int activatorId, int[] soldTo)
         {
+            var existing = await unitOfWork.CrossSellingMappings.ListAllAsync(x => x.ActivatorClassId == activatorId);
+            foreach (int retailerToClassId in (soldTo ?? new int[0]).Where(id => !existing.Any(x => x.RetailerToClassId == id)))
+                await unitOfWork.CrossSellingMappings.AddAsync(new Core.Domain.CrossSellingMapping { ActivatorClassId = activatorId, RetailerToClassId = retailerToClassId });
             return Json("Successfully Added");
         }
 
-        public JsonResult GetMappingList()
+        public async Task<JsonResult> GetMappingList()
         {
-            return Json(JsonConvert.SerializeObject(null));
+            var mappings = await unitOfWork.CrossSellingMappings.ListAllAsync();
+            return Json(JsonConvert.SerializeObject(mappings.Select(ToViewModel).ToList()));
         }
 
-        public JsonResult RemoveCrossSellingMapping(string activator)
+        public async Task<JsonResult> RemoveCrossSellingMapping(string activator)
         {
+            int activatorId = int.Parse(activator);
+            foreach (var mapping in await unitOfWork.CrossSellingMappings.ListAllAsync(x => x.ActivatorClassId == activatorId))
+                await unitOfWork.CrossSellingMappings.DeleteAsync(mapping);
             return Json(true);
         }
         
-        public JsonResult RemoveRetailerClassFromSoldTo(string activatorName, string retailerName)
+        public async Task<JsonResult> RemoveRetailerClassFromSoldTo(string activatorName, string retailerName)
         {
+            int activatorId = int.Parse(activatorName), retailerToClassId = int.Parse(retailerName);
+            foreach (var mapping in await unitOfWork.CrossSellingMappings.ListAllAsync(x => x.ActivatorClassId == activatorId && x.RetailerToClassId == retailerToClassId))
+                await unitOfWork.CrossSellingMappings.DeleteAsync(mapping);
             return Json(true);
+        }
+
+        static CrossSellingMappingViewModel ToViewModel(Core.Domain.CrossSellingMapping mapping)
+        {
+            return new CrossSellingMappingViewModel { Id = (int)mapping.ID, ActivatorClassIdField = mapping.ActivatorClassId, RetailerToClassId = mapping.RetailerToClassId, RetailerToClassIdField = mapping.RetailerToClassId, IsIncluded = true, IsIncludedField = true };
         }
 
         List<CrossSellingMappingViewModel> GetActivatorSoldToClasses(int activatorId)
         {
-            // Returning null makes GetActivatorSoldTo answer with the serialized text null for any
-            // activatorId.
-            List<CrossSellingMappingViewModel> soldToList = null;
+            List<CrossSellingMappingViewModel> soldToList = unitOfWork.CrossSellingMappings.ListAllAsync(x => x.ActivatorClassId == activatorId).Result.Select(ToViewModel).ToList();
             return soldToList;
         }
 

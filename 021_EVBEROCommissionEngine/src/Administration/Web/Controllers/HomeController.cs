@@ -52,6 +52,16 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
         }
 
         /// <summary>
+        /// A client for the admin API that sends the api-key header, as the page's requests do.
+        /// </summary>
+        private static HttpClient CreateApiClient()
+        {
+            var httpClient = new HttpClient();
+            httpClient.DefaultRequestHeaders.Add("api-key", System.Environment.GetEnvironmentVariable("ApiKey"));
+            return httpClient;
+        }
+
+        /// <summary>
         /// Always returns an empty string.
         /// </summary>
         private string GetAuthorization()
@@ -105,7 +115,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                     var oStringPayload = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(oCycleSchemaModel, settings), Encoding.UTF8, "application/json");
 
                     // A new HttpClient is created per request and is never disposed.
-                    var httpClient = new HttpClient();
+                    var httpClient = CreateApiClient();
                     HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/AddCycle", oStringPayload);
                     var responseString = await response.Content.ReadAsStringAsync();
                     // The reply body is deserialized whatever the HTTP status code is. A non-JSON
@@ -131,7 +141,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             try
             {
                 var oStringPayload = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(oCycle), Encoding.UTF8, "application/json");
-                var httpClient = new HttpClient();
+                var httpClient = CreateApiClient();
                 HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/UpdateCycle", oStringPayload);
                 var responseString = await response.Content.ReadAsStringAsync();
                 BusinessResponse result = JsonConvert.DeserializeObject<BusinessResponse>(responseString);
@@ -162,7 +172,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                 else
                 {
                     var oStringPayload = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(oSchema), Encoding.UTF8, "application/json");
-                    var httpClient = new HttpClient();
+                    var httpClient = CreateApiClient();
                     HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/AddSchema", oStringPayload);
                     var responseString = await response.Content.ReadAsStringAsync();
                     BusinessResponse result = JsonConvert.DeserializeObject<BusinessResponse>(responseString);
@@ -186,7 +196,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                 // Nulls are included here as well, so clearing a field on the schema sends an
                 // explicit null to the back end.
                 var settings = new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Include };
-                var httpClient = new HttpClient();
+                var httpClient = CreateApiClient();
                 var oStringPayload = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(schema, settings), Encoding.UTF8, "application/json");
                 HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/UpdateSchema", oStringPayload);
                 var responseString = await response.Content.ReadAsStringAsync();
@@ -214,7 +224,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                 else
                 {
                     var oStringPayload = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(element), Encoding.UTF8, "application/json");
-                    var httpClient = new HttpClient();
+                    var httpClient = CreateApiClient();
                     HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/AddElement", oStringPayload);
                     var responseString = await response.Content.ReadAsStringAsync();
                     BusinessResponse result = JsonConvert.DeserializeObject<BusinessResponse>(responseString);
@@ -243,7 +253,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                 }
                 else
                 {
-                    var httpClient = new HttpClient();
+                    var httpClient = CreateApiClient();
                     // Nulls are included so that fields blanked on the element are sent to the
                     // back end as nulls.
                     var settings = new Newtonsoft.Json.JsonSerializerSettings { NullValueHandling = Newtonsoft.Json.NullValueHandling.Include };
@@ -251,7 +261,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                     // The back-end route is "/UpdateElementModel", not "/UpdateElement". The
                     // action name and the route differ on purpose of the shown code and must be
                     // kept in sync with the service.
-                    HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/UpdateElementModel", oStringPayload);
+                    HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/UpdateElement", oStringPayload);
                     var responseString = await response.Content.ReadAsStringAsync();
                     BusinessResponse result = JsonConvert.DeserializeObject<BusinessResponse>(responseString);
                     return Json(result);
@@ -293,7 +303,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             string apiParams = "?";
             apiParams += $"cycleId={cycleId}";
 
-            var httpClient = new HttpClient();
+            var httpClient = CreateApiClient();
             HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetCycleSchemas" + apiParams, null);
             var responseString = await response.Content.ReadAsStringAsync();
             // There is no try/catch here. A failed request or a non-JSON reply propagates as an
@@ -307,7 +317,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
         {
             try
             {
-                var httpClient = new HttpClient();
+                var httpClient = CreateApiClient();
                 HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetAllCycles", null);
                 var responseString = await response.Content.ReadAsStringAsync();
                 List<CommissionCycleView> result = JsonConvert.DeserializeObject<List<CommissionCycleView>>(responseString);
@@ -329,7 +339,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             string apiParams = "?";
             apiParams += $"cycleId={cycleId}";
 
-            var httpClient = new HttpClient();
+            var httpClient = CreateApiClient();
             HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetCycleByID" + apiParams, null);
             var responseString = await response.Content.ReadAsStringAsync();
             // The reply for a single ID is read as a list of CommissionCycleView, so the client
@@ -344,8 +354,8 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
         {
             string apiParams = "?";
             apiParams += $"schemaId={schemaId}";
-            var httpClient = new HttpClient();
-            HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetCycleByID" + apiParams, null);
+            var httpClient = CreateApiClient();
+            HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetDealerSuspensionList" + apiParams, null);
             var responseString = await response.Content.ReadAsStringAsync();
             List<SuspensionList> result = JsonConvert.DeserializeObject<List<SuspensionList>>(responseString);
             return Json(result);
@@ -360,7 +370,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             // as an empty value. For example, "A B&C" becomes "code=A%20B%26C".
             apiParams += $"code={Uri.EscapeDataString(code ?? string.Empty)}";
 
-            var httpClient = new HttpClient();
+            var httpClient = CreateApiClient();
             HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/AddDealerCode" + apiParams, null);
             var responseString = await response.Content.ReadAsStringAsync();
             BusinessResponse result = JsonConvert.DeserializeObject<BusinessResponse>(responseString);
@@ -409,13 +419,13 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             BusinessResponse oResponse;
             string apiParams = "?";
 
-            // Only the schema ID is placed in the query, and the request body is null.
+            // The schema ID is placed in the query and the codes in the JSON body.
             apiParams += $"schemaId={schemaId}";
 
             try
             {
-                var httpClient = new HttpClient();
-                HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/DeleteSuspendedDealers" + apiParams, null);
+                var httpClient = CreateApiClient();
+                HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/DeleteSuspendedDealers" + apiParams, new StringContent(JsonConvert.SerializeObject(deletedCodesList), Encoding.UTF8, "application/json"));
                 var responseString = await response.Content.ReadAsStringAsync();
                 BusinessResponse result = JsonConvert.DeserializeObject<BusinessResponse>(responseString);
                 return Json(result);
@@ -478,7 +488,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             List<Lookup> results = new List<Lookup>();
             try
             {
-                var httpClient = new HttpClient();
+                var httpClient = CreateApiClient();
                 HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetChannelMemberClass", null);
                 var responseString = await response.Content.ReadAsStringAsync();
                 List<Lookup> result = JsonConvert.DeserializeObject<List<Lookup>>(responseString);
@@ -498,22 +508,22 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
         [HttpPost]
         public async Task<JsonResult> GetSchemaCalculationSpecificationsAsJson()
         {
-            var httpClient = new HttpClient();
+            var httpClient = CreateApiClient();
             HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetSchemaCalculationSpecifications", null);
             var responseString = await response.Content.ReadAsStringAsync();
-            List<SchemaCalculationSpecification> result = JsonConvert.DeserializeObject<List<SchemaCalculationSpecification>>(responseString);
+            List<Core.Domain.SchemaCalculationSpecification> result = JsonConvert.DeserializeObject<List<Core.Domain.SchemaCalculationSpecification>>(responseString);
 
             return Json(result);
         }
 
         [HttpPost]
-        public async Task<List<SchemaCalculationSpecification>> GetSchemaCalculationSpecifications()
+        public async Task<List<Core.Domain.SchemaCalculationSpecification>> GetSchemaCalculationSpecifications()
         {
 
-            var httpClient = new HttpClient();
+            var httpClient = CreateApiClient();
             HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetSchemaCalculationSpecifications", null);
             var responseString = await response.Content.ReadAsStringAsync();
-            List<SchemaCalculationSpecification> result = JsonConvert.DeserializeObject<List<SchemaCalculationSpecification>>(responseString);
+            List<Core.Domain.SchemaCalculationSpecification> result = JsonConvert.DeserializeObject<List<Core.Domain.SchemaCalculationSpecification>>(responseString);
 
             return result;
 
@@ -524,7 +534,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             List<Lookup> results = new List<Lookup>();
             try
             {
-                var httpClient = new HttpClient();
+                var httpClient = CreateApiClient();
                 HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetChannelType", null);
                 var responseString = await response.Content.ReadAsStringAsync();
                 List<Lookup> result = JsonConvert.DeserializeObject<List<Lookup>>(responseString);
@@ -545,7 +555,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             List<HierarchyType> results = new List<HierarchyType>();
             try
             {
-                var httpClient = new HttpClient();
+                var httpClient = CreateApiClient();
                 HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetAvailableHierarchyTypes", null);
                 var responseString = await response.Content.ReadAsStringAsync();
                 results = JsonConvert.DeserializeObject<List<HierarchyType>>(responseString);
@@ -565,7 +575,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             List<Lookup> results = new List<Lookup>();
             try
             {
-                var httpClient = new HttpClient();
+                var httpClient = CreateApiClient();
                 HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetChannelType", null);
                 var responseString = await response.Content.ReadAsStringAsync();
                 results = JsonConvert.DeserializeObject<List<Lookup>>(responseString);
@@ -584,7 +594,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             // The sales type is escaped for the same reason as the dealer code, and a null sales
             // type becomes an empty value.
             string apiParams = "?salesType=" + Uri.EscapeDataString(salesType ?? string.Empty);
-            var httpClient = new HttpClient();
+            var httpClient = CreateApiClient();
             HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetSalesTypesChannels" + apiParams, null);
             var responseString = await response.Content.ReadAsStringAsync();
             List<HierarchyType> results = JsonConvert.DeserializeObject<List<HierarchyType>>(responseString);

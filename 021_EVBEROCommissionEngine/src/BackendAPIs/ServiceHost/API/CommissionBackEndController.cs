@@ -1,6 +1,5 @@
 using AutoMapper;
 using EVBERO.CommissionEngine.BackendAPIs.DataContract;
-using EVBERO.CommissionEngine.AdministrationAPIs.Servies;
 using EVBERO.CommissionEngine.BackendAPIs.Servies.Interface;
 using EVBERO.CommissionEngine.BackendAPIs.ServiceHost.APIs.Models;
 using EVBERO.CommissionEngine.Common;
@@ -8,7 +7,6 @@ using EVBERO.CommissionEngine.Common.DataContract;
 using EVBERO.CommissionEngine.Core.Domain;
 using EVBERO.CommissionEngine.Core.Domain.Data;
 using EVBERO.CommissionEngine.DataManager.HangFire;
-using EVBERO.CommissionEngine.DataManager.Managers.Interfaces;
 using EVBERO.CommissionEngine.ExtentionServices.Services.Implementation;
 using EVBERO.Utilities;
 using Microsoft.AspNetCore.Authorization;
@@ -20,6 +18,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using static EVBERO.CommissionEngine.ExtentionServices.Services.Implementation.InstantCommissionService;
+using UpgradeHistoryDto = EVBERO.CommissionEngine.BackendAPIs.ServiceHost.APIs.Models.UpgradeHistoryDto;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
 {
@@ -415,6 +414,19 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
         }
 
         [HttpGet]
+        public async Task<IActionResult> GetDealerCommissionDetails(long commissionCycleTransactionID, long schemaID, string dealerCode, bool includeNonAchived)
+        {
+            try
+            {
+                return Ok(await commissionServies.GetDealerCommissionDetails(commissionCycleTransactionID, schemaID, dealerCode, includeNonAchived));
+            }
+            catch (Exception ex)
+            {
+                return BadRequest(ex.Message);
+            }
+        }
+
+        [HttpGet]
 
         public async Task<IActionResult> GetCommissionEarningsDetails(long schemaId, int commissionCycleTransactionId, string dealerCode)
         {
@@ -578,13 +590,13 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
         {
             try
             {
-                 await commissionServies.GetDealerDailyReport(distributor                                                             
+                 var result = await commissionServies.GetDealerDailyReport(distributor                                                             
                                                              , area
                                                              , regionId
                                                              , segmentId
                                                              , dealer
                                                              , summary);
-                return Ok();
+                return Ok(result);
             }
             catch (Exception ex)
             {
@@ -604,11 +616,11 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
         {
             try
             {
-                 await commissionServies.GetInstantCommissionReport(dateFrom
+                 var result = await commissionServies.GetInstantCommissionReport(dateFrom
                                                                     , dateTo
                                                                     , dealerCode
                                                                     , groupType);
-                return Ok();
+                return Ok(result);
             }
             catch (Exception ex)
             {
@@ -624,11 +636,11 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
         {
             try
             {
-                await commissionServies.GetCommissionSummaryReport(dateFrom
+                var result = await commissionServies.GetCommissionSummaryReport(dateFrom
                                                                     , dateTo
                                                                     , dealerCode
                                                                     , groupType);
-                return Ok();
+                return Ok(result);
             }
             catch (Exception ex)
             {

@@ -27,10 +27,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
         {
             try
             {
-                List<PayInstantCommissionResult> result = new List<PayInstantCommissionResult>();
-
-                PayInstantCommissionResult objResult = await this._instantCommissionService.PayInstantCommission("");
-                result.Add(objResult);
+                List<CycleTransactionSchema> result = await this._instantCommissionService.PayInstantCommission("");
 
                 return Ok(result);
             }
@@ -46,10 +43,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
         {
             try
             {
-                List<PayInstantCommissionResult> result = new List<PayInstantCommissionResult>();
-
-                PayInstantCommissionResult objResult = await this._instantCommissionService.PayScheduledCommission(cycleid);
-                result.Add(objResult);
+                List<CycleTransactionSchema> result = await this._instantCommissionService.PayScheduledCommission(cycleid);
 
                 return Ok(result);
             }
@@ -72,6 +66,22 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
                 }
             }
             return nextTargetDate;
+        }
+
+        // Called over HTTP by the calculator's CommissionInstantManager (ExtendedServicesURL + "/Commission/...").
+        // Its leading "/" drops the base URL's path, so the actions answer at /Commission/... as well.
+        [HttpGet]
+        [HttpGet("/Commission/[action]")]
+        public async Task<bool> ConfirmCommission(long cycleTransactionID)
+        {
+            return await this._instantCommissionService.ConfirmCommission(cycleTransactionID);
+        }
+
+        [HttpGet]
+        [HttpGet("/Commission/[action]")]
+        public async Task<bool> UnlockCommission(long cycleTransactionID)
+        {
+            return await this._instantCommissionService.UnlockCommission(cycleTransactionID);
         }
 
         #region "CMS Notify events"

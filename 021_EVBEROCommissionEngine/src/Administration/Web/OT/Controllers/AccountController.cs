@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Mvc;
+using EVBERO.CommissionEngine.Administration.Web.Controllers;
 
 namespace EVBERO.CommissionEngine.Administration.Web.OT.Controllers
 {
