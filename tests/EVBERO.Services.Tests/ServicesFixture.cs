@@ -62,6 +62,10 @@ namespace EVBERO.Services.Tests
                 Regions = new[] { new { id = 1, name = "Capital" } },
                 Areas = new[] { new { id = 1, name = "North" } },
                 ChannelMemberClasses = new[] { new { id = 2, name = "Dealer" } },
+                // one row of each history the data managers fetch (ExtensionJobsTests)
+                OrderHistory = new[] { new { orderId = "DM-O-1", contractId = "C-1", DealerCode = "R2000", serviceType = "Postpaid", startDate = DateTime.Today.ToString("dd.MM.yyyy"), price = 25.5, soldToParty = "100200" } },
+                BillPaymentHistory = new[] { new { activationId = "A-1", date = DateTime.Today.ToString("dd.MM.yyyy"), paymentId = "DM-P-1", DealerCode = "R2000", total = "12.000" } },
+                UpgradeHistory = new[] { new { transactionId = "DM-U-1", msisdn = "96890000001", accountId = "100200", oldPlanCode = "B1", newPlanCode = "P1", newPlanPrice = 10, date = DateTime.Today.ToString("dd.MM.yyyy"), DealerCode = "R2000" } },
             }));
             salesPoint = SalesPoint.StandIn.SalesPointServer.Build(new[] { "--urls", "http://127.0.0.1:5161", "--SalesPoint:DataFile=" + SalesPointData,
                 "--SalesPoint:ApiKey=sp-key", "--SalesPoint:BearerToken=sp-token", "--SalesPoint:User=commission", "--SalesPoint:Password=commission" });
@@ -106,7 +110,7 @@ namespace EVBERO.Services.Tests
         /// <summary>An on-demand cycle with one active schema and one element paying 10% of each captured record of
         /// <paramref name="infoTypeId"/> above 5; the element's rule query is made by the admin API's GenerateResultQueries
         /// from the seeded Command of that CommissionInfoTypes row.</summary>
-        public async Task<Cycle> SeedOnDemandCycle(long infoTypeId)
+        public async Task<Cycle> SeedOnDemandCycle(long infoTypeId, string name = "Prepaid on demand")
         {
             using var scope = Provider.CreateScope();
             var uow = scope.ServiceProvider.GetRequiredService<IUnitOfWork>();
@@ -121,7 +125,7 @@ namespace EVBERO.Services.Tests
             Assert.Single(queries);
             var cycle = new Cycle
             {
-                Name = "Prepaid on demand", FrequencyId = 1, CycleTypeId = (int)TypeOfCycle.OnDemand, IsEnabled = true, ChannelMemberType = "2",
+                Name = name, FrequencyId = 1, CycleTypeId = (int)TypeOfCycle.OnDemand, IsEnabled = true, ChannelMemberType = "2",
                 CreationDate = DateTime.Now, UpdatedDate = DateTime.Now, CreatedBy = "test",
                 Schemas = new List<Schema> { new Schema { Name = "Prepaid", Active = true, CalculationSpecificationID = 1, Query = "", CommissionMeritedClassId = "2", PaymentMethod = 1, CreatedBy = "test",
                     Elements = new List<Element> { new Element { Name = "Prepaid 10%", RulesQueries = JsonConvert.SerializeObject(queries), IsHidden = false, CreatedBy = "test" } } } }

@@ -16,6 +16,8 @@ using Newtonsoft.Json;
 using EVBERO.Utilities;
 using EVBERO.CommissionEngine.Common.DataContract;
 using Microsoft.AspNetCore.Mvc;
+using SchemaCalculationSpecification = EVBERO.CommissionEngine.Core.Domain.SchemaCalculationSpecification;
+using ResponseCode = EVBERO.CommissionEngine.Common.DataContract.ResponseCode;
 namespace EVBERO.CommissionEngine.Administration.Web.Controllers
 {
     public class RuleBuilderController : Controller
@@ -188,6 +190,12 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
         private string GetAuthorization()
         {
             return "";
+        }
+
+        // The admin API checks the api-key header, as the page's own requests send it.
+        private static Dictionary<string, string> GetApiKeyHeader()
+        {
+            return new Dictionary<string, string> { { "api-key", Environment.GetEnvironmentVariable("ApiKey") } };
         }
 
         private static List<string> GenerateBillFields()
@@ -930,7 +938,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
 
             if (!string.IsNullOrWhiteSpace(EventListProperty))
             {
-                List<CommissionableEvent> commissionableEvents = await RESTAPIWrapper.Call<List<CommissionableEvent>>(administrationAPIs_ServiceHost_URL, "CommissionAdministration/GetCommissionableEventList", GetAuthorization(), null, null, RESTAPIWrapper.RESTType.GET, null, "Basic");
+                List<CommissionableEvent> commissionableEvents = await RESTAPIWrapper.Call<List<CommissionableEvent>>(administrationAPIs_ServiceHost_URL, "CommissionAdministration/GetCommissionableEventList", GetAuthorization(), null, null, RESTAPIWrapper.RESTType.GET, GetApiKeyHeader(), "Basic");
 
                 if (commissionableEvents != null)
                 {
@@ -958,7 +966,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
         private async Task<List<SchemaCalculationSpecification>> GetSchemaCalculationSpecifications()
         {
             List<SchemaCalculationSpecification> calcSpecificationList = new List<SchemaCalculationSpecification>();
-            calcSpecificationList = await RESTAPIWrapper.Call<List<SchemaCalculationSpecification>>(administrationAPIs_ServiceHost_URL, "CommissionAdministration/GetSchemaCalculationSpecifications", GetAuthorization(), null, null, RESTAPIWrapper.RESTType.GET, null, "Basic");
+            calcSpecificationList = await RESTAPIWrapper.Call<List<SchemaCalculationSpecification>>(administrationAPIs_ServiceHost_URL, "CommissionAdministration/GetSchemaCalculationSpecifications", GetAuthorization(), null, null, RESTAPIWrapper.RESTType.GET, GetApiKeyHeader(), "Basic");
             return calcSpecificationList;
         }
 

@@ -20,10 +20,12 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.ServiceHost
     public class CommissionAdministrationController : ControllerBase
     {
         private readonly ICommissionServices commissionServices;
+        private readonly EVBERO.CommissionEngine.Core.Persistence.Interfaces.IUnitOfWork unitOfWork;
 
-        public CommissionAdministrationController(ICommissionServices commissionServices)
+        public CommissionAdministrationController(ICommissionServices commissionServices, EVBERO.CommissionEngine.Core.Persistence.Interfaces.IUnitOfWork unitOfWork)
         {
             this.commissionServices = commissionServices;
+            this.unitOfWork = unitOfWork;
         }
 
         [HttpPost]
@@ -96,7 +98,7 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.ServiceHost
         [HttpPost]
         public async Task<List<SubscriptionPlan>> GetSubscriptionPlans() => await commissionServices.GetSubscriptionPlans();
 
-        [HttpPost]
+        [HttpPost, HttpGet]
         public async Task<List<CommissionableEvent>> GetCommissionableEventList() => await commissionServices.GetCommissionableEventList();
 
         [HttpPost]
@@ -105,11 +107,15 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.ServiceHost
         [HttpPost]
         public async Task<List<EVBERO.CommissionEngine.Common.DataContract.HierarchyType>> GetSalesTypesChannels(string salesType) => await commissionServices.GetAvailableHierarchyTypes(salesType);
 
-        [HttpPost]
+        [HttpPost, HttpGet]
         public async Task<List<SchemaCalculationSpecification>> GetSchemaCalculationSpecifications() => await commissionServices.GetSchemaCalculationSpecifications();
 
         [HttpPost]
         public async Task<List<SchemaCalculationSpecification>> GetCalculationSpecifications() => await commissionServices.GetSchemaCalculationSpecifications();
+
+        // The page's brand list (GetBrandList): the brands the stored schemas carry.
+        [HttpPost]
+        public async Task<List<object>> GetBrand() => (await unitOfWork.Schemas.ListAllAsync()).Select(s => s.BrandId).Distinct().OrderBy(id => id).Select(id => (object)new { Value = id, Text = id.ToString() }).ToList();
 
         [HttpPost]
         public List<Lookup<string>> GetCommissionTargetList() => Enums.GetCommissionTargetList();

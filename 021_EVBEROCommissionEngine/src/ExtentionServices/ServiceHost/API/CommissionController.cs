@@ -16,6 +16,9 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
     {
 
         private readonly IInstantCommissionService _instantCommissionService;
+        // the cycle-transaction schemas come back tracked, their CycleTransaction pointing back at them: answer without the loop
+        private static readonly Newtonsoft.Json.JsonSerializerSettings loopSafe = new() { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore,
+            ContractResolver = new Newtonsoft.Json.Serialization.DefaultContractResolver { NamingStrategy = new Newtonsoft.Json.Serialization.CamelCaseNamingStrategy() } };
 
         public CommissionController(IInstantCommissionService instantCommissionService)
         {
@@ -29,7 +32,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
             {
                 List<CycleTransactionSchema> result = await this._instantCommissionService.PayInstantCommission("");
 
-                return Ok(result);
+                return new JsonResult(result, loopSafe);
             }
             catch (Exception ex)
             {
@@ -45,7 +48,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
             {
                 List<CycleTransactionSchema> result = await this._instantCommissionService.PayScheduledCommission(cycleid);
 
-                return Ok(result);
+                return new JsonResult(result, loopSafe);
             }
             catch (Exception ex)
             {
