@@ -7,6 +7,7 @@
  * relative path and the authorization string.
  */
 using EVBERO.CommissionEngine.Common.DataContract;
+using EVBERO.CommissionEngine.Core.Domain;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -72,7 +73,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Helper
                 // Calls the CommissionAdministration/GetSubscriptionPlans endpoint relative to the
                 // base URL and returns what the wrapper yields as a SubscriptionPlan.
                 var schemata = await EVBERO.Utilities.RESTAPIWrapper.Call<SubscriptionPlan>(
-                       administrationAPIs_ServiceHost_URL, "CommissionAdministration/GetSubscriptionPlans", GetAuthorization());
+                       administrationAPIs_ServiceHost_URL, "CommissionAdministration/GetSubscriptionPlans", GetAuthorization(), null, null, EVBERO.Utilities.RESTAPIWrapper.RESTType.Get, null, "Basic");
                 return schemata;
             }
             return null;
