@@ -107,10 +107,10 @@ namespace EVBERO.Services.Tests
             return Path.Combine(root.FullName, "021_EVBEROCommissionEngine");
         }
 
-        /// <summary>An on-demand cycle with one active schema and one element paying 10% of each captured record of
+        /// <summary>An on-demand cycle with one active schema and one element paying 10% (or <paramref name="action"/>) of each captured record of
         /// <paramref name="infoTypeId"/> above 5; the element's rule query is made by the admin API's GenerateResultQueries
         /// from the seeded Command of that CommissionInfoTypes row.</summary>
-        public async Task<Cycle> SeedOnDemandCycle(long infoTypeId, string name = "Prepaid on demand")
+        public async Task<Cycle> SeedOnDemandCycle(long infoTypeId, string name = "Prepaid on demand", string action = "* 0.1")
         {
             using var scope = Provider.CreateScope();
             var uow = scope.ServiceProvider.GetRequiredService<IUnitOfWork>();
@@ -119,7 +119,7 @@ namespace EVBERO.Services.Tests
                 Conditions = new List<BuilderRuleCondition> { new BuilderRuleCondition { PriorityLevel = 1, ExplicitValue = "5",
                     FirstOperandProperty = new CommissionRulesDto { FiledName = "\"CIC\".\"Amount\"" }, Operation = new CommissionRulesOperationDtos { ID = 1, OperationsCode = "{0} > {1}" } } },
                 ThenActions = new List<BuilderAction> { new BuilderAction { AssignedProperty = new CommissionRulesDto { FiledName = "0.0" },
-                    PropertyValue = new CommissionRulesDto { FiledName = "\"CIC\".\"Amount\"" }, ExplicitValue = "* 0.1" } }
+                    PropertyValue = new CommissionRulesDto { FiledName = "\"CIC\".\"Amount\"" }, ExplicitValue = action } }
             };
             var queries = await new CommissionServices(uow).GenerateResultQueries(new List<BuilderRule> { rule }, infoTypeId.ToString());
             Assert.Single(queries);

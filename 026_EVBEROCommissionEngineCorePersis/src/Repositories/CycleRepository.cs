@@ -24,7 +24,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
         /// </summary>
         public async Task<List<Cycle>>  GetScheduledCycles()
         {
-            return await db.Cycles
+            return await db.Cycles.Include(cycle => cycle.Schemas).ThenInclude(schema => schema.Elements)
                 .Where(cc => cc.IsEnabled == true && cc.CycleTypeId == (int)TypeOfCycle.Scheduled)
               
                 .AsNoTracking().ToListAsync()

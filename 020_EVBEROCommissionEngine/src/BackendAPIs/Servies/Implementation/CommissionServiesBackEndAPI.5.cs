@@ -451,7 +451,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             try
             {
 
-                var dealerList = (await LopkupsIntegration.GetRequesterDetailsWithFilter(null, distributor??null, area??null, regionId, segmentId)).ToList();
+                var dealerList = (await LopkupsIntegration.GetRequesterDetailsWithFilter(dealer, distributor??null, area??null, regionId, segmentId)).ToList();
                 //Get distributor HASH
                 var distributorList = (await LopkupsIntegration.GetChannelMemberClass())?.Where(c => String.IsNullOrEmpty(distributor)==false && c.Name.Equals(distributor, StringComparison.OrdinalIgnoreCase)==true)?.ToList();
 
@@ -487,7 +487,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         failedPayoutCommissionReport.DealerCode = items.DealerCode;
                         failedPayoutCommissionReport.DateTime = items.CreatedAt ?? items.CreatedDate;
                         failedPayoutCommissionReport.NetSales = items.GrossAmount;
-                        failedPayoutCommissionReport.Distributor = (dealerhash.ContainsKey(failedPayoutCommissionReport.DealerCode))? distributorHash[dealerhash[failedPayoutCommissionReport.DealerCode].Distributor]:"";
+                        failedPayoutCommissionReport.Distributor = (dealerhash.ContainsKey(failedPayoutCommissionReport.DealerCode) && distributorHash.ContainsKey(dealerhash[failedPayoutCommissionReport.DealerCode].Distributor))? distributorHash[dealerhash[failedPayoutCommissionReport.DealerCode].Distributor]:"";
 
                         failedPayoutCommissionReport.Commission = items.Amount;
                         failedPayoutCommissionReport.Taxes = items.SchemaVAT;
@@ -495,6 +495,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         failedPayoutCommissionReport.Status = "Rejected";
                         failedPayoutCommissionReport.Message = items.PaymentDescription;
                         failedPayoutCommissionReport.CommssionID = items.ID;
+                        failedPayoutCommissionReport.PayoutTransactionID = items.ID;
                         failedPayoutCommissionReport.Planner = plannerCode;
 
 
