@@ -210,6 +210,17 @@ namespace EVBERO.CommissionEngine.Core.Persistence
 
             );
 
+            // seed DTMCommand row 1, the query ScheduledCycleCalculation runs: the scheduled cycles' evaluation results in the
+            // column order of CycleCalculationTemp
+            modelBuilder.Entity<DTMCommand>().HasData(new DTMCommand
+            {
+                ID = 1, CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString(),
+                Command = "select er.\"SchemaID\", s.\"Name\", e.\"Name\", er.\"Amount\", er.\"ParentCommission\", er.\"CreationDate\", er.\"Dealer\", " +
+                          "er.\"ParentDealerCode\", er.\"ParentVat\", er.\"Amount\", er.\"ChildVat\" from public.\"EvaluationResult\" er " +
+                          "join public.\"Schema\" s on s.\"ID\" = er.\"SchemaID\" join public.\"Element\" e on e.\"ID\" = er.\"ElementID\" " +
+                          $"join public.\"Cycle\" c on c.\"ID\" = er.\"CycleID\" where c.\"CycleTypeId\" = {(int)TypeOfCycle.Scheduled};"
+            });
+
             // seed CommissionInfoTypes (ids as ActivityTypeEnums): each Command is the select of one captured-record type that the
             // rule builder (GenerateResultQueries) completes and the calculator runs under its INSERT INTO "EvaluationResult"
             // column list ({0} cycle, {1} cycle transaction, {2} cycle-transaction schema, {3} element); the rule's actions
@@ -228,7 +239,34 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                               "where er.\"CommissionInfOidRef\" = \"CIC\".\"ID\" and er.\"ElementID\" = {3});"
                 });
             }
-            
+
+            // seed the rule builder (GetCommissionRuleBulders): data types, the SQL operations GenerateResultQueries formats
+            // ({0} the field, {1} the value) and, per CommissionInfoTypes row, one condition per "CIC" (CommissionInfoCapture)
+            // column its Command selects from and the action that replaces the amount placeholder (0.0 as "Amount")
+            string[] dataTypes = { "String", "Number", "Date" };
+            for (int i = 0; i < dataTypes.Length; i++)
+                modelBuilder.Entity<CommissionRulesDataType>().HasData(new CommissionRulesDataType { ID = i + 1, Name = dataTypes[i], CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() });
+            string[,] operations = { { "Equal", "\"{0}\" = '{1}'" }, { "Not Equal", "\"{0}\" <> '{1}'" }, { "Greater Than", "\"{0}\" > '{1}'" },
+                { "Greater Than Or Equal", "\"{0}\" >= '{1}'" }, { "Less Than", "\"{0}\" < '{1}'" }, { "Less Than Or Equal", "\"{0}\" <= '{1}'" },
+                { "Contains", "\"{0}\" like '%{1}%'" } };
+            for (int i = 0; i < operations.GetLength(0); i++)
+                modelBuilder.Entity<CommissionRulesOperations>().HasData(new CommissionRulesOperations { ID = i + 1, OperationsDescription = operations[i, 0], OperationsCode = operations[i, 1], CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() });
+            int[][] dataTypeOperations = { new[] { 1, 2, 7 }, new[] { 1, 2, 3, 4, 5, 6 }, new[] { 1, 2, 3, 4, 5, 6 } };
+            int operationDataTypeId = 0;
+            for (int i = 0; i < dataTypeOperations.Length; i++)
+                foreach (int operationId in dataTypeOperations[i])
+                    modelBuilder.Entity<CommissionRulesOperationsDataType>().HasData(new CommissionRulesOperationsDataType { ID = ++operationDataTypeId, RefCommissionRulesDataTypeId = i + 1, RefCRulesOperationsId = operationId, CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() });
+            (string Column, int DataType)[] captureFields = { ("FDN_MSISDN", 1), ("DealerCode", 1), ("AccountId", 1), ("BillNo", 1), ("ContractId", 1),
+                ("PlanName", 1), ("PlanCode", 1), ("Amount", 2), ("OldPlanName", 1), ("OldPlanCode", 1), ("OldPlanPrice", 2), ("RecordDate", 3),
+                ("SoldToParty", 1), ("SubscriptionType", 1), ("UserId", 1), ("ActivationId", 1) };
+            int ruleId = 0;
+            foreach (ActivityTypeEnums item in Enum.GetValues(typeof(ActivityTypeEnums)))
+            {
+                if (item == ActivityTypeEnums.All) continue;
+                foreach (var field in captureFields)
+                    modelBuilder.Entity<CommissionRules>().HasData(new CommissionRules { ID = ++ruleId, RefCommissionInfoTypesId = (long)item, FiledName = "\"CIC\".\"" + field.Column + "\"", DisplayName = field.Column, RefDataTypeId = field.DataType, IsCondition = 1, IsVisible = true, CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() });
+                modelBuilder.Entity<CommissionRules>().HasData(new CommissionRules { ID = ++ruleId, RefCommissionInfoTypesId = (long)item, FiledName = "0.0", DisplayName = "Amount", RefDataTypeId = 2, IsCondition = 0, IsVisible = true, CreatedAt = seedDate, CreatedBy = CreatedByEnum.System.ToString() });
+            }
         }
     }
 }

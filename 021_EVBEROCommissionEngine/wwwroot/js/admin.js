@@ -19,6 +19,16 @@ var globalHelpers = {
     }
 };
 
+// "| jsonDate" of the admin page: a date of the API's JSON (ISO text, or the older "/Date(ms)/" form) as local date and time.
+app.filter("jsonDate", function () {
+    return function (value) {
+        if (!value) { return ""; }
+        var ms = /\/Date\((-?\d+)/.exec(value);
+        var date = moment(ms ? parseInt(ms[1], 10) : value);
+        return date.isValid() ? date.format("YYYY-MM-DD HH:mm") : value;
+    };
+});
+
 // The rule builder of the admin page (Shared/_RuleBuilder, inside MainCtrl): the selected element's rules
 // as conditions and actions, with the fields and operations of RuleBuilder/GetLookups; "Generate" turns
 // them into a rule set through RuleBuilder/GenerateResult and keeps it in the element's rules.

@@ -50,7 +50,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories.Data
                         RulesDisplayName = commissionRule.commissionRule.DisplayName,
                         DataTypeId = commissionRule.commissionRule.RefDataTypeId,
                         IsCondition = commissionRule.commissionRule.IsCondition,
-                        CommissionRulesOperationsDtos = db.CommissionRulesOperationsDataType.Where(operationType => operationType.RefCommissionRulesDataTypeId == commissionRule.commissionRule.ID).Join(
+                        CommissionRulesOperationsDtos = db.CommissionRulesOperationsDataType.Where(operationType => operationType.RefCommissionRulesDataTypeId == commissionRule.commissionRule.RefDataTypeId).Join(
                                                         db.CommissionRulesOperations,
                                                         joinResult => joinResult.RefCRulesOperationsId,
                                                         commissionRulesOperations => commissionRulesOperations.ID,
