@@ -19,7 +19,7 @@ using System.Net.Http;
 using System.Reflection;
 using System.Threading.Tasks;
 using static EVBERO.Utilities.RESTAPIWrapper;
-using CommissionCycleView = EVBERO.CommissionEngine.Common.DataContract.CommissionCycleView;
+using CommissionCycleView = EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionCycleView;
 using CommissionSummary = EVBERO.CommissionEngine.UI.Web.Models.CommissionSummary;
 using CommissionSummaryPopup = EVBERO.CommissionEngine.UI.Web.Models.CommissionSummaryPopup;
 using CommissionSchemaView = EVBERO.CommissionEngine.Common.DataContract.CommissionSchemaView;
@@ -54,11 +54,14 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             return headerParameters;
         }
 
-        // The backend sends the summary as CommissionSumary objects; the page and the export read rows of
-        // "column:value" pairs under the names GetCommissionSummaryColumns gives (Code, Status, <element>Total).
+        // The backend sends the summary as one CommissionSumary per element with its evaluation results; the page and the
+        // export read one row per dealer of "column:value" pairs under the names GetCommissionSummaryColumns gives
+        // (Code, Status, <element>Total).
         private static string[] SummaryRows(List<CommissionSumary> data)
         {
-            return data.Select(s => "Code:" + s.Code + ",Status:" + s.Status + string.Concat((s.SumaryElements ?? new List<SumaryElementDetails>()).Select(e => "," + e.Name + "Total:" + e.Amount))).ToArray();
+            var results = data.SelectMany(s => (s.EvaluationResults ?? new EVBERO.CommissionEngine.Core.Domain.EvaluationResult[0]).Select(e => new { s.Name, e })).ToList();
+            return results.GroupBy(r => r.e.Dealer).Select(d => "Code:" + d.Key + ",Status:" + ((StatusEnum)d.Max(r => r.e.StatusID)).ToString()
+                + string.Concat(data.Select(s => "," + s.Name + "Total:" + string.Format("{0:0.000}", d.Where(r => r.Name == s.Name).Sum(r => r.e.Amount))))).ToArray();
         }
 
         private static string QueryValue(object value)
@@ -250,8 +253,8 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var result = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionData", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
-            return Json(new { elements = result.SelectMany(cd => cd.ElementAmounts.Keys).Distinct(), results = result });
+            var result = await RESTAPIWrapper.Call<List<EvaluationDataDetails>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionData", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            return Json(new { elements = new string[0], results = result });
         }
 
 
@@ -360,11 +363,11 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         }
 
         [HttpPost]
-        public async Task<FileContentResult> ExportPendingCommissionCycles(string dealerCode)
+        public async Task<FileContentResult> ExportPendingCommissionCycles([FromBody] PendingCommission request)
         {
             List<string> Params = new List<string>();
 
-            Params.Add("dealerCode=" + QueryValue(dealerCode));
+            Params.Add("dealerCode=" + QueryValue(request.dealerCode));
 
             String apiParams = "?" + String.Join('&', Params);
 
@@ -701,7 +704,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             String apiParams = "?" + String.Join('&', Params);
 
-            var commissionSimPacks = await RESTAPIWrapper.Call<List<CommissionSIMPack>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionData", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
+            var commissionSimPacks = await RESTAPIWrapper.Call<List<EvaluationDataDetails>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionData", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
 
             var dummyBytes = ExportToExcelDummy(commissionSimPacks.ToArray(), "Commission SIM Pack", "SIMPack", null, true, false);
             return File(dummyBytes, "multipart/mixed");

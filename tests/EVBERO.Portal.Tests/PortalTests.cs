@@ -55,7 +55,7 @@ public class ValidationProbeController : BaseController
     }
 }
 
-public class PortalTests : IClassFixture<PortalFixture>
+public partial class PortalTests : IClassFixture<PortalFixture>
 {
     private readonly PortalFixture fx;
     private readonly HttpClient client;
@@ -138,11 +138,11 @@ public class PortalTests : IClassFixture<PortalFixture>
     public async Task SummaryGridGetsTheColumnsAndOneColumnValueRowPerDealer()
     {
         fx.Backend.Answers["GetCommissionSummaryColumns"] = "{\"Name\":[\"Code\",\"Status\",\"BonusTotal\"]}";
-        fx.Backend.Answers["GetCommissionSummary"] = "[{\"Code\":\"D1\",\"Status\":\"Approved\",\"SumaryElements\":[{\"Name\":\"Bonus\",\"Amount\":\"5\"}]}]";
+        fx.Backend.Answers["GetCommissionSummary"] = "[{\"Name\":\"Bonus\",\"EvaluationResults\":[{\"Dealer\":\"D1\",\"StatusID\":7,\"Amount\":2},{\"Dealer\":\"D1\",\"StatusID\":7,\"Amount\":3}]}]";
         var columns = await Post("/Commission/GetCommissionSummaryColumns", new { schemaId = 2 });
         Assert.Equal(3, columns["Name"].Count());
         var rows = await Post("/Commission/GetCommissionSummary", new { schemaId = 2, commissionCycleTransactionId = 7, dealerCode = "" });
-        Assert.Equal("Code:D1,Status:Approved,BonusTotal:5", (string)rows[0]);
+        Assert.Equal("Code:D1,Status:Approved,BonusTotal:5.000", (string)rows[0]);
         Assert.Contains("columnsCount=3&commissionCycleTransactionId=7", fx.Backend.Last("GetCommissionSummary").Query);
     }
 
@@ -150,10 +150,10 @@ public class PortalTests : IClassFixture<PortalFixture>
     public async Task SummaryPopupAndSimPackShowTheElementsOfTheSims()
     {
         var sims = "[{\"MSISDN\":\"96891234567\",\"ElementAmounts\":{\"Bonus\":{\"Amount\":2.5}}}]";
-        fx.Backend.Answers["GetCommissionData"] = sims;
+        fx.Backend.Answers["GetCommissionData"] = "[{\"code\":\"D1\",\"msisdn\":\"96891234567\",\"commissionAmount\":\"2.500\"}]";
         fx.Backend.Answers["GetCommissionSimsPack"] = sims;
         var popup = await Post("/Commission/CommissionSummaryPopup2", new { commissionCycleTransactionId = 7, schemaId = 2, dealer = "D1" });
-        Assert.Equal("Bonus", (string)popup["elements"][0]);
+        Assert.Equal("2.500", (string)popup["results"][0]["CommissionAmount"]);
         Assert.Equal("96891234567", (string)popup["results"][0]["MSISDN"]);
         Assert.Equal("?commissionCycle=7&schemaId=2&dealer=D1", fx.Backend.Last("GetCommissionData").Query);
         var pack = await Post("/Commission/GetCommissionSimsPack", new { commissionCycleTransactionId = 7, schemaId = 2, dealerCode = "D1" });
@@ -234,7 +234,7 @@ public class PortalTests : IClassFixture<PortalFixture>
     public async Task ExecutionSummaryExportHasTheColumnsAndValuesOfTheSummary()
     {
         fx.Backend.Answers["GetCommissionSummaryColumns"] = "{\"Name\":[\"Code\",\"Status\",\"BonusTotal\"]}";
-        fx.Backend.Answers["GetCommissionSummary"] = "[{\"Code\":\"D1\",\"Status\":\"Approved\",\"SumaryElements\":[{\"Name\":\"Bonus\",\"Amount\":\"5\"}]}]";
+        fx.Backend.Answers["GetCommissionSummary"] = "[{\"Name\":\"Bonus\",\"EvaluationResults\":[{\"Dealer\":\"D1\",\"StatusID\":7,\"Amount\":2},{\"Dealer\":\"D1\",\"StatusID\":7,\"Amount\":3}]}]";
         var sheet = (await ExportAndDownload("Commission", "ExportCommissionExecutionSummary", new { schemaId = 2, commissionCycleTransactionId = 7 })).GetSheetAt(0);
         Assert.Equal(new[] { "Code", "Status", "BonusTotal" }, sheet.GetRow(0).Cells.Select(c => c.StringCellValue));
         Assert.Equal("D1", sheet.GetRow(1).GetCell(0).StringCellValue);

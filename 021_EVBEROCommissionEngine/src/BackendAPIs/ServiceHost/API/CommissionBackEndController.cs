@@ -233,7 +233,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
             try
             {
                 var result = await commissionServies.GetCommissionSummary(schemaId, columnsCount,commissionCycleTransactionId,dealerCode, includeNonAchived,false);
-                return Ok(JsonConvert.SerializeObject(result));
+                return Ok(JsonConvert.SerializeObject(result, new JsonSerializerSettings { ReferenceLoopHandling = ReferenceLoopHandling.Ignore }));
             }
             catch (Exception ex)
             {
