@@ -204,7 +204,7 @@ namespace AspNetCoreGeneratedDocument
                                     <div class=""col-md-3"">
                                         <div class=""form-group"">
                                             <label for=""numLateness"">Delay (in Days)</label>
-                                            <input type=""number"" class=""form-control  input-sm"" id=""numLateness"" placeholder=""Lateness"" title=""Help text shold be here bla bla bla."" ng-model=""cycle.Lateness"">
+                                            <input type=""number"" class=""form-control  input-sm"" id=""numLateness"" placeholder=""Lateness"" title=""Help text shold be here bla bla bla."" ng-model=""cycle.lateness"">
                                         </div>
                                     </div>
                                     <div class=""col-md-1""></div>
@@ -513,7 +513,8 @@ namespace AspNetCoreGeneratedDocument
                                                             <div class=""col-md-7""></div>
                                                             <div class=""col-md-4"">
                                                                 <div class=""pull-r");
-            // Both buttons need a saved cycle and a saved schema. View History opens
+            // The buttons need a saved cycle and a saved schema. Suspensions opens #suspensionsModal
+            // through renderSuspensions, which loads the schema's suspension list. View History opens
             // #schemaHistoryModal and calls viewSchemaHistory, which makes this schema the
             // SelectedSchema and works out the widest change row for the table headers. This Save
             // Schema handles existing schemas only. A new schema is saved by the button at the
@@ -522,6 +523,7 @@ namespace AspNetCoreGeneratedDocument
                                                                     <button class=""btn btn-info"" data-toggle=""modal"" data-target=""#schemaHistoryModal"" ng-if=""cycle.id>0 && schema.id>0"" ng-click=""viewSchemaHistory(schema)"">
                                                                         View History
                                                                     </button>
+                                                                    <button class=""btn btn-warning"" data-toggle=""modal"" data-target=""#suspensionsModal"" ng-if=""cycle.id>0 && schema.id>0"" ng-click=""renderSuspensions(schema)"">Suspensions</button>
                                                                     <button class=""btn btn-success"" ng-if=""cycle.id>0 && schema.id>0"" ng-disabled=""schemaForm{{schema.id}}.$invalid"" ng-click=""saveSchema(schema,cycle)"">Save Schema</button>
                                                                 </div>
                                                             </div>
@@ -1563,7 +1565,7 @@ namespace AspNetCoreGeneratedDocument
                             }
                         };
 
-                        $http.post(ServerUrls.GetDealerSuspensionList, data, apiConfigs)
+                        $http.post(ServerUrls.GetDealerSuspensionList + '?schemaId=' + schema.id, null, apiConfigs)
                             .then(function (response) {
                                 schema.suspensions = response.data;
                             });
@@ -1614,7 +1616,7 @@ namespace AspNetCoreGeneratedDocument
                                 }
                             };
 
-                            $scope.SuspensionPromice = $http.post(ServerUrls.AddDealerCode, data, apiConfigs)
+                            $scope.SuspensionPromice = $http.post(ServerUrls.AddDealerCode + '?code=' + encodeURIComponent(oSuspension.DealerCode), null, apiConfigs)
                                 .then(function (response) {
                                     if (response.data.isSuccess) {
                                         $scope.SelectedSchema.suspensions.splice(0, 0, oSuspension);
@@ -1673,7 +1675,7 @@ namespace AspNetCoreGeneratedDocument
                                 'Content-Type': 'application/x-www-form-urlencoded;charset=utf-8;'
                             }
                         };
-                        $http.post(ServerUrls.AddSuspensionList, data, apiConfigs).then(
+                        $http.post(ServerUrls.AddSuspensionList, newDataList, apiConfigs).then(
                             function (response) {
                                 globalHelpers.showMessage(response.data.message);
                             });
@@ -1696,7 +1698,7 @@ namespace AspNetCoreGeneratedDocument
                             }
                         };
 
-                        $http.post(ServerUrls.DeleteSuspendedDealers, data, apiConfigs)
+                        $http.post(ServerUrls.DeleteSuspendedDealers + '?schemaId=' + $scope.schemaIdToRemoveOrAdd, $scope.deleteCodeList, apiConfigs)
                             .then(function (response) {
                                 globalHelpers.showMessage(response.data.message);
                             });

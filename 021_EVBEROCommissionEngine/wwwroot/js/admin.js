@@ -29,6 +29,19 @@ app.filter("jsonDate", function () {
     };
 });
 
+// "isolate-form" of the admin page's nested forms (cycle, schema, element): the form is taken out of its parent form,
+// so a schema or element left invalid does not disable the Save of the cycle or schema around it.
+app.directive("isolateForm", function () {
+    return {
+        restrict: "A",
+        require: "?form",
+        link: function (scope, element, attrs, form) {
+            var parent = element.parent().controller("form");
+            if (form && parent) { parent.$removeControl(form); }
+        }
+    };
+});
+
 // The rule builder of the admin page (Shared/_RuleBuilder, inside MainCtrl): the selected element's rules
 // as conditions and actions, with the fields and operations of RuleBuilder/GetLookups; "Generate" turns
 // them into a rule set through RuleBuilder/GenerateResult and keeps it in the element's rules.
@@ -41,6 +54,7 @@ app.controller("RuleBuilderCtrl", ["$scope", "$http", function ($scope, $http) {
         var rules = element.ruleBuilderData ? JSON.parse(element.ruleBuilderData) : null;
         $scope.rb.rules = angular.isArray(rules) && rules.length && rules[0].Conditions ? rules : [{ Name: "Rule", IsActive: true, IsHaltable: true, Conditions: [], ThenActions: [] }];
         $scope.rb.error = null;
+        $scope.rq = { rules: [{ Name: "Rule", Conditions: [], ThenActions: [] }], error: null };
         $http.post("/RuleBuilder/GetLookups", $.param({ CalculationSpecificationID: $scope.SelectedSchema.calculationSpecificationID }), form)
             .then(function (response) { $scope.rb.lookups = response.data; });
     });
@@ -52,6 +66,26 @@ app.controller("RuleBuilderCtrl", ["$scope", "$http", function ($scope, $http) {
         rule.ThenActions.push({ AssignedProperty: null, ExplicitValue: "" });
     };
     $scope.remove = function (list, index) { list.splice(index, 1); };
+
+    // The rule queries: conditions and actions over the schema's fields (SelectedElementFields, from the admin API's
+    // GetCommissionRuleBuilders), turned into the element's SQL queries by the admin API's GenerateResultRules.
+    $scope.addQueryCondition = function (rule) {
+        rule.Conditions.push({ PrefixLogic: rule.Conditions.length ? "AND" : "", FirstOperandProperty: null, Operation: null, ExplicitValue: "", PriorityLevel: 0 });
+    };
+    $scope.addQueryAction = function (rule) {
+        rule.ThenActions.push({ AssignedProperty: null, ExplicitValue: "" });
+    };
+    $scope.generateRuleQueries = function () {
+        var data = { rules: JSON.parse(angular.toJson($scope.rq.rules)), schema: String($scope.SelectedSchema.calculationSpecificationID) };
+        return $http.post($scope.ServerUrls.GenerateResult, data, apiConfigs).then(function (response) {
+            if (response.data && response.data.isSuccess && response.data.rulesQueries.length) {
+                $scope.SelectedElement.rulesQueries = angular.toJson(response.data.rulesQueries);
+                $scope.rq.error = null;
+            } else {
+                $scope.rq.error = (response.data && response.data.message) || globalResources.ErrorOccured;
+            }
+        });
+    };
 
     $scope.generateRuleSet = function () {
         var data = { Rules: JSON.parse(angular.toJson($scope.rb.rules)), schema: { CalculationSpecificationID: $scope.SelectedSchema.calculationSpecificationID } };

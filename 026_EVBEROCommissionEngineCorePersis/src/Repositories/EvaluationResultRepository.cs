@@ -28,7 +28,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
         public async Task<List<EvaluationResult>> getEvaluationResultsInclude(long commissionCycleTransactionId, long schemaId, bool isDealerCodeEmpty, string dealerCode)
         {
              var result =  db.EvaluationResults.Include(x => x.MasterDatum).ThenInclude(x => x.EarningCommissionData).ThenInclude(x => x.Schema).ThenInclude(x => x.Cycle)
-                .Where(er => er.CycleTransactionID == commissionCycleTransactionId && er.SchemaID == schemaId 
+                .Where(er => er.CycleTransactionsId == commissionCycleTransactionId && er.SchemaID == schemaId 
                 &&((isDealerCodeEmpty == true) ||( er.Dealer == dealerCode)));
             return await result.ToListAsync();
         }

@@ -86,7 +86,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         commissionCycleTransactionSchemas.Add(new CommissionSchemaView()
                         {
                             CommissionCycleTransactionId = cycleSchema.ID,
-                            SchemaId = cycleSchema.ID,
+                            SchemaId = cycleSchema.SchemaID,
                             CycleTransactionId = cycleSchema.CycleTransactionID ?? 0,
                             Name = refSchema != null ? refSchema.Name : "",
                             NumberOfMerchants = schemaEvaluations.Select(evaluation => evaluation.Dealer).Distinct().Count(),

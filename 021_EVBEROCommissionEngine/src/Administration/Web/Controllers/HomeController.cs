@@ -77,7 +77,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             // client-side script can read them.
             ViewBag.API_URLs = administrationAPIs_ServiceHost_URL;
             ViewBag.API_Key = System.Environment.GetEnvironmentVariable("ApiKey");
-            ViewBag.NotificationEvents = Newtonsoft.Json.JsonConvert.SerializeObject(GetAllNotificationEvents());
+            ViewBag.NotificationEvents = Newtonsoft.Json.JsonConvert.SerializeObject(GetAllNotificationEvents(), new Newtonsoft.Json.JsonSerializerSettings { ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver() });
             // The notification IDs are serialized to a JSON string so the view can embed them
             // directly.
             ViewBag.NotificationIds = Newtonsoft.Json.JsonConvert.SerializeObject(Enums.GetCommissionnotificationsList());

@@ -81,7 +81,8 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.ServiceHost
         public async Task<BusinessResponse> AddDealerCode(string code) => await commissionServices.AddDealerCode(code);
 
         [HttpPost]
-        public async Task<List<SuspensionList>> GetDealerSuspensionList(int schemaId) => await commissionServices.GetDealerSuspensionList(schemaId);
+        // The page reads the suspensions under their class's names (sus.DealerCode, v.Id), so this list keeps them.
+        public async Task<JsonResult> GetDealerSuspensionList(int schemaId) => new JsonResult(await commissionServices.GetDealerSuspensionList(schemaId), new Newtonsoft.Json.JsonSerializerSettings());
 
         [HttpPost]
         public async Task<BusinessResponse> AddSuspensionList(List<SuspensionList> suspensionList) => await commissionServices.AddSuspensionList(suspensionList);
@@ -111,7 +112,8 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.ServiceHost
         public async Task<List<SchemaCalculationSpecification>> GetSchemaCalculationSpecifications() => await commissionServices.GetSchemaCalculationSpecifications();
 
         [HttpPost]
-        public async Task<List<SchemaCalculationSpecification>> GetCalculationSpecifications() => await commissionServices.GetSchemaCalculationSpecifications();
+        // The page's schema select lists each specification's name as its description.
+        public async Task<List<object>> GetCalculationSpecifications() => (await commissionServices.GetSchemaCalculationSpecifications()).Select(s => (object)new { s.ID, s.Name, Description = s.Name }).ToList();
 
         // The page's brand list (GetBrandList): the brands the stored schemas carry.
         [HttpPost]
@@ -144,7 +146,8 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.ServiceHost
 
         private static List<object> GetIntEnumAsList(Type enumType)
         {
-            return Enum.GetValues(enumType).Cast<object>().Select(value => (object)new { Value = (int)value, Text = value.ToString() }).ToList();
+            // The page's selects read id and name (value.id as value.name).
+            return Enum.GetValues(enumType).Cast<object>().Select(value => (object)new { Id = (int)value, Name = value.ToString() }).ToList();
         }
 
         public class GenerateResultRulesRequest
