@@ -41,7 +41,7 @@ LANGUAGE sql STABLE AS $$
            COALESCE(SUM(er.""Amount"") FILTER (WHERE e.""Name"" ILIKE '%target%'), 0)
     FROM ""EvaluationResult"" er
     JOIN ""InstantCommissionRequest"" icr ON icr.""ID"" = er.""InstantCommissionRequestID""
-    LEFT JOIN ""CycleTransaction"" ct ON ct.""ID"" = er.""CycleTransactionID""
+    LEFT JOIN ""CycleTransaction"" ct ON ct.""ID"" = COALESCE(er.""CycleTransactionID"", er.""CycleTransactionsId"")
     LEFT JOIN ""Element"" e ON e.""ID"" = er.""ElementID""
     LEFT JOIN ""PayoutTransaction"" pt ON pt.""ID"" = er.""PayoutTransactionID""
     LEFT JOIN ""PaymentStatus"" ps ON ps.""ID"" = pt.""PaymentStatusId""
@@ -66,7 +66,7 @@ LANGUAGE sql STABLE AS $$
              WHERE dd.""CommissionDataId"" = d.""ID"" AND dd.""ActivationProcessName"" ILIKE '%postpaid%')::integer,
            d.""PrepaidTarget"", d.""PostpaidTarget"",
            COALESCE((SELECT SUM(er.""Amount"") FROM ""EvaluationResult"" er
-             WHERE er.""CycleTransactionID"" = ct.""ID"" AND er.""Dealer"" = d.""DealerCode""), 0),
+             WHERE COALESCE(er.""CycleTransactionID"", er.""CycleTransactionsId"") = ct.""ID"" AND er.""Dealer"" = d.""DealerCode""), 0),
            COALESCE((SELECT SUM(pt.""Amount"") FROM ""PayoutTransaction"" pt
              WHERE pt.""CycleTransactionID"" = ct.""ID"" AND pt.""DealerCode"" = d.""DealerCode""), 0)
     FROM ""DealerCommissionDatum"" d
