@@ -150,6 +150,30 @@ namespace EVBERO.Services.Tests
         }
 
         [Fact]
+        public async Task AddCommissionData_calculates_an_instant_activation_schema()
+        {
+            // spec 1 (InstantActivation): its base query reads the period's activation into the fact, then the element's rule decides
+            await Db(ctx => { ctx.Add(new Activation { MasterDatum = new MasterDatum { Name = "Activation" }, IMSI = "4220210001", MSISDN = "96891110001",
+                ActivationDate = DateTime.Now, ActivatedBy = "R2001", SoldTo = "D1000" }); return ctx.SaveChangesAsync(); });
+            var schema = await AddSchema(TypeOfCycle.OnDemand, 1, new Element { Name = "instant", Weight = 3, MaxWeight = "50", RulesQueries = "[]",
+                Rules = Rules("this.ComissionMerited == \"R2001\" && this.MSISDN == \"96891110001\"", "this.IsEligible = true\nthis.CustomWeight = 9") });
+            try
+            {
+                foreach (var dealer in new[] { "R2001", "R2002" })
+                {
+                    var response = await Post(Api + "AddCommissionData?_instantCommissionType=InstantSchema", new[] { new Dictionary<string, string> { ["CreatedBy"] = dealer } });
+                    var text = await response.Content.ReadAsStringAsync();
+                    Assert.True(response.IsSuccessStatusCode && (bool)JArray.Parse(text).Single()["isSuccess"], text);
+                }
+                // one row, for the eligible requester, on the request's master datum
+                Assert.Equal("R2001 9 1", await fx.Scalar($"select concat(e.\"Dealer\", ' ', e.\"Amount\", ' ', count(*) over ()) from \"EvaluationResult\" e join \"InstantCommissionRequest\" r " +
+                    $"on r.\"ID\" = e.\"InstantCommissionRequestID\" and r.\"CommissionDataId\" = e.\"MasterDatumID\" where e.\"SchemaID\" = {schema.ID}"));
+                Assert.Equal(1L, await fx.Scalar($"select count(*) from \"EvaluationResult\" where \"SchemaID\" = {schema.ID}"));
+            }
+            finally { await Disable(schema.CycleID); }
+        }
+
+        [Fact]
         public async Task ConfirmCommission_locks_and_UnlockCommission_clears_the_lock()
         {
             var schema = await AddSchema(TypeOfCycle.Scheduled, 2);

@@ -50,7 +50,9 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                 var cycleSchemas = demandCycle.Schemas;
                 foreach (var schema in cycleSchemas)
                 {
-                    if (schema.CalculationSpecification.SchemaHandlerType != instantCommissionType.ToString())
+                    // InstantSchema stands for the InstantActivation / InstantDealer handler types (as CommissionHandler selects them)
+                    string handlerType = schema.CalculationSpecification.SchemaHandlerType;
+                    if (handlerType != instantCommissionType.ToString() && !(instantCommissionType == InstantCommissionTypeEnum.InstantSchema && (handlerType == "InstantActivation" || handlerType == "InstantDealer")))
                         continue;
 
                     cyclesList.Add(demandCycle);

@@ -566,23 +566,19 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
                     return result;
                 }
 
-                long activationCommissionDataID = -1;
-                if (record != null)
+                // the calculator's evaluation rows point at this master datum: a request with no history record (e.g. InstantSchema) gets one too
+                var masterDatum = new MasterDatum { Name = instantCommissionType.ToString() };
+                switch (record)
                 {
-                    var masterDatum = new MasterDatum { Name = instantCommissionType.ToString() };
-                    switch (record)
-                    {
-                        case OrderHistory order: order.MasterDatum = masterDatum; UnitOfWork.OrderHistories.Add(order); break;
-                        case PaymentHistory payment: payment.MasterDatum = masterDatum; UnitOfWork.PaymentHistories.Add(payment); break;
-                        case UpgradeHistory upgrade: upgrade.MasterDatum = masterDatum; UnitOfWork.UpgradeHistories.Add(upgrade); break;
-                    }
-                    UnitOfWork.InstantCommissionRequests.Add(instantCommissionRequest);
-                    await UnitOfWork.CompleteAsync();
-                    activationCommissionDataID = masterDatum.ID;
-                    instantCommissionRequest.CommissionDataId = activationCommissionDataID;
+                    case OrderHistory order: order.MasterDatum = masterDatum; UnitOfWork.OrderHistories.Add(order); break;
+                    case PaymentHistory payment: payment.MasterDatum = masterDatum; UnitOfWork.PaymentHistories.Add(payment); break;
+                    case UpgradeHistory upgrade: upgrade.MasterDatum = masterDatum; UnitOfWork.UpgradeHistories.Add(upgrade); break;
+                    default: UnitOfWork.MasterData.Add(masterDatum); break;
                 }
-                else
-                    UnitOfWork.InstantCommissionRequests.Add(instantCommissionRequest);
+                UnitOfWork.InstantCommissionRequests.Add(instantCommissionRequest);
+                await UnitOfWork.CompleteAsync();
+                long activationCommissionDataID = masterDatum.ID;
+                instantCommissionRequest.CommissionDataId = activationCommissionDataID;
                 await UnitOfWork.CompleteAsync();
                 result.IsDataManagerCompleted = true;
 
