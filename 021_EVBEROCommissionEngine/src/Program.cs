@@ -29,7 +29,8 @@ var builder = WebApplication.CreateBuilder(args);
 
 
 // Add services to the container.
-builder.Services.AddControllersWithViews().AddNewtonsoftJson();
+// Tracked entities the services return (cycle-transaction schemas and their transaction) point back at each other.
+builder.Services.AddControllersWithViews().AddNewtonsoftJson(o => o.SerializerSettings.ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore);
 builder.Services.AddApiVersioning(o => o.AssumeDefaultVersionWhenUnspecified = true).AddMvc().AddApiExplorer(o => o.SubstituteApiVersionInUrl = true);
 
 builder.Services.AddHttpContextAccessor();

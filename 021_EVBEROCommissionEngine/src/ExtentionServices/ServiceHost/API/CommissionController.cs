@@ -16,9 +16,6 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
     {
 
         private readonly IInstantCommissionService _instantCommissionService;
-        // the cycle-transaction schemas come back tracked, their CycleTransaction pointing back at them: answer without the loop
-        private static readonly Newtonsoft.Json.JsonSerializerSettings loopSafe = new() { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore,
-            ContractResolver = new Newtonsoft.Json.Serialization.DefaultContractResolver { NamingStrategy = new Newtonsoft.Json.Serialization.CamelCaseNamingStrategy() } };
 
         public CommissionController(IInstantCommissionService instantCommissionService)
         {
@@ -32,7 +29,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
             {
                 List<CycleTransactionSchema> result = await this._instantCommissionService.PayInstantCommission("");
 
-                return new JsonResult(result, loopSafe);
+                return Ok(result);
             }
             catch (Exception ex)
             {
@@ -48,7 +45,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
             {
                 List<CycleTransactionSchema> result = await this._instantCommissionService.PayScheduledCommission(cycleid);
 
-                return new JsonResult(result, loopSafe);
+                return Ok(result);
             }
             catch (Exception ex)
             {
