@@ -57,7 +57,10 @@ namespace EVBERO.Services.Tests
                 {
                     new { id = 2, name = "Retail Dealer", channel_member_code = "R2000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
                           parent = new { id = 1, lp_hierarchy_type = "Distributor", channel_member_code = "D1000", name = "Main Distributor" },
-                          Commission_Criteria = new[] { new { id = 1, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } }
+                          Commission_Criteria = new[] { new { id = 1, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } },
+                    new { id = 3, name = "Second Dealer", channel_member_code = "R3000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
+                          parent = new { id = 1, lp_hierarchy_type = "Distributor", channel_member_code = "D1000", name = "Main Distributor" },
+                          Commission_Criteria = new[] { new { id = 2, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } }
                 },
                 Regions = new[] { new { id = 1, name = "Capital" } },
                 Areas = new[] { new { id = 1, name = "North" } },
