@@ -31,7 +31,10 @@ namespace EVBERO.ServiceHost.Tests
             Assert.Contains("app.controller(\"MainCtrl\"", html);
             Assert.Contains(_host.BaseUrl + "/api/v1/GetAllCycles", html);
             Assert.Contains("id=\"modalRuleBuilder\"", html);
-            Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/lib/angularjs-bootstrap-datetimepicker/src/js/datetimepicker.js")).StatusCode);
+            // every script and style the layout loads (the libraries are copied from npm at build)
+            var assets = System.Text.RegularExpressions.Regex.Matches(html, "(?:src|href)=\"(/(?:lib|js)/[^\"]+)\"").Select(m => m.Groups[1].Value).ToList();
+            Assert.Equal(11, assets.Count);
+            foreach (string asset in assets) Assert.Equal(HttpStatusCode.OK, (await client.GetAsync(asset)).StatusCode);
 
             client = await SignedInClient(false);
             var denied = await client.GetAsync("/Home/Index");
