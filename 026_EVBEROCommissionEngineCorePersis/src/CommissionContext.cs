@@ -166,7 +166,8 @@ namespace EVBERO.CommissionEngine.Core.Persistence
             var addedList =
                 ChangeTracker.Entries<Domain.Interfaces.ITable>()
                          .Where(e => e.State == EntityState.Added);
-            foreach (var item in addedList)
+            // a row that names its creator keeps it (a stored order's CreatedBy is its dealer)
+            foreach (var item in addedList.Where(e => string.IsNullOrEmpty(e.Entity.CreatedBy)))
             {
                 item.Entity.CreatedBy = "System";
             }

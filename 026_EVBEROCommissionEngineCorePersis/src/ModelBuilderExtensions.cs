@@ -13,7 +13,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence
         public static void Seed(this ModelBuilder modelBuilder)
         {
             DateTime seedDate = DateTime.Now;
-            // the handlers are 006's own classes, loaded from the calculator assembly in the application folder
+            // the handlers are 006's own classes (rows 3–8: the history plug-ins built into it), loaded from the calculator assembly in the application folder
             const string calculatorAssembly = "EVBERO.CommissionEngine.Core.Calculator.dll";
             const string handlerNamespace = "EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler.";
 
@@ -105,7 +105,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and PHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                   CreatedAt = seedDate,
                   CreatedBy = CreatedByEnum.System.ToString(),
-                  ClassName = handlerNamespace + "InstantActivationCommissionSchemaHandler",
+                  ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.PaymentSchemaHandler.Plugin",
                   BasePath = "",
                     AssemblyPath = calculatorAssembly
               },
@@ -120,7 +120,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and OHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = handlerNamespace + "InstantActivationCommissionSchemaHandler",
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.OrderHistoryCommissionSchemaHandler.Plugin",
                     BasePath = "",
                      AssemblyPath = calculatorAssembly
                 },
@@ -135,7 +135,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and UHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = handlerNamespace + "InstantActivationCommissionSchemaHandler",
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.UpgradeHistoryCommissionSchemaHandler.Plugin",
                     BasePath = "",
                       AssemblyPath = calculatorAssembly
                 },
@@ -150,7 +150,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and PHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = handlerNamespace + "ActivationBaseCommissionSchemaHandler",
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledPaymentSchemaHandler.Plugin",
                     BasePath = "",
                       AssemblyPath = calculatorAssembly
                 },
@@ -165,7 +165,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and OHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = handlerNamespace + "ActivationBaseCommissionSchemaHandler",
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledOrderSchemaHandler.Plugin",
                     BasePath = "",
                       AssemblyPath = calculatorAssembly
                 },
@@ -180,7 +180,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence
                     $"and (({{1}} is not null and UHC.\"MasterDatumID\" = {{1}} and AE.\"MasterDatumID\" ={{1}})) and {{5}};",
                     CreatedAt = seedDate,
                     CreatedBy = CreatedByEnum.System.ToString(),
-                    ClassName = handlerNamespace + "ActivationBaseCommissionSchemaHandler",
+                    ClassName = "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledUpgradeSchemaHandler.Plugin",
                     BasePath = "",
                     AssemblyPath = calculatorAssembly
 

@@ -58,7 +58,6 @@ namespace EVBERO.Calculator.Tests
     public class CalculatorJobTests : IClassFixture<CalculatorDatabase>
     {
         private const string Assembly = "EVBERO.CommissionEngine.Core.Calculator.dll";
-        private const string HandlerNamespace = "EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler.";
         private readonly CalculatorDatabase db;
 
         public CalculatorJobTests(CalculatorDatabase db) => this.db = db;
@@ -71,9 +70,9 @@ namespace EVBERO.Calculator.Tests
 
         private static async Task<Schema> AddSchema(CommissionContext ctx, TypeOfCycle cycleType, string handlerType, string className, Element element, Action<Cycle> cycleSetup = null)
         {
-            // the seeded handler row that the calculator takes for this type names 006's handler class
-            var spec = await ctx.SchemaCalculationSpecifications.OrderBy(s => s.ID).FirstAsync(s => s.SchemaHandlerType == handlerType);
-            Assert.Equal((HandlerNamespace + className, Assembly, ""), (spec.ClassName, spec.AssemblyPath, spec.BasePath));
+            // the seeded handler row of this type that names the class (006's handlers and history plug-ins are in the calculator assembly)
+            var spec = await ctx.SchemaCalculationSpecifications.OrderBy(s => s.ID).FirstAsync(s => s.SchemaHandlerType == handlerType && s.ClassName.EndsWith("." + className));
+            Assert.Equal((Assembly, ""), (spec.AssemblyPath, spec.BasePath));
             var cycle = new Cycle { Name = "calc " + Guid.NewGuid().ToString("N"), FrequencyId = (long)FrequencyEnum.Daily, CycleTypeId = (long)cycleType, IsEnabled = true, CreationDate = DateTime.Now, UpdatedDate = DateTime.Now, ChannelMemberSalesType = "HT1", ChannelMemberType = "HT1" };
             cycleSetup?.Invoke(cycle);
             var schema = new Schema { Name = "schema " + cycle.Name, Active = true, Cycle = cycle, CalculationSpecification = spec, Query = "", CommissionMerited = "dealer", BrandId = 1 };
@@ -88,9 +87,9 @@ namespace EVBERO.Calculator.Tests
         }
 
         // A rule set as the admin RuleBuilder writes it: parsed from rule text, then serialized.
-        private static string Rules(string condition, string actions)
+        private static string Rules(string condition, string actions, Type factType = null)
         {
-            object parser = RuleSetTests.Parser(typeof(CommissionElementData));
+            object parser = RuleSetTests.Parser(factType ?? typeof(CommissionElementData));
             var ruleSet = new RuleSet();
             ruleSet.Rules.Add(new Rule("Rule 1", RuleSetTests.Invoke<RuleExpressionCondition>(parser, "ParseCondition", condition), RuleSetTests.Invoke<List<RuleAction>>(parser, "ParseStatementList", actions)));
             return RuleSetTests.Serialize(ruleSet);
@@ -126,7 +125,7 @@ namespace EVBERO.Calculator.Tests
                 ctx.AddRange(new CommissionInfoCapture { RecordId = recordId, DealerCode = "D1", Amount = 10, RecordDate = DateTime.Now },
                              new CommissionInfoCapture { RecordId = recordId + "x", DealerCode = "D1", Amount = 10, RecordDate = DateTime.Now });
                 var element = new Element { Name = "capture", Weight = 1, MaxWeight = "0" };
-                var s = await AddSchema(ctx, TypeOfCycle.OnDemand, "OrderHistory", "InstantActivationCommissionSchemaHandler", element);
+                var s = await AddSchema(ctx, TypeOfCycle.OnDemand, "OrderHistory", "OrderHistoryCommissionSchemaHandler.Plugin", element);
                 element.RulesQueries = Newtonsoft.Json.JsonConvert.SerializeObject(new[] {
                     "SELECT now(), 'System', now(), 'System', {3}, " + s.ID + ", \"CIC\".\"Amount\" * 2, now(), now(), \"CIC\".\"DealerCode\", (SELECT MIN(\"ID\") FROM \"Status\"), {0}, false, '', '', 0, 0, '', \"CIC\".\"ID\", {1}, {2}, \"CIC\".\"RecordId\" FROM \"CommissionInfoCapture\" \"CIC\" WHERE \"CIC\".\"Amount\" > 5;" });
                 await ctx.SaveChangesAsync();
@@ -199,6 +198,25 @@ namespace EVBERO.Calculator.Tests
             Assert.True(cycles[due.CycleID].LastRunDate > DateTime.Now.AddMinutes(-5));
             Assert.Equal(0, await Run((sp, ctx) => ctx.CycleTransactions.CountAsync(t => t.CycleID == notDue.CycleID)));
             Assert.True(cycles[notDue.CycleID].LastRunDate > DateTime.Now.AddHours(12));
+        }
+
+        [Fact]
+        public async Task DailyRunCalculatesTheDueScheduledOrderHistoryOfEachDealer()
+        {
+            // a spec-7 schema (Scheduled Order History) on a due cycle, three orders stored as the data manager stores them
+            var schema = await Run((sp, ctx) => AddSchema(ctx, TypeOfCycle.Scheduled, "OrderHistory", "ScheduledOrderSchemaHandler.Plugin", new Element { Name = "orders", Weight = 1, MaxWeight = "0", RulesQueries = "[]",
+                Rules = Rules("this.PlanPrice > 20", "this.IsEligible = true\nthis.CustomWeight = this.PlanPrice * 0.5", typeof(CommissionOrderHistoryData)) }, c => c.LastRunDate = DateTime.Now.AddDays(-2)));
+            foreach (var (dealer, price) in new[] { ("H1", "30"), ("H2", "50"), ("H2", "10") })
+                await Run((sp, ctx) => sp.GetRequiredService<InstantCommissionService>().ValidateAndAddCommissionData(InstantCommissionTypeEnum.SIMActivationData, new List<Dictionary<string, string>> { new()
+                    { ["OrderId"] = $"O{schema.ID}-{price}", ["ContractId"] = "C1", ["ServiceType"] = "Postpaid", ["ServicePrice"] = price, ["CreatedBy"] = dealer, ["StartDate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["SoldToParty"] = "S1" } }));
+
+            string Member(string code) => $"{{\"id\":1,\"name\":\"{code}\",\"channel_member_code\":\"{code}\",\"lp_hierarchy_type\":\"Dealer\",\"lp_hierarchy_type_id\":\"HT1\",\"is_direct\":true,\"Commission_Criteria\":[{{\"commission_schema_code\":\"{schema.ID}\",\"commission_schema_name\":\"s\"}}]}}";
+            using (SalesPoint($"[{Member("H1")},{Member("H2")}]"))
+            using (var scope = db.Services.CreateScope())
+                await CommissionBusinessLogic.RunDueScheduledCycles(scope.ServiceProvider);
+
+            var results = await Run((sp, ctx) => ctx.EvaluationResults.Where(e => e.SchemaID == schema.ID).OrderBy(e => e.Dealer).ToListAsync());
+            Assert.Equal(new[] { "H1 15", "H2 25" }, results.Select(e => $"{e.Dealer} {e.Amount}"));
         }
 
         // A one-route SalesPoint answering the channel-member call that the scheduled run makes.

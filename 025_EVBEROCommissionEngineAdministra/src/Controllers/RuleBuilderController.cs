@@ -475,6 +475,10 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                     return typeof(CommissionOrderHistoryData);
                 case "ScheduledBillCollection":
                     return typeof(CommissionBillCollectionData);
+                case "InstantActivation":
+                    return typeof(CommissionElementData);
+                case "Dealer":
+                    return typeof(CommissionDealerData);
                 default:
                     return typeof(CommissionOrderHistoryData);
             }

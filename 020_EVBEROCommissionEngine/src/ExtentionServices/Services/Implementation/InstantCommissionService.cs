@@ -417,7 +417,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
                 }
 
                 lstEvaluationResult = await CommissionInstantManager.ProcessInstant(HandlerType(instantCommissionType),
-                                                "", "",
+                                                "", new InstantCommissionProcessRequest(requestDetails).DealerCode,
                                                 0, 0, false, 0, requestDetails);
 
                 return lstEvaluationResult;
@@ -568,11 +568,13 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
                 // the calculator's evaluation rows point at this master datum: a request with no history record (e.g. InstantSchema) gets one too
                 var masterDatum = new MasterDatum { Name = instantCommissionType.ToString() };
+                // a history record's achieved event (the seeded event types 6 payment, 7 order, 8 upgrade), which the calculator's base queries join
+                void Achieved(long eventTypeID, DateTime eventDate) => UnitOfWork.AchievedEvents.Add(new Core.Domain.AchievedEvent { MasterDatum = masterDatum, EventTypeID = eventTypeID, EventDate = eventDate });
                 switch (record)
                 {
-                    case OrderHistory order: order.MasterDatum = masterDatum; UnitOfWork.OrderHistories.Add(order); break;
-                    case PaymentHistory payment: payment.MasterDatum = masterDatum; UnitOfWork.PaymentHistories.Add(payment); break;
-                    case UpgradeHistory upgrade: upgrade.MasterDatum = masterDatum; UnitOfWork.UpgradeHistories.Add(upgrade); break;
+                    case OrderHistory order: order.MasterDatum = masterDatum; UnitOfWork.OrderHistories.Add(order); Achieved(7, order.StartDate); break;
+                    case PaymentHistory payment: payment.MasterDatum = masterDatum; UnitOfWork.PaymentHistories.Add(payment); Achieved(6, payment.Date); break;
+                    case UpgradeHistory upgrade: upgrade.MasterDatum = masterDatum; UnitOfWork.UpgradeHistories.Add(upgrade); Achieved(8, upgrade.UpgradeDate); break;
                     default: UnitOfWork.MasterData.Add(masterDatum); break;
                 }
                 UnitOfWork.InstantCommissionRequests.Add(instantCommissionRequest);

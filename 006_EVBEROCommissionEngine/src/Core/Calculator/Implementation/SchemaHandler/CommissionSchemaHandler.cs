@@ -66,7 +66,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
         public async System.Threading.Tasks.Task<CommissionSchemaHandler> Create(string type, CommissionEngine.Core.Domain.Schema schema)
         {
             SchemaHandlerCustomManager schemaCustomManager = new SchemaHandlerCustomManager(serviceProvider, schema);
-            var schemaCalculationSpecifications = await unitOfWork.SchemaCalculationSpecifications.ListAllAsync(x => x.SchemaHandlerType == type);
+            var schemaCalculationSpecifications = await unitOfWork.SchemaCalculationSpecifications.ListAllAsync(x => x.ID == schema.CalculationSpecificationID);
             var schemaCS = schemaCalculationSpecifications.FirstOrDefault();
 
             string fullPath = "";

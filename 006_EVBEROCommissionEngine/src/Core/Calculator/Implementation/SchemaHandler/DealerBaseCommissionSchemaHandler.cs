@@ -65,13 +65,13 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
                 Query = Query.Replace("'", "''");
             }
             var query = string.Format(BaseQuery, startDate.ToString("yyyy-MM-dd"), endDate.ToString("yyyy-MM-dd"), Query, baseQueryExtension);
-            unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName, LogType.Info, "GetCommissionData-PerpareQuery", query);
+            await unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName, LogType.Info, "GetCommissionData-PerpareQuery", query);
             var resultSalePersonCommissionData = unitOfWork.ExecuteStoreProcedure(query);
 
             var lstSalePersonCommissionData = resultSalePersonCommissionData != null
                 ? resultSalePersonCommissionData.ToList<CommissionDealerData>().ToList()
                 : new List<CommissionDealerData>();
-            unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName, LogType.Info, "GetCommissionData-FetchData", $"NumberOfRecords:{lstSalePersonCommissionData.Count}");
+            await unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName, LogType.Info, "GetCommissionData-FetchData", $"NumberOfRecords:{lstSalePersonCommissionData.Count}");
             List<DealerCommissionDatum> lstDealerCommissionData = lstSalePersonCommissionData.GroupBy(d => d.DealerCode).Select(p => new DealerCommissionDatum()
             {
                 ID = p.First().ID,
@@ -127,7 +127,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
                     });
                 });
             }
-            unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName, LogType.Error, "GetCommissionData-Complete", $"NumberOfCommissionElements:{lstCommissionElementData.Count}");
+            await unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName, LogType.Error, "GetCommissionData-Complete", $"NumberOfCommissionElements:{lstCommissionElementData.Count}");
             return lstCommissionElementData;
 
         }

@@ -1,0 +1,104 @@
+// Issue 13: order, payment and upgrade records are calculated by the history plug-ins of specifications 3–5, with rule sets
+// made by the host's rule builder (/RuleBuilder/GenerateResult). (The daily job over spec 7: tests/EVBERO.Calculator.Tests.)
+using System.Text;
+using EVBERO.CommissionEngine.Common.DataContract;
+using EVBERO.CommissionEngine.Core.Domain;
+using EVBERO.CommissionEngine.Core.Persistence;
+using Microsoft.Extensions.DependencyInjection;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using Schema = EVBERO.CommissionEngine.Core.Domain.Schema;
+
+namespace EVBERO.Services.Tests
+{
+    [Collection("services")]
+    public class HistoryCalculationTests
+    {
+        readonly ServicesFixture fx;
+        public HistoryCalculationTests(ServicesFixture fixture) { fx = fixture; }
+
+        /// <summary>The builder's rule set: eligible when <paramref name="field"/> is above <paramref name="above"/>, paying half of it.</summary>
+        async Task<string> Rules(long specId, string field, int above)
+        {
+            var response = await fx.Client.PostAsync("/RuleBuilder/GenerateResult", new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                ["Rules[0].Name"] = "r", ["Rules[0].IsActive"] = "true", ["schema.CalculationSpecificationID"] = specId.ToString(),
+                ["Rules[0].Conditions[0].FirstOperandProperty"] = field, ["Rules[0].Conditions[0].Operation"] = "1", ["Rules[0].Conditions[0].ExplicitValue"] = above.ToString(),
+                ["Rules[0].ThenActions[0].AssignedProperty"] = "IsEligible", ["Rules[0].ThenActions[0].ExplicitValue"] = "true",
+                ["Rules[0].ThenActions[1].AssignedProperty"] = "CustomWeight", ["Rules[0].ThenActions[1].PropertyValue"] = field, ["Rules[0].ThenActions[1].ExplicitValue"] = "*0.5",
+            }));
+            return (string)JObject.Parse(await response.Content.ReadAsStringAsync())["resultData"]["ruleSetXml"];
+        }
+
+        /// <summary>An on-demand cycle with one schema on specification <paramref name="specId"/> and one element.</summary>
+        async Task<Schema> AddSchema(long specId, string rules)
+        {
+            using var scope = fx.Provider.CreateScope();
+            var ctx = scope.ServiceProvider.GetRequiredService<CommissionContext>();
+            var cycle = new Cycle { Name = "hist " + Guid.NewGuid().ToString("N"), FrequencyId = (long)FrequencyEnum.Daily, CycleTypeId = (long)TypeOfCycle.OnDemand, IsEnabled = true,
+                CreationDate = DateTime.Now, UpdatedDate = DateTime.Now, ChannelMemberType = "2", ChannelMemberSalesType = "2" };
+            var schema = new Schema { Name = cycle.Name, Active = true, Cycle = cycle, CalculationSpecificationID = specId, Query = "", CommissionMerited = "dealer", BrandId = 1,
+                Elements = new List<Element> { new Element { Name = "half", Weight = 1, MaxWeight = "0", RulesQueries = "[]", Rules = rules } } };
+            ctx.Add(schema);
+            await ctx.SaveChangesAsync();
+            return schema;
+        }
+
+        Task Disable(params long[] cycleIds) => fx.Scalar($"update \"Cycle\" set \"IsEnabled\" = false where \"ID\" in ({string.Join(",", cycleIds)})");
+
+        async Task<string> Post(string url, object body = null)
+        {
+            var response = await fx.Client.PostAsync(url, body == null ? null : new StringContent(JsonConvert.SerializeObject(body), Encoding.UTF8, "application/json"));
+            var text = await response.Content.ReadAsStringAsync();
+            Assert.True(response.IsSuccessStatusCode, text);
+            return text;
+        }
+
+        static Dictionary<string, string>[] Order(string dealer, string price) => new[] { new Dictionary<string, string> { ["OrderId"] = "H-" + Guid.NewGuid().ToString("N"),
+            ["ContractId"] = "C-1", ["ServiceType"] = "Postpaid", ["ServicePrice"] = price, ["CreatedBy"] = dealer, ["StartDate"] = DateTime.Today.ToString("yyyy-MM-dd"), ["SoldToParty"] = "100200" } };
+
+        async Task<string> Results(long schemaId) => Convert.ToString(await fx.Scalar($"select string_agg(concat(\"Dealer\", ' ', \"Amount\"), '|' order by \"Dealer\") from \"EvaluationResult\" where \"SchemaID\" = {schemaId}"));
+
+        [Fact]
+        public async Task AddCommissionData_calculates_each_dealers_order_by_the_rule_and_skips_one_it_does_not_match()
+        {
+            var schema = await AddSchema(4, await Rules(4, "PlanPrice", 20));
+            try
+            {
+                foreach (var (dealer, price) in new[] { ("R2000", "30"), ("R3000", "50"), ("R3000", "10") })
+                    Assert.True((bool)JArray.Parse(await Post("/api/v1/Commission/AddCommissionData?_instantCommissionType=OrderHistory", Order(dealer, price))).Single()["isSuccess"]);
+                Assert.Equal("R2000 15|R3000 25", await Results(schema.ID));
+            }
+            finally { await Disable(schema.CycleID); }
+        }
+
+        [Fact]
+        public async Task Payment_and_upgrade_data_managers_calculate_the_SalesPoint_records()
+        {
+            var payment = await AddSchema(3, await Rules(3, "Total", 5));
+            var upgrade = await AddSchema(5, await Rules(5, "NewPrice", 5));
+            try
+            {
+                await Post("/api/v1/CommissionDataManager/PaymentDataManager");
+                await Post("/api/v1/CommissionDataManager/UpgradeDataManger");
+                Assert.Equal("R2000 6 | R2000 5", await Results(payment.ID) + " | " + await Results(upgrade.ID));
+            }
+            finally { await Disable(payment.CycleID, upgrade.CycleID); }
+        }
+
+        [Fact]
+        public async Task TrialCalculation_computes_the_order_for_its_dealer_and_stores_nothing()
+        {
+            var schema = await AddSchema(4, await Rules(4, "PlanPrice", 20));
+            try
+            {
+                Assert.Contains("this.SpecialNumberCost &gt; 5", await Rules(1, "SpecialNumberCost", 5)); // spec 1's builder fields are its handler's
+                var results = JArray.Parse(await Post("/api/v1/Commission/TrialCalculation?_instantCommissionType=OrderHistory", Order("R3000", "40").Concat(Order("R2000", "10"))));
+                Assert.Equal("R3000 20", string.Join("|", results.Select(r => $"{r["dealer"]} {r["amount"]}")));
+                Assert.Equal("", await Results(schema.ID));
+            }
+            finally { await Disable(schema.CycleID); }
+        }
+    }
+}
