@@ -103,7 +103,7 @@ namespace EVBERO.CommissionEngine.Plugins.Calculator
             return HistoryRecords.Evaluate(this, commissionData, commissionCycleId, unitOfWork);
         }
 
-        // the records whose achieved events lie in the event range
+        // the records of the master data that the achieved-event repository lists for the range (GetlstMasterDataIDs)
         public override async Task<List<EvaluationResult>> ProcessCommission(long commissionCycleId, DateTime startDate, DateTime endDate, long from_AchievedEventTypeID, long to_AchievedEventTypeID, IUnitOfWork unitOfWork)
         {
             var results = new List<EvaluationResult>();
