@@ -20,7 +20,7 @@ namespace EVBERO.Persistence.Tests
             using var scope = fx.Scope(out var uow);
             var specs = await uow.SchemaCalculationSpecifications.ListAllAsync();
             Assert.Contains(specs, s => s.ID == 1 && s.ClassName.EndsWith(".InstantActivationCommissionSchemaHandler") && s.AssemblyPath == "EVBERO.CommissionEngine.Core.Calculator.dll");
-            Assert.Contains(specs, s => s.ID == 6 && s.ClassName.EndsWith(".ActivationBaseCommissionSchemaHandler"));
+            Assert.Contains(specs, s => s.ID == 6 && s.ClassName == "EVBERO.CommissionEngine.Plugins.Calculator.ScheduledPaymentSchemaHandler.Plugin");
             Assert.Equal(2, (await uow.Languages.ListAllAsync()).Count);
             Assert.NotEmpty(await uow.SystemConfigurations.ListAllAsync());
 
