@@ -110,7 +110,7 @@ namespace EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch.OT
             // carries an array.
             if (evaluationResults != null && evaluationResults.Count > 0)
                  cycleTransactions = evaluationResults
-                    .Select(p => new { p.CycleTransactionID, p.SchemaID })
+                    .Select(p => new { CycleTransactionID = p.CycleTransactionID ?? p.CycleTransactionsId, p.SchemaID })
                     .Distinct()
                     .Select(p => new DitinctCycleTrasactionsDto()
                 {

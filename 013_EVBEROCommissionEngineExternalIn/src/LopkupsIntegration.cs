@@ -154,6 +154,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
 
                     CommissionCriteria commissionCriteriaObj = new CommissionCriteria
                     {
+                        ID = criteria.id,
                         EndDate = string.IsNullOrEmpty(criteria.commission_end_date) ? null : TargetEndDate,
                         SchemaName = criteria.commission_schema_name,
                         SchemaCode = criteria.commission_schema_code,

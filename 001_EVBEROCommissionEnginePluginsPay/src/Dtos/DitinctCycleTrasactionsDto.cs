@@ -3,7 +3,7 @@ namespace EVBERO.CommissionEngine.Plugins.PayoutManager.DataFetch.OT.Dtos
    public  class DitinctCycleTrasactionsDto
     {
         /// <summary>
-        /// Filled from the evaluation result's CycleTransactionID.
+        /// Filled from the evaluation result's CycleTransactionID, or its CycleTransactionsId (rule-query results).
         /// </summary>
         public long? CycleRunId { get; set; }
         /// <summary>

@@ -36,11 +36,12 @@ CREATE OR REPLACE FUNCTION public.""GetInstantCommissionPivotReport""(p_date_fro
 RETURNS TABLE(""CycleDate"" timestamp, ""Dealer"" text, ""ActivationDate"" timestamp, ""IMSI"" text, ""PaymentStatus"" text,
               ""Payload"" text, ""Guaranteed"" double precision, ""TargetExceeded"" double precision)
 LANGUAGE sql STABLE AS $$
-    SELECT ct.""RunDateTime""::timestamp, er.""Dealer"", icr.""CreationDate""::timestamp, icr.""IMSI"", ps.""Name"", pt.""Payload"",
+    SELECT ct.""RunDateTime""::timestamp, er.""Dealer"", COALESCE(icr.""CreationDate"", cic.""RecordDate"")::timestamp, COALESCE(icr.""IMSI"", cic.""FDN_MSISDN""), ps.""Name"", pt.""Payload"",
            COALESCE(SUM(er.""Amount"") FILTER (WHERE e.""Name"" IS NULL OR e.""Name"" NOT ILIKE '%target%'), 0),
            COALESCE(SUM(er.""Amount"") FILTER (WHERE e.""Name"" ILIKE '%target%'), 0)
     FROM ""EvaluationResult"" er
-    JOIN ""InstantCommissionRequest"" icr ON icr.""ID"" = er.""InstantCommissionRequestID""
+    LEFT JOIN ""InstantCommissionRequest"" icr ON icr.""ID"" = er.""InstantCommissionRequestID""
+    LEFT JOIN ""CommissionInfoCapture"" cic ON cic.""ID"" = er.""CommissionInfOidRef""
     LEFT JOIN ""CycleTransaction"" ct ON ct.""ID"" = COALESCE(er.""CycleTransactionID"", er.""CycleTransactionsId"")
     LEFT JOIN ""Element"" e ON e.""ID"" = er.""ElementID""
     LEFT JOIN ""PayoutTransaction"" pt ON pt.""ID"" = er.""PayoutTransactionID""
@@ -48,8 +49,8 @@ LANGUAGE sql STABLE AS $$
     WHERE (NULLIF(p_date_from, '') IS NULL OR er.""CreationDate"" >= p_date_from::date)
       AND (NULLIF(p_date_to, '') IS NULL OR er.""CreationDate"" < p_date_to::date + 1)
       AND (COALESCE(p_dealer_code, '') = '' OR er.""Dealer"" = p_dealer_code)
-    GROUP BY icr.""ID"", ct.""RunDateTime"", er.""Dealer"", icr.""CreationDate"", icr.""IMSI"", ps.""Name"", pt.""Payload""
-    ORDER BY ct.""RunDateTime"", er.""Dealer"", icr.""ID"";
+    GROUP BY icr.""ID"", cic.""ID"", ct.""RunDateTime"", er.""Dealer"", icr.""CreationDate"", icr.""IMSI"", ps.""Name"", pt.""Payload""
+    ORDER BY ct.""RunDateTime"", er.""Dealer"", icr.""ID"", cic.""ID"";
 $$;";
 
         public const string GetDealerCommissionData = @"
@@ -58,23 +59,27 @@ RETURNS TABLE(""DealerCode"" text, ""RunDateTime"" timestamp, ""PrepaidCustomerB
               ""TotalCustomerBase"" integer, ""PrepaidTarget"" integer, ""PostpaidTarget"" integer,
               ""CalculatedAmount"" double precision, ""PayoutAmount"" double precision)
 LANGUAGE sql STABLE AS $$
-    SELECT d.""DealerCode"", ct.""RunDateTime""::timestamp,
+    SELECT er.""Dealer"", ct.""RunDateTime""::timestamp,
            d.""CustomerBase"",
            (SELECT COUNT(*) FROM ""DealerCommissionDataDetail"" dd
              WHERE dd.""CommissionDataId"" = d.""ID"" AND dd.""ActivationProcessName"" ILIKE '%postpaid%')::integer,
            d.""CustomerBase"" + (SELECT COUNT(*) FROM ""DealerCommissionDataDetail"" dd
              WHERE dd.""CommissionDataId"" = d.""ID"" AND dd.""ActivationProcessName"" ILIKE '%postpaid%')::integer,
            d.""PrepaidTarget"", d.""PostpaidTarget"",
-           COALESCE((SELECT SUM(er.""Amount"") FROM ""EvaluationResult"" er
-             WHERE COALESCE(er.""CycleTransactionID"", er.""CycleTransactionsId"") = ct.""ID"" AND er.""Dealer"" = d.""DealerCode""), 0),
+           SUM(er.""Amount""),
            COALESCE((SELECT SUM(pt.""Amount"") FROM ""PayoutTransaction"" pt
-             WHERE pt.""CycleTransactionID"" = ct.""ID"" AND pt.""DealerCode"" = d.""DealerCode""), 0)
-    FROM ""DealerCommissionDatum"" d
-    JOIN ""CycleTransaction"" ct ON ct.""ID"" = d.""CommissionTransactionId""
+             WHERE pt.""DealerCode"" = er.""Dealer"" AND (pt.""CycleTransactionID"" = ct.""ID"" OR pt.""ID"" IN (SELECT er2.""PayoutTransactionID"" FROM ""EvaluationResult"" er2
+               WHERE COALESCE(er2.""CycleTransactionID"", er2.""CycleTransactionsId"") = ct.""ID""))), 0)
+    FROM ""EvaluationResult"" er
+    JOIN ""CycleTransaction"" ct ON ct.""ID"" = COALESCE(er.""CycleTransactionID"", er.""CycleTransactionsId"")
+    LEFT JOIN LATERAL (SELECT dcd.* FROM ""DealerCommissionDatum"" dcd
+                        WHERE dcd.""DealerCode"" = er.""Dealer"" AND dcd.""CommissionTransactionId"" = ct.""ID""
+                        ORDER BY dcd.""ID"" DESC LIMIT 1) d ON true
     WHERE (NULLIF(p_date_from, '') IS NULL OR ct.""RunDateTime"" >= p_date_from::date)
       AND (NULLIF(p_date_to, '') IS NULL OR ct.""RunDateTime"" < p_date_to::date + 1)
-      AND (COALESCE(p_dealer_code, '') = '' OR d.""DealerCode"" = p_dealer_code)
-    ORDER BY ct.""RunDateTime"", d.""DealerCode"";
+      AND (COALESCE(p_dealer_code, '') = '' OR er.""Dealer"" = p_dealer_code)
+    GROUP BY er.""Dealer"", ct.""ID"", d.""ID"", d.""CustomerBase"", d.""PrepaidTarget"", d.""PostpaidTarget""
+    ORDER BY ct.""RunDateTime"", er.""Dealer"";
 $$;";
 
         public const string GetPayoutCommissionBySegmentandRegion = @"

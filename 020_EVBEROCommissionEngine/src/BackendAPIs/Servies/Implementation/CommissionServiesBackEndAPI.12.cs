@@ -35,8 +35,8 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 
                 var requestersList = await LopkupsIntegration.GetChannelMembers();
                 int approvedStatus = ((int)GeneralStatusEnum.Approved);
-                var evalResult = await unityOfWork.EvaluationResults.ListAllAsync(e => e.SchemaID == (int)SchemaIssueStatusEnum.Issued &&
-                 e.StatusID == approvedStatus &&
+                var evalResult = await unityOfWork.EvaluationResults.ListAllAsync(e =>
+                 (e.StatusID == approvedStatus || e.StatusID == (int)StatusEnum.Finalized) &&
                  e.CreationDate >= startOfYear && e.CreationDate < endOfYear &&
                 (dealerCode == null || e.Dealer == dealerCode));
 
@@ -55,10 +55,10 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         {
                             DealerCode = dr.Key,
 
-                            Channel = ((Common.DataContract.Requester)requestersList.First(x => x.Code == dr.Key).RequesterClassId).ToString().Replace("_", " "),
-                            LastMonthTotalCommission = Math.Round(dr.Where(e => e.CreationDate >= lastTransactionDate.AddMonths(-2) && e.CreationDate < lastTransactionDate).Sum(e => e.Amount), 3),
-                            PreviousMonthTotalCommission = Math.Round(dr.Where(e => e.CreationDate >= previousTransactionDate && e.CreationDate < lastTransactionDate).Sum(e => e.Amount), 3),
-                            PrePreviousMonthTotalCommission = Math.Round(dr.Where(e => e.CreationDate < lastTransactionDate.AddMonths(-2)).Sum(e => e.Amount), 3),
+                            Channel = ((Common.DataContract.Requester)(requestersList.FirstOrDefault(x => x.Code == dr.Key)?.RequesterClassId ?? 0)).ToString().Replace("_", " "),
+                            LastMonthTotalCommission = Math.Round(dr.Where(e => e.CreationDate > previousTransactionDate).Sum(e => e.Amount), 3),
+                            PreviousMonthTotalCommission = Math.Round(dr.Where(e => e.CreationDate > prePreviousTransactionDate && e.CreationDate <= previousTransactionDate).Sum(e => e.Amount), 3),
+                            PrePreviousMonthTotalCommission = Math.Round(dr.Where(e => e.CreationDate <= prePreviousTransactionDate).Sum(e => e.Amount), 3),
                         };
                         dealerEarningsReport.Add(dealerItem);
                     }

@@ -32,7 +32,8 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                                      || segmentId > 0;
             var dealerCodes = new List<string>();
             var channelMembers = await unityOfWork.ChannelMembers.ListAllAsync();
-            var evaluationResults = await unityOfWork.EvaluationResults.GetCommissionReport(dateFrom, dateTo, hasDealerFilters ? dealerCode : null);
+            var evaluationResults = (await unityOfWork.EvaluationResults.GetCommissionReport(dateFrom, dateTo, hasDealerFilters ? dealerCode : null))
+                .FindAll(x => (approvalStatus == 0 || x.StatusID == approvalStatus) && (schemaIdFilter == 0 || x.SchemaID == schemaIdFilter));
             var evaluationCycleTransactionIds = evaluationResults.Select(x => x.CycleTransactionsId).Distinct().ToList();
             var cycleTransactions = await unityOfWork.CycleTransactions.ListAllAsync(x => evaluationCycleTransactionIds.Contains(x.ID));
             var evaluationSchemaTransactionIds = evaluationResults.Select(x => x.CycleTransactionSchemasId).Distinct().ToList();

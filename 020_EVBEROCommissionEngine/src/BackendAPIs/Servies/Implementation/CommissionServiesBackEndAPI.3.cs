@@ -74,7 +74,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 {
                     foreach (var cycleSchema in transactionSchemas)
                     {
-                        var schemaEvaluations = cycleEvaluations.Where(x => x.CycleTransactionSchemasId == cycleSchema.ID).ToList();
+                        var schemaEvaluations = cycleEvaluations.Where(x => x.CycleTransactionSchemasId == cycleSchema.ID && (isDealerCodeEmpty || x.Dealer == dealerCode)).ToList();
 
                         if (schemaEvaluations == null || !schemaEvaluations.Any())
                         { continue; }
@@ -131,7 +131,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             if (isElemantID) { elements = elements.Where(x => x.ElementTypeID != (int)ElementTypeEnum.Calculator).ToList(); }
 
             var cycleElConfigs = await unityOfWork.CalculatorConfig.ListAllAsync(config => elements.Select(el => el.CalculatorConfigOidRef).Contains(config.ID));
-            var cycleEvaluations = await unityOfWork.EvaluationResults.ListAllAsync(evaluation => evaluation.CycleTransactionSchemasId == commissionCycleTransactionId);
+            var cycleEvaluations = await unityOfWork.EvaluationResults.ListAllAsync(evaluation => evaluation.CycleTransactionSchemasId == commissionCycleTransactionId && (string.IsNullOrWhiteSpace(dealerCode) || evaluation.Dealer == dealerCode));
 
             long elementId = 0;
 

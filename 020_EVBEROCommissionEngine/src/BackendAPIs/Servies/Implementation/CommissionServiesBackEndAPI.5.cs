@@ -287,6 +287,9 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 if (resultsEvaluationResults != null && resultsEvaluationResults.Count > 0)
                 {
                     List<EvaluationResult> evalResults = resultsEvaluationResults.ToList();
+                    var cycleTransaction = unityOfWork.CycleTransactions.GetById(commissionCycleTransactionId);
+                    var cycle = cycleTransaction == null ? null : unityOfWork.Cycles.GetById(cycleTransaction.CycleID);
+                    var schema = unityOfWork.Schemas.GetById(schemaId);
                     result = new List<DealerEarningDetails>();
                     IEnumerable<IGrouping<string, EvaluationResult>> dealerGroupedData = evalResults.GroupBy<EvaluationResult, string>(er => er.Dealer);
                     foreach (IGrouping<string, EvaluationResult> dealerData in dealerGroupedData)
@@ -298,8 +301,8 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                             DealerCode = dealerData.Key,
                             CycleID = earningSchema?.CycleID ?? dealerData.First().CycleID ?? 0,
                             SchemaID = schemaId,
-                            Cycle = earningSchema?.Cycle?.Name,
-                            Schema = earningSchema?.Name,
+                            Cycle = cycle?.Name,
+                            Schema = schema?.Name,
                             MonthlyEarnings = (double)earnings.Sum(e => e.Amount),
                             CommissionAmount = dealerData.Sum(er => er.Amount)
                         });

@@ -272,9 +272,6 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         PayoutAmount = item.PayoutAmount,
                         TotalDealerCount = item.TotalDealersCurrentCycle,
                     });
-                    /// breaking here as we need to return lists of statuses and dealers count, and not list of payout per channel member 
-                    /// then the statuses are returned with value 0
-                    break;
                 }
                
             }

@@ -326,6 +326,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 {
                     throw new Exception("ExtendedServicesURL Emvironment variable is NULL");
                 }
+                List<CalculationDetails> calculationDetails = new List<CalculationDetails>();
                 if (isCommission)
                 {
                     switch (instantCommissionType)
@@ -343,15 +344,13 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 }
                 else
                 {
-                    List<EvaluationResult> result = new();
                     foreach (var item in listD)
                     {
                         var objResult = await _instantCommissionService.CalculateOrderCommission(instantCommissionType, item);
-                        result.AddRange(objResult);
+                        calculationDetails.Add(new CalculationDetails { orderData = item, evaluationResult = objResult });
                     }
                 }
 
-                List<CalculationDetails> calculationDetails = new List<CalculationDetails>();
                 return calculationDetails;
             }
             catch (Exception ex)

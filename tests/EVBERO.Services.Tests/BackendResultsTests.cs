@@ -1,0 +1,101 @@
+// Issue 14: backend results on the rows the program writes: reports, browsing filters, earnings names, channel-member
+// criteria and the instant calculation, after a capture for two dealers calculated on demand by a rule query.
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+using EVBERO.CommissionEngine.Common.DataContract;
+
+namespace EVBERO.Services.Tests
+{
+    [Collection("services")]
+    public class BackendResultsTests
+    {
+        const string Api = "/api/v1/CommissionBackEnd/";
+        readonly ServicesFixture fx;
+        static readonly SemaphoreSlim once = new(1, 1);
+        static long cycleId, schemaId, ct, cts;
+        static readonly string day = DateTime.Today.ToString("yyyy-MM-dd");
+
+        public BackendResultsTests(ServicesFixture fixture) { fx = fixture; }
+
+        async Task<JToken> Send(HttpMethod method, string url, object body = null)
+        {
+            var request = new HttpRequestMessage(method, Api + url);
+            if (body != null) request.Content = new StringContent(JsonConvert.SerializeObject(body), System.Text.Encoding.UTF8, "application/json");
+            var response = await fx.Client.SendAsync(request);
+            var text = await response.Content.ReadAsStringAsync();
+            Assert.True(response.IsSuccessStatusCode, url + ": " + text);
+            var json = JToken.Parse(text);
+            return json.Type == JTokenType.String ? JToken.Parse((string)json) : json;
+        }
+
+        static double D(JToken row, string name) => (double)((JObject)row).GetValue(name, StringComparison.OrdinalIgnoreCase);
+        static string S(JToken row, string name) => (string)((JObject)row).GetValue(name, StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>Upgrades of R3000 (60: pays 6, SalesPoint takes it) and of R9000 (20: pays 2, a dealer SalesPoint refuses),
+        /// calculated on demand by a rule query (10% above 5); the cycle is disabled afterwards so no other test's run reaches it.</summary>
+        async Task Scenario()
+        {
+            await once.WaitAsync();
+            try
+            {
+                if (cycleId != 0) return;
+                await Send(HttpMethod.Post, "AddUpgradeHistoryData", new[]
+                {
+                    new { TransactionId = "BR-1", MSISDN = "96890000021", AccountId = "A21", NewPlanPrice = "60", DateTime = day, UserId = "R3000" },
+                    new { TransactionId = "BR-2", MSISDN = "96890000022", AccountId = "A22", NewPlanPrice = "20", DateTime = day, UserId = "R9000" },
+                });
+                var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.Upgrade, "issue14 results");
+                try { await Send(HttpMethod.Post, "ProcessOndemand", new[] { "BR-1", "BR-2" }); }
+                finally { await fx.Scalar($"update \"Cycle\" set \"IsEnabled\" = false where \"ID\" = {cycle.ID}"); }
+                schemaId = cycle.Schemas.Single().ID;
+                ct = Convert.ToInt64(await fx.Scalar($"select \"ID\" from \"CycleTransaction\" where \"CycleID\" = {cycle.ID}"));
+                cts = Convert.ToInt64(await fx.Scalar($"select \"ID\" from \"CycleTransactionSchema\" where \"CycleTransactionID\" = {ct}"));
+                cycleId = cycle.ID;
+            }
+            finally { once.Release(); }
+        }
+
+        [Fact]
+        public async Task Reports_return_the_calculated_and_paid_amounts()
+        {
+            await Scenario();
+            var earnings = await Send(HttpMethod.Get, "GetDealerEarningsReport?dealerCode=R3000");
+            Assert.Equal(6.0, D(earnings.Single(), "LastMonthTotalCommission"), 3);
+            var instant = await Send(HttpMethod.Get, $"GetInstantCommissionReport?dateFrom={day}&dateTo={day}&dealerCode=R3000&groupType=NONE");
+            Assert.Equal(("96890000021", 6.0), (S(instant.Single(), "IMSI"), D(instant.Single(), "Guaranteed")));
+            var summary = await Send(HttpMethod.Get, $"GetCommissionSummaryReport?dateFrom={day}&dateTo={day}&dealerCode=R3000&groupType=BY_DEALER");
+            Assert.Equal((6.0, 6.0), (D(summary.Single(), "CalculatedAmount"), D(summary.Single(), "PayoutAmount")));
+            var totals = await Send(HttpMethod.Get, $"GetTotalPayoutCommissionsByStatus?dateFrom={day}&dateTo={day}&area=0&regionID=0&segmentId=0&dealer=R3000&paymentStatus=0&requesterId=0&cycleFrequencyId=0");
+            Assert.Equal(6.0, D(totals.Single(t => (int)t["paymentStatusID"] == (int)PaymentStatusEnum.Payment_Transfered_Successfully), "PayoutAmount"), 3);
+        }
+
+        [Fact]
+        public async Task Browsing_filters_narrow_the_lists()
+        {
+            await Scenario();
+            var cycles = await Send(HttpMethod.Get, $"GetCommissionCycles?dateFrom={day}&dateTo={day}&area=0&approvalStatus={(int)StatusEnum.Finalized}&schemaIdFilter={schemaId}");
+            Assert.Equal(new[] { "R3000" }, cycles.SelectTokens("$..summaries[*].code").Select(c => (string)c));
+            var schemas = await Send(HttpMethod.Get, $"GetAllSchemasPerCommissionCycle?commissionCycleId={ct}&distributionChannelId=0&dealerCode=R3000&includeNonAchived=false");
+            Assert.Equal(("6.000", 1L), (S(schemas.Single(), "Total"), (long)schemas.Single()["numberOfMerchants"]));
+            var summary = await Send(HttpMethod.Get, $"GetCommissionSummary?schemaId={schemaId}&columnsCount=2&commissionCycleTransactionId={cts}&dealerCode=R3000&includeNonAchived=false");
+            Assert.Equal(new[] { "R3000" }, summary.SelectTokens("$..EvaluationResults[*].Dealer").Select(c => (string)c));
+        }
+
+        [Fact]
+        public async Task Earnings_details_carry_the_cycle_and_schema_names()
+        {
+            await Scenario();
+            var details = await Send(HttpMethod.Get, $"GetCommissionEarningsDetails?schemaId={schemaId}&commissionCycleTransactionId={ct}&dealerCode=R3000");
+            Assert.Equal(("issue14 results", "Prepaid", 6.0), (S(details.Single(), "Cycle"), S(details.Single(), "Schema"), D(details.Single(), "CommissionAmount")));
+        }
+
+        [Fact]
+        public async Task Synced_channel_members_keep_each_criterion_under_its_own_id()
+        {
+            Assert.Equal("true", (await Send(HttpMethod.Post, "SyncChannelMembers?IsCommisisonElegeble=true")).ToString().ToLower());
+            // the key is the criterion's id followed by the member's: criterion 1 of member 2, criterion 2 of member 3
+            Assert.Equal("12,23", await fx.Scalar("select string_agg(\"ID\"::text, ',' order by \"ID\") from \"ChannelMembersCriteria\""));
+        }
+    }
+}
