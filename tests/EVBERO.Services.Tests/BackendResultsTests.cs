@@ -1,9 +1,17 @@
 // Issue 14: backend results on the rows the program writes: reports, browsing filters, earnings names, channel-member
 // criteria and the instant calculation, after a capture for two dealers calculated on demand by a rule query.
+using System.Reflection;
+using System.Text;
+using System.Workflow.Activities.Rules;
+using System.Workflow.ComponentModel.Serialization;
+using System.Xml;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using EVBERO.CommissionEngine.Common.DataContract;
+using EVBERO.CommissionEngine.Core.Domain;
+using EVBERO.CommissionEngine.Core.Persistence;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace EVBERO.Services.Tests
 {
@@ -96,6 +104,50 @@ namespace EVBERO.Services.Tests
             Assert.Equal("true", (await Send(HttpMethod.Post, "SyncChannelMembers?IsCommisisonElegeble=true")).ToString().ToLower());
             // the key is the criterion's id followed by the member's: criterion 1 of member 2, criterion 2 of member 3
             Assert.Equal("12,23", await fx.Scalar("select string_agg(\"ID\"::text, ',' order by \"ID\") from \"ChannelMembersCriteria\""));
+        }
+
+        [Fact]
+        public async Task An_exported_configuration_imports_back_as_new_cycles()
+        {
+            await Scenario();
+            var second = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.Upgrade, "issue14 second");
+            await fx.Scalar($"update \"Cycle\" set \"IsEnabled\" = false where \"ID\" = {second.ID}");
+            var export = new JArray(((JArray)await Send(HttpMethod.Get, "GetCyclesConfigurations")).Where(c => (long)c["id"] == cycleId || (long)c["id"] == second.ID));
+            foreach (var cycle in export)
+            {
+                cycle["id"] = 0;
+                cycle["name"] += " imported";
+                foreach (var schema in cycle["schemas"]) { schema["id"] = schema["cycleID"] = 0; foreach (var element in schema["elements"]) element["id"] = element["schemaId"] = 0; }
+            }
+            Assert.Equal("true", (await Send(HttpMethod.Post, "SetCyclesConfigurations", export)).ToString().ToLower());
+            Assert.Equal(2L, await fx.Scalar("select count(*) from \"Cycle\" c join \"Schema\" s on s.\"CycleID\" = c.\"ID\" join \"Element\" e on e.\"SchemaId\" = s.\"ID\" " +
+                "where c.\"Name\" in ('issue14 results imported', 'issue14 second imported') and e.\"Name\" = 'Prepaid 10%'"));
+        }
+
+        [Fact]
+        public async Task ProcessInstantCalculation_returns_the_calculated_amounts()
+        {
+            // an on-demand schema on the order-history specification (4) whose element rule pays 7 for each order
+            var asm = Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "System.Workflow.Activities.Rules.Design.dll"));
+            var parser = asm.GetType("System.Workflow.Activities.Rules.Parser").GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(RuleValidation), typeof(string[]) }, null)
+                .Invoke(new object[] { new RuleValidation(typeof(CommissionElementData)), null });
+            T Parse<T>(string method, string text) => (T)parser.GetType().InvokeMember(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, parser, new object[] { text });
+            var ruleSet = new RuleSet();
+            ruleSet.Rules.Add(new Rule("Rule 1", Parse<RuleExpressionCondition>("ParseCondition", "this.ID >= 0"), Parse<List<RuleAction>>("ParseStatementList", "this.IsEligible = true\nthis.CustomWeight = 7")));
+            var xml = new StringBuilder();
+            using (var writer = XmlWriter.Create(xml)) new WorkflowMarkupSerializer().Serialize(writer, ruleSet);
+            var cycle = new Cycle { Name = "issue14 instant", FrequencyId = 1, CycleTypeId = (long)TypeOfCycle.OnDemand, IsEnabled = true, CreationDate = DateTime.Now, UpdatedDate = DateTime.Now, ChannelMemberType = "2",
+                Schemas = new List<EVBERO.CommissionEngine.Core.Domain.Schema> { new() { Name = "orders", Active = true, CalculationSpecificationID = 4, Query = "", CommissionMerited = "dealer",
+                    Elements = new List<Element> { new() { Name = "per order", Weight = 1, MaxWeight = "50", RulesQueries = "[]", Rules = xml.ToString() } } } } };
+            using (var scope = fx.Provider.CreateScope()) { var db = scope.ServiceProvider.GetRequiredService<CommissionContext>(); db.Add(cycle); await db.SaveChangesAsync(); }
+            try
+            {
+                var dealers = await Send(HttpMethod.Get, "ProcessInstantCalculation");
+                // the stand-in's order of R2000 comes back with its amount
+                var orders = dealers.Single(d => S(d, "ChannelCode") == "R2000")["orders"]["orderHistories"];
+                Assert.Equal(7.0, D(orders.Single(), "totalCommissionAmount"), 3);
+            }
+            finally { await fx.Scalar($"update \"Cycle\" set \"IsEnabled\" = false where \"ID\" = {cycle.ID}"); }
         }
     }
 }

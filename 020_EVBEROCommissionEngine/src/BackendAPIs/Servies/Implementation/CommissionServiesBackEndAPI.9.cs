@@ -205,19 +205,12 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 
             List<Cycle> allSavedCycles = await unityOfWork.Cycles.ListAllCyclesAndRelationsAsNoTracking();
 
+            // the saved cycles are disabled, not deleted: their elements, schemas and cycles are referenced by the
+            // evaluation results, cycle transactions and payouts calculated from them
             foreach(Cycle savedCycle in allSavedCycles)
             {
-                foreach(var schema in savedCycle.Schemas)
-                {
-                    foreach(Element element in schema.Elements)
-                    {
-                        await unityOfWork.Elements.DeleteAsync(element);
-                    }
-
-                    await unityOfWork.Schemas.DeleteAsync(schema);
-                }
-
-                await unityOfWork.Cycles.DeleteAsync(savedCycle);
+                savedCycle.IsEnabled = false;
+                await unityOfWork.Cycles.UpdateAsync(savedCycle);
             }
 
             await unityOfWork.Cycles.AddRangeAsync(validCycles);
