@@ -56,6 +56,9 @@ namespace EVBERO.PluginHost.Tests
                         VALUES (1, 10, LOCALTIMESTAMP, LOCALTIMESTAMP, @status, @paid, @cycle, @schema)",
                         ("status", status), ("paid", paid), ("cycle", cycle), ("schema", (object)schema ?? DBNull.Value));
                 }
+                // a result of the rule-query calculation carries its cycle transaction in the other column
+                await Execute(connection, @"INSERT INTO ""EvaluationResult"" (""CommissionInfOidRef"", ""Amount"", ""CreationDate"", ""CreatedAt"", ""StatusID"", ""IsPaymentTransfered"", ""CycleTransactionsId"", ""SchemaID"")
+                    VALUES (1, 10, LOCALTIMESTAMP, LOCALTIMESTAMP, 4, false, 14, 8)");
             }
             Url = await StartHost(5171, HostDb, CommissionDb);
             FailingUrl = await StartHost(5172, HostDb + "_f", prefix + "_missing");
@@ -143,7 +146,7 @@ namespace EVBERO.PluginHost.Tests
             Assert.Equal(7, plugin.PluginId);
             var payout = JObject.Parse(JObject.FromObject(plugin.ResultData)[Constant.Plugin_Process_Key_PayoutDataFetch].ToString());
             var pairs = payout["DitinctCycleTrasactions"].Select(p => ((long?)p["CycleRunId"], (long?)p["SchemaId"])).OrderBy(p => p.Item1).ToList();
-            Assert.Equal(new List<(long?, long?)> { (10, 5), (11, null) }, pairs);
+            Assert.Equal(new List<(long?, long?)> { (10, 5), (11, null), (14, 8) }, pairs);
         }
 
         [Fact]
