@@ -66,9 +66,9 @@ namespace EVBERO.Services.Tests
             var schema = await AddSchema(4, await Rules(4, "PlanPrice", 20));
             try
             {
-                foreach (var (dealer, price) in new[] { ("R2000", "30"), ("R3000", "50"), ("R3000", "10") })
+                foreach (var (dealer, price) in new[] { ("H2000", "30"), ("H3000", "50"), ("H3000", "10") })
                     Assert.True((bool)JArray.Parse(await Post("/api/v1/Commission/AddCommissionData?_instantCommissionType=OrderHistory", Order(dealer, price))).Single()["isSuccess"]);
-                Assert.Equal("R2000 15|R3000 25", await Results(schema.ID));
+                Assert.Equal("H2000 15|H3000 25", await Results(schema.ID));
             }
             finally { await Disable(schema.CycleID); }
         }
@@ -94,8 +94,8 @@ namespace EVBERO.Services.Tests
             try
             {
                 Assert.Contains("this.SpecialNumberCost &gt; 5", await Rules(1, "SpecialNumberCost", 5)); // spec 1's builder fields are its handler's
-                var results = JArray.Parse(await Post("/api/v1/Commission/TrialCalculation?_instantCommissionType=OrderHistory", Order("R3000", "40").Concat(Order("R2000", "10"))));
-                Assert.Equal("R3000 20", string.Join("|", results.Select(r => $"{r["dealer"]} {r["amount"]}")));
+                var results = JArray.Parse(await Post("/api/v1/Commission/TrialCalculation?_instantCommissionType=OrderHistory", Order("H3000", "40").Concat(Order("H2000", "10"))));
+                Assert.Equal("H3000 20", string.Join("|", results.Select(r => $"{r["dealer"]} {r["amount"]}")));
                 Assert.Equal("", await Results(schema.ID));
             }
             finally { await Disable(schema.CycleID); }
