@@ -357,7 +357,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             String apiParams = "?" + String.Join('&', Params);
 
             var commissionCycleTransactions = await RESTAPIWrapper.Call<List<CommissionCycleView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
-            var ignoredProps = new List<string>() { "CommissionCycleId", "NextExecutionDate", "ExecutionDate", "CreationDate", "UpdatedOn", "CreatedBy" };
+            var ignoredProps = new List<string>() { "CommissionCycleId", "NextExecutionDate", "ExecutionDate", "CreationDate", "UpdatedOn", "CreatedBy", "CommissionSchemas" };
             var dummyBytes = ExportToExcelDummy(commissionCycleTransactions.ToArray(), "Commission cycles", null, ignoredProperties: ignoredProps);
             return File(dummyBytes, "multipart/mixed");
         }
@@ -372,7 +372,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             String apiParams = "?" + String.Join('&', Params);
 
             var commissionCycleTransactions = await RESTAPIWrapper.Call<List<CommissionCycleView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPendingCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
-            var ignoredProps = new List<string>() { "CommissionCycleId", "NextExecutionDate", "ExecutionDate", "CreationDate", "UpdatedOn", "CreatedBy" };
+            var ignoredProps = new List<string>() { "CommissionCycleId", "NextExecutionDate", "ExecutionDate", "CreationDate", "UpdatedOn", "CreatedBy", "CommissionSchemas" };
             var dummyBytes = ExportToExcelDummy(commissionCycleTransactions.ToArray(), "Commission cycles", null, ignoredProperties: ignoredProps);
 
             return File(dummyBytes, "multipart/mixed");
@@ -391,7 +391,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             String apiParams = "?" + String.Join('&', Params);
 
             var schemata = await RESTAPIWrapper.Call<List<CommissionSchemaView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetAllSchemasPerCommissionCycle", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
-            var ignoredProps = new List<string>() { "CommissionCycleTransactionId", "SchemaId", "BasedOn", "ApplicableFrom", "ApplicableTo" };
+            var ignoredProps = new List<string>() { "CommissionCycleTransactionId", "SchemaId", "BasedOn", "ApplicableFrom", "ApplicableTo", "Summaries" };
             var dummyBytes = ExportToExcelDummy(schemata.ToArray(), "Commission execution schemas", null, ignoredProperties: ignoredProps);
             return File(dummyBytes, "multipart/mixed");
         }
@@ -445,6 +445,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             }).ToList();
             // Create headers
             int colIndex = 0;
+            var elementKeys = new List<string>();
             for (int i = 0; i < properties.Count(); i++)
             {
                 if (ignoredProperties == null || !ignoredProperties.Contains(properties[i].Name))
@@ -462,6 +463,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                         }
                         foreach (var kvp in val)
                         {
+                            elementKeys.Add(kvp.Key);
                             header.CreateCell(colIndex).SetCellValue(kvp.Key);
                             colIndex++;
                             if (includeElementsDates)
@@ -504,8 +506,11 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                             {
                                 val = val.OrderBy(e => e.Value.Order).ToDictionary(e => e.Key, e => e.Value);
                             }
-                            foreach (var kvp in val)
+                            // each row by the header's element keys, blank where this row has none of an element
+                            foreach (var key in elementKeys)
                             {
+                                if (!val.TryGetValue(key, out var details)) { colIndex += 1 + (includeElementsDates ? 1 : 0) + (includeElementVolums ? 1 : 0); continue; }
+                                var kvp = new KeyValuePair<string, EvaluatedElementDetails>(key, details);
                                 var valCell = row.CreateCell(colIndex);
                                 valCell.SetCellValue(kvp.Value.Amount);
                                 valCell.SetCellType(CellType.Numeric);
@@ -736,7 +741,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
 
             Params.Add("cycleTransactionID=" + request.cycleTransactionID.ToString());
             Params.Add("schemaID=" + request.schemaID.ToString());
-            Params.Add("status=" + 3.ToString());
+            Params.Add("status=" + ((int)StatusEnum.Rejected).ToString());
             Params.Add("changedBy=Test");
 
             String apiParams = "?" + String.Join('&', Params);

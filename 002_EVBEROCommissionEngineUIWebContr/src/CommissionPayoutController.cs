@@ -136,17 +136,19 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             Params.Add("requesterId=" + request.requesterId.ToString());
             Params.Add("cycleFrequencyId=" + request.cycleFrequencyId.ToString());
             string apiParams = "?" + string.Join('&', Params);
-            var commisisonPayouts = await RESTAPIWrapper.Call<List<dynamic>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
+            var commisisonPayouts = await RESTAPIWrapper.Call<List<EVBERO.CommissionEngine.Common.DataContract.PayoutCommissionReport>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
             var listToExport = commisisonPayouts.Select(p => new
             {
-                Dealer = p.Dealer,
-                DistributionChannel = p.DistributionChannel,
-                GrossAmount = p.GrossAmount,
-                Amount = p.Amount,
-                Schema = p.Schema,
-                Cycle = p.Cycle,
+                Dealer = p.DealerCode,
+                Distributor = p.ParentName,
+                DealerSegment = p.SegmentName,
+                Region = p.RegionName,
+                Area = p.AreaName,
+                CycleFrequency = p.CycleFrequencyName,
                 CycleDate = p.CycleDate,
-                Status = p.Status
+                GrossAmount = p.CalculatedAmount,
+                Amount = p.PayoutAmount,
+                Status = p.PayoutPayoutStatus
             }).ToList();
             object[] objectToExport = listToExport.ToArray();
             byte[] dummyBytes = ExportToExcelDummy(objectToExport, "Commission cycles");

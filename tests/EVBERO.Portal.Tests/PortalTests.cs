@@ -192,7 +192,7 @@ public partial class PortalTests : IClassFixture<PortalFixture>
         fx.Backend.Answers["ChangeEvaluationResultStatus"] = "false";
         var rejected = await Post("/Commission/RejectEvaluationResults", new { cycleTransactionID = 7, schemaID = 2, dealerCodes = new[] { "D1" } });
         Assert.False((bool)rejected[0]["IsSuccess"]);
-        Assert.Contains("status=3", fx.Backend.Last("ChangeEvaluationResultStatus").Query);
+        Assert.Contains("status=5", fx.Backend.Last("ChangeEvaluationResultStatus").Query); // StatusEnum.Rejected
     }
 
     [Fact]
@@ -223,11 +223,21 @@ public partial class PortalTests : IClassFixture<PortalFixture>
     [Fact]
     public async Task CycleExportWritesTheBackendRowsToTheDownloadedWorkbook()
     {
-        fx.Backend.Answers["GetCommissionCycles"] = "[{\"Name\":\"Weekly cycle\"},{\"Name\":\"Monthly cycle\"}]";
+        fx.Backend.Answers["GetCommissionCycles"] = "[{\"Name\":\"Weekly cycle\",\"CommissionSchemas\":[]},{\"Name\":\"Monthly cycle\"}]";
         var sheet = (await ExportAndDownload("Commission", "ExportCommissionCycles", new { dateFrom = "01/02/2024", dateTo = "29/02/2024" })).GetSheetAt(0);
         var nameColumn = sheet.GetRow(0).Cells.First(c => c.StringCellValue == "Name").ColumnIndex;
+        Assert.DoesNotContain(sheet.GetRow(0).Cells.Concat(sheet.GetRow(1).Cells), c => c.ToString().Contains("CommissionSchemas") || c.ToString().StartsWith("System."));
         Assert.Equal(new[] { "Weekly cycle", "Monthly cycle" }, new[] { 1, 2 }.Select(i => sheet.GetRow(i).GetCell(nameColumn).StringCellValue));
         Assert.Contains("dateFrom=01/02/2024&dateTo=29/02/2024", fx.Backend.Last("GetCommissionCycles").Query);
+    }
+
+    [Fact]
+    public async Task SchemaExportHasNoColumnOfTheSummaryList()
+    {
+        fx.Backend.Answers["GetAllSchemasPerCommissionCycle"] = "[{\"Name\":\"Activation\",\"Summaries\":[]}]";
+        var sheet = (await ExportAndDownload("Commission", "ExportSchemas", new { commissionCycleId = 11 })).GetSheetAt(0);
+        Assert.Contains(sheet.GetRow(1).Cells, c => c.ToString() == "Activation");
+        Assert.DoesNotContain(sheet.GetRow(0).Cells.Concat(sheet.GetRow(1).Cells), c => c.ToString().Contains("Summaries") || c.ToString().StartsWith("System."));
     }
 
     [Fact]
@@ -242,28 +252,31 @@ public partial class PortalTests : IClassFixture<PortalFixture>
     }
 
     [Fact]
-    public async Task SimPackExportHasAColumnPerElement()
+    public async Task SimPackExportHasAColumnPerElementAndARowLackingOneKeepsItsColumns()
     {
-        fx.Backend.Answers["GetCommissionSimsPack"] = "[{\"MSISDN\":\"96891234567\",\"ElementAmounts\":{\"Bonus\":{\"Amount\":2.5}}}]";
+        fx.Backend.Answers["GetCommissionSimsPack"] = "[{\"MSISDN\":\"96891234567\",\"ElementAmounts\":{\"Bonus\":{\"Amount\":2.5,\"Order\":1},\"Extra\":{\"Amount\":1,\"Order\":2}}}," +
+            "{\"MSISDN\":\"96891234568\",\"ElementAmounts\":{\"Extra\":{\"Amount\":4,\"Order\":2}}}]";
         var sheet = (await ExportAndDownload("Commission", "ExportCommissionSimsPack", new { commissionCycleTransactionId = 7, schemaId = 2, dealerCode = "D1" })).GetSheetAt(0);
         var header = sheet.GetRow(0).Cells.Select(c => c.StringCellValue).ToList();
         Assert.Contains("MSISDN", header);
         Assert.Equal(2.5, sheet.GetRow(1).GetCell(header.IndexOf("Bonus")).NumericCellValue);
+        Assert.Null(sheet.GetRow(2).GetCell(header.IndexOf("Bonus")));
+        Assert.Equal(4, sheet.GetRow(2).GetCell(header.IndexOf("Extra")).NumericCellValue);
+        Assert.Equal(96891234568, sheet.GetRow(2).GetCell(header.IndexOf("MSISDN")).NumericCellValue);
     }
 
     [Fact]
     public async Task PayoutReportAndItsExportAreTheBackendPayouts()
     {
-        fx.Backend.Answers["GetPayoutCommissions"] = "[{\"Dealer\":\"D1\",\"Amount\":40.0,\"Status\":\"Paid\"}]";
+        // the host's report row (020 GetPayoutCommissions fills these fields)
+        fx.Backend.Answers["GetPayoutCommissions"] = "[{\"DealerCode\":\"D1\",\"AreaName\":\"North\",\"CycleDate\":\"2024-02-01\",\"CalculatedAmount\":45.5,\"PayoutAmount\":40.0,\"PayoutPayoutStatus\":\"Paid\"}]";
         var filter = new { dateFrom = "01/02/2024", dealer = "D1", paymentStatus = 2, requesterId = 2, cycleFrequencyId = 3 };
         var rows = await Post("/CommissionPayout/PayoutCommissionReport", filter);
-        Assert.Equal("D1", (string)rows[0]["Dealer"]);
+        Assert.Equal("D1", (string)rows[0]["DealerCode"]);
         Assert.Contains("dealer=D1&paymentStatus=2&requesterId=2&cycleFrequencyId=3", fx.Backend.Last("GetPayoutCommissions").Query);
         var sheet = (await ExportAndDownload("CommissionPayout", "ExportCommissionCycles", filter)).GetSheetAt(0);
-        Assert.Equal("D1", sheet.GetRow(1).GetCell(0).StringCellValue);
-        // The amounts come as untyped JSON values, which the payout export writes as text.
-        Assert.Equal("40", sheet.GetRow(1).GetCell(3).StringCellValue);
-        Assert.False(string.IsNullOrEmpty(sheet.GetRow(0).GetCell(0).StringCellValue));
+        var cells = Enumerable.Range(0, sheet.GetRow(0).LastCellNum).ToDictionary(i => sheet.GetRow(0).GetCell(i).StringCellValue, i => sheet.GetRow(1).GetCell(i)?.ToString());
+        Assert.Equal(("D1", "North", "2024-02-01", "45.5", "40", "Paid"), (cells["Dealer"], cells["Area"], cells["Cycle Date"], cells["Total Gross Amount"], cells["Amount"], cells["Status"]));
     }
 
     [Fact]
