@@ -32,7 +32,7 @@ namespace EVBERO.CommissionEngine.Core.Domain
         public int? PaymentMethod { get; set; }
         public DateTime? ApplicableFrom { get; set; }
         public DateTime? ApplicableTo { get; set; }
-        public long? NotificationID { get; set; }
+        public string NotificationID { get; set; }
         public string UpdateReason { get; set; }
         /// <summary>The schema's change log: a JSON list of change-log entries.</summary>
         public string ChangeLog { get; set; }

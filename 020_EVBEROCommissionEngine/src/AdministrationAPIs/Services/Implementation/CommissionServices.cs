@@ -79,7 +79,7 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                         ID = _schema.ID,
                         Name = _schema.Name,
                         Query = _schema.Query,
-                        NotificationID = long.TryParse(_schema.NotificationId, out var schemaNotificationId) ? schemaNotificationId : null,
+                        NotificationID = _schema.NotificationId,
                         ApplicableFrom = _schema.ApplicableFrom,
                         ApplicableTo = _schema.ApplicableTo,
                         CreatedBy = "System",
@@ -573,7 +573,9 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                             ChangeLog = schema.ChangeLog,
                             UpdateReason = schema.UpdateReason,
                             ChangeLogs = string.IsNullOrWhiteSpace(schema.ChangeLog) ? new List<ChangeLogEntry>() : (JsonConvert.DeserializeObject<List<ChangeLogEntry>>(schema.ChangeLog)),
-                            NotificationId = schema.NotificationID?.ToString(),
+                            NotificationId = schema.NotificationID,
+                            CommissionMerited = schema.CommissionMerited,
+                            CommissionCycleID = (int)schema.CycleID,
                         };
                         commissionSchema.Add(schemaObj);
                     }
@@ -695,7 +697,7 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                     schemaDC.ApplicableFrom = schema.ApplicableFrom;
                     schemaDC.ApplicableTo = schema.ApplicableTo;
                     schemaDC.UpdateReason = schema.UpdateReason;
-                    schemaDC.NotificationID = long.TryParse(schema.NotificationId, out var notificationId) ? notificationId : null;
+                    schemaDC.NotificationID = schema.NotificationId;
                     await unityOfWork.Schemas.UpdateAsync(schemaDC);
                     await unityOfWork.CompleteAsync();
                     return new BusinessResponse(ResponseCode.Success, "Schema updated successfully.");

@@ -342,9 +342,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             var httpClient = CreateApiClient();
             HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/GetCycleByID" + apiParams, null);
             var responseString = await response.Content.ReadAsStringAsync();
-            // The reply for a single ID is read as a list of CommissionCycleView, so the client
-            // receives an array.
-            List<CommissionCycleView> result = JsonConvert.DeserializeObject<List<CommissionCycleView>>(responseString);
+            CommissionCycleViewAdmin result = JsonConvert.DeserializeObject<CommissionCycleViewAdmin>(responseString);
             return Json(result);
         }
 
@@ -398,11 +396,9 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                 }
                 else
                 {
-                    // Only a one-millisecond delay is awaited here. The success reply is built
-                    // locally, and no request is made to the back-end service in this method.
-                    await LongRunningOperationAsync();
-
-                    oResponse = new BusinessResponse(EVBERO.CommissionEngine.Common.DataContract.ResponseCode.Success, "Suspension list saved successfully.");
+                    var httpClient = CreateApiClient();
+                    HttpResponseMessage response = await httpClient.PostAsync(administrationAPIs_ServiceHost_URL + "/AddSuspensionList", new StringContent(JsonConvert.SerializeObject(suspensionList), Encoding.UTF8, "application/json"));
+                    oResponse = JsonConvert.DeserializeObject<BusinessResponse>(await response.Content.ReadAsStringAsync());
                 }
             }
             catch (Exception ex)
