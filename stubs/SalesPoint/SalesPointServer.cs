@@ -1,7 +1,9 @@
 // Stand-in for the SalesPoint REST server (the operator's channel-member, lookup, payout, notification and
 // history API) that 013's integrations call. Own code, written from those callers: it serves only their calls,
 // answers from the data file it holds (setting SalesPoint:DataFile) and keeps what is posted to it
-// (payouts, notifications, sessions) in that same file.
+// (payouts, notifications, sessions) in that same file. The history calls answer the records strictly after
+// date_from (the data managers ask again from their last record's date) up to date_to; a payout to a member
+// whose row carries "payout_refusal" is refused with that text as the reason.
 using System.Globalization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -57,8 +59,11 @@ namespace SalesPoint.StandIn
             {
                 if (!SessionOk(r) && !BearerOk(r)) return Results.Unauthorized();
                 string message;
-                if (!store.Rows("ChannelMembers").Any(m => (string)m["channel_member_code"] == channel_member_code))
+                var member = store.Rows("ChannelMembers").FirstOrDefault(m => (string)m["channel_member_code"] == channel_member_code);
+                if (member == null)
                     message = "Channel member not found.";
+                else if (member["payout_refusal"] != null)
+                    message = (string)member["payout_refusal"];
                 else if (!double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var amount) || amount <= 0)
                     message = "Invalid payout value.";
                 else if (ref_trx_id != null && store.Rows("Payouts").Any(p => (string)p["ref_trx_id"] == ref_trx_id))
@@ -90,34 +95,48 @@ namespace SalesPoint.StandIn
         {
             if (!DateTime.TryParseExact((string)date, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var d)) return false;
             bool Bound(string s, out DateTime v) => DateTime.TryParseExact(s, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out v);
-            return (!Bound(from, out var f) || d.Date >= f) && (!Bound(to, out var t) || d.Date <= t);
+            return (!Bound(from, out var f) || d.Date > f) && (!Bound(to, out var t) || d.Date <= t);
         }
 
-        /// <summary>The data file: one JSON object of named arrays, rewritten whenever something is posted.</summary>
+        /// <summary>The data file: one JSON object of named arrays, rewritten whenever something is posted and read
+        /// again when it is changed on disk (e.g. a member marked with "payout_refusal" while the stand-in runs).</summary>
         sealed class DataStore
         {
             readonly string path;
-            readonly JsonObject data;
+            JsonObject data;
+            DateTime read;
             readonly object sync = new();
 
             public DataStore(string path)
             {
                 this.path = path;
+                Load();
+            }
+
+            void Load()
+            {
                 data = File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) as JsonObject ?? new JsonObject() : new JsonObject();
+                read = File.Exists(path) ? File.GetLastWriteTimeUtc(path) : default;
             }
 
             public List<JsonObject> Rows(string name)
             {
-                lock (sync) return (data[name] as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
+                lock (sync)
+                {
+                    if (File.Exists(path) && File.GetLastWriteTimeUtc(path) != read) Load();
+                    return (data[name] as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
+                }
             }
 
             public void Add(string name, JsonObject row)
             {
                 lock (sync)
                 {
+                    if (File.Exists(path) && File.GetLastWriteTimeUtc(path) != read) Load();
                     if (data[name] is not JsonArray list) data[name] = list = new JsonArray();
                     list.Add(row);
                     File.WriteAllText(path, data.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
+                    read = File.GetLastWriteTimeUtc(path);
                 }
             }
 
