@@ -1,14 +1,18 @@
 // Stand-in (stubs/): the few members of the outside dealer-portal framework that 008's RefreshController
 // uses (its base DmsCustomController, its page/menu attributes, grid paging and the lookup callback).
 // The framework is a host program that can't be had; this stand-in lets the controller run inside this
-// site: DmsCustomController is this site's BaseController (menu, theme, layout), and a lookup pages and
-// sorts the rows of the data source registered for its type (none is registered here, so it pages none).
+// site: DmsCustomController is this site's BaseController (menu, theme, layout), and a lookup filters, sorts and
+// pages the rows of its type that the stand-in reads from its data file (setting DmsPortal:DataFile, relative to
+// the content root: one JSON object with an array per lookup type, e.g. "MasterRequestView").
 using EVBERO.CommissionEngine.UI.Web.Controllers;
 using LP.BackendAPIs.Storage.DataContract.OT;
 using LPWeb;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 
 namespace LP.BackendAPIs.Storage.DataContract.OT
 {
@@ -30,10 +34,44 @@ namespace LPWeb
     /// <summary>A lookup of the portal: the rows of one data source, filtered by the source itself.</summary>
     public class PortalLookup
     {
-        /// <summary>Data sources by lookup type; the host program registers them.</summary>
-        public static readonly Dictionary<LookupType, Func<object, IEnumerable<object>>> Sources = new();
+        /// <summary>Data sources by lookup type: each turns the rows of its type in the data file into its row objects
+        /// and keeps those the filter asks for.</summary>
+        public static readonly Dictionary<LookupType, Func<JsonArray, object, IEnumerable<object>>> Sources = new()
+        {
+            [LookupType.MasterRequestView] = MasterRequest.Filter
+        };
 
         public LookupType Type { get; set; }
+        /// <summary>The stand-in's data file.</summary>
+        public string DataFile { get; set; }
+
+        public IEnumerable<object> Rows(object filter)
+        {
+            var data = File.Exists(DataFile) ? JsonNode.Parse(File.ReadAllText(DataFile)) as JsonObject : null;
+            return Sources.TryGetValue(Type, out var source) ? source(data?[Type.ToString()] as JsonArray ?? new JsonArray(), filter) : new List<object>();
+        }
+    }
+
+    /// <summary>A master request of the refresh page.</summary>
+    public class MasterRequest
+    {
+        public long ID { get; set; }
+        public string Name { get; set; }
+        public DateTime RequestDate { get; set; }
+        public bool IsSchedule { get; set; }
+        public string RequestedBy { get; set; }
+
+        /// <summary>The rows whose name holds the keyword (any case), requested within the dates (days, both ends
+        /// included) and scheduled as isSchedule says.</summary>
+        public static IEnumerable<object> Filter(JsonArray rows, object filter)
+        {
+            dynamic f = filter;
+            string keyword = f.searchKeyword;
+            DateTime? from = f.fromDate, to = f.toDate;
+            bool isSchedule = f.isSchedule;
+            return rows.Deserialize<List<MasterRequest>>().Where(r => (string.IsNullOrEmpty(keyword) || (r.Name ?? "").Contains(keyword, StringComparison.OrdinalIgnoreCase))
+                && (from == null || r.RequestDate.Date >= from.Value.Date) && (to == null || r.RequestDate.Date <= to.Value.Date) && r.IsSchedule == isSchedule);
+        }
     }
 
     /// <summary>Session helpers of the portal (imported by the controllers; no member is called).</summary>
@@ -50,7 +88,7 @@ namespace LPWeb.CommExportExtensions
         public static object Callback(this PortalLookup lookup, object filter, GridParameters paging, string sortColumn, bool ascending)
         {
             paging ??= new GridParameters();
-            var rows = PortalLookup.Sources.TryGetValue(lookup.Type, out var source) ? source(filter).ToList() : new List<object>();
+            var rows = lookup.Rows(filter).ToList();
             if (!string.IsNullOrEmpty(sortColumn))
             {
                 Func<object, object> key = r => r.GetType().GetProperty(sortColumn)?.GetValue(r);
@@ -85,7 +123,8 @@ namespace LPWeb.DMS.Controllers
 
         protected PortalLookup GetLookup(LookupType type)
         {
-            return new PortalLookup { Type = type };
+            var file = HttpContext.RequestServices.GetRequiredService<IConfiguration>()["DmsPortal:DataFile"] ?? "dmsportal-data.json";
+            return new PortalLookup { Type = type, DataFile = Path.Combine(Environment.ContentRootPath, file) };
         }
     }
 }

@@ -27,6 +27,11 @@ public sealed class PortalFixture : IAsyncLifetime
         Environment.SetEnvironmentVariable("PostpaidSchemaIDs", "5,6");
         Environment.SetEnvironmentVariable("TrapStatuses", "3");
         Environment.SetEnvironmentVariable("ExportTempFolder", Path.Combine(Path.GetTempPath(), "portal-tests-" + Guid.NewGuid().ToString("N")) + "/");
+        // the refresh page's master requests, in a data file of the portal-framework stand-in
+        var masterRequests = Path.Combine(Path.GetTempPath(), "portal-tests-dms-" + Guid.NewGuid().ToString("N") + ".json");
+        File.WriteAllText(masterRequests, "{\"MasterRequestView\":[{\"ID\":1,\"Name\":\"Refresh North\",\"RequestDate\":\"2024-02-01\"},{\"ID\":2,\"Name\":\"Refresh Capital\",\"RequestDate\":\"2024-02-10\"}," +
+            "{\"ID\":3,\"Name\":\"Refresh nightly\",\"RequestDate\":\"2024-02-12\",\"IsSchedule\":true},{\"ID\":4,\"Name\":\"Refresh South\",\"RequestDate\":\"2024-03-05\"},{\"ID\":5,\"Name\":\"Other\",\"RequestDate\":\"2024-02-05\"}]}");
+        Environment.SetEnvironmentVariable("DmsPortal__DataFile", masterRequests);
         Backend = new FakeBackend(BackendRoot);
         foreach (var lookup in new[] { "GetAreas", "GetRegions", "GetAllSchemas" })
             Backend.Answers[lookup] = "[{\"Id\":1,\"Name\":\"North_Zone\"}]";
@@ -321,10 +326,21 @@ public partial class PortalTests : IClassFixture<PortalFixture>
     }
 
     [Fact]
-    public async Task RefreshListAnswersAGridPage()
+    public async Task RefreshListFiltersSortsAndPagesTheStandInsMasterRequests()
     {
-        var page = JToken.Parse(await client.GetStringAsync("/Refresh/MasterRequestList?page=1&rows=10&searchKeyword=x"));
-        Assert.Equal((1, 0), ((int)page["page"], (int)page["records"]));
+        var page = JToken.Parse(await client.GetStringAsync("/Refresh/MasterRequestList?page=2&rows=1&searchKeyword=REFRESH&fromDate=2024-02-01&toDate=2024-02-28&isSchedule=false&sortColumn=Name&ascending=false"));
+        Assert.Equal((2, 2, 2), ((int)page["page"], (int)page["records"], (int)page["total"]));
+        Assert.Equal("Refresh Capital", (string)page["rows"].Single()["Name"]);
+        page = JToken.Parse(await client.GetStringAsync("/Refresh/MasterRequestList?page=1&rows=10&isSchedule=true"));
+        Assert.Equal(3, (int)page["rows"].Single()["ID"]);
+    }
+
+    [Theory]
+    [InlineData("/CommissionPayout/Index")]
+    [InlineData("/CommissionPayout/CommissionResubmissionPayout")]
+    public async Task PayoutPagesSendTheBackendsAllAreaZero(string url)
+    {
+        Assert.Contains("<select id=\"area\"><option value=\"0\">All</option>", await client.GetStringAsync(url));
     }
 
     [Fact]
