@@ -173,6 +173,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
                     Id = item.id,
                     Name = item.name,
                     Code = item.channel_member_code,
+                    Address = item.address,
                     LanguagePreferenceIsEnglish = ((string.IsNullOrEmpty(item.preferred_lang_iso_code)) ? 1 : (item.preferred_lang_iso_code.ToLower().Contains("ar") ? 0 : 1)) != 0,
                     Parent = new RequesterParent
                     {

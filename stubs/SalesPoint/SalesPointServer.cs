@@ -98,45 +98,31 @@ namespace SalesPoint.StandIn
             return (!Bound(from, out var f) || d.Date > f) && (!Bound(to, out var t) || d.Date <= t);
         }
 
-        /// <summary>The data file: one JSON object of named arrays, rewritten whenever something is posted and read
-        /// again when it is changed on disk (e.g. a member marked with "payout_refusal" while the stand-in runs).</summary>
+        /// <summary>The data file: one JSON object of named arrays, rewritten whenever something is posted.</summary>
         sealed class DataStore
         {
             readonly string path;
-            JsonObject data;
-            DateTime read;
+            readonly JsonObject data;
             readonly object sync = new();
 
             public DataStore(string path)
             {
                 this.path = path;
-                Load();
-            }
-
-            void Load()
-            {
                 data = File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) as JsonObject ?? new JsonObject() : new JsonObject();
-                read = File.Exists(path) ? File.GetLastWriteTimeUtc(path) : default;
             }
 
             public List<JsonObject> Rows(string name)
             {
-                lock (sync)
-                {
-                    if (File.Exists(path) && File.GetLastWriteTimeUtc(path) != read) Load();
-                    return (data[name] as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
-                }
+                lock (sync) return (data[name] as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
             }
 
             public void Add(string name, JsonObject row)
             {
                 lock (sync)
                 {
-                    if (File.Exists(path) && File.GetLastWriteTimeUtc(path) != read) Load();
                     if (data[name] is not JsonArray list) data[name] = list = new JsonArray();
                     list.Add(row);
                     File.WriteAllText(path, data.ToJsonString(new JsonSerializerOptions { WriteIndented = true }));
-                    read = File.GetLastWriteTimeUtc(path);
                 }
             }
 

@@ -74,14 +74,16 @@ namespace EVBERO.Services.Tests
         }
 
         [Fact]
-        public async Task Payment_and_upgrade_data_managers_calculate_the_SalesPoint_records()
+        public async Task Data_managers_run_twice_store_and_calculate_each_SalesPoint_record_once()
         {
             var payment = await AddSchema(3, await Rules(3, "Total", 5));
             var upgrade = await AddSchema(5, await Rules(5, "NewPrice", 5));
             try
             {
-                await Post("/api/v1/CommissionDataManager/PaymentDataManager");
-                await Post("/api/v1/CommissionDataManager/UpgradeDataManger");
+                // the stand-in answers the records after date_from, the date of the last record a run stored
+                foreach (var action in new[] { "OrderDataManager", "PaymentDataManager", "UpgradeDataManger", "OrderDataManager", "PaymentDataManager", "UpgradeDataManger" })
+                    await Post("/api/v1/CommissionDataManager/" + action);
+                Assert.Equal(1L, await fx.Scalar("select count(*) from \"OrderHistories\" where \"OrderId\" = 'DM-O-1'"));
                 Assert.Equal("R2000 6 | R2000 5", await Results(payment.ID) + " | " + await Results(upgrade.ID));
             }
             finally { await Disable(payment.CycleID, upgrade.CycleID); }

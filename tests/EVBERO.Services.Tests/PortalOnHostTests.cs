@@ -95,37 +95,26 @@ namespace EVBERO.Services.Tests
             }
         }
 
-        /// <summary>Marks R3000 in the stand-in's data file (read again when changed) as refused with <paramref name="reason"/>, or unmarks it.</summary>
-        void MarkRefused(string reason)
-        {
-            var data = JsonNode.Parse(File.ReadAllText(fx.SalesPointData));
-            data["ChannelMembers"].AsArray().Single(m => (string)m["channel_member_code"] == "R3000")["payout_refusal"] = reason;
-            File.WriteAllText(fx.SalesPointData, data.ToJsonString());
-        }
-
         [Fact]
         public async Task Refused_payout_of_a_known_member_is_found_with_the_pages_all_area_and_resubmitted()
         {
-            const string reason = "Payout refused: the dealer's wallet is blocked.";
             await portal.Start(fx);
-            await Ok(fx.Client, Api + "AddUpgradeHistoryData", new[] { new { TransactionId = "RF-1", MSISDN = "96890000031", AccountId = "A31", NewPlanPrice = "40", DateTime = DateTime.Today.ToString("yyyy-MM-dd"), UserId = "R3000" } });
+            await Ok(fx.Client, Api + "AddUpgradeHistoryData", new[] { new { TransactionId = "RF-1", MSISDN = "96890000031", AccountId = "A31", NewPlanPrice = "40", DateTime = DateTime.Today.ToString("yyyy-MM-dd"), UserId = "R4000" } });
             var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.Upgrade, "refused payout");
-            MarkRefused(reason);
             try
             {
                 await Ok(fx.Client, Api + "ProcessOndemand", new[] { "RF-1" });
                 var payoutId = Convert.ToInt64(await fx.Scalar("select \"PayoutTransactionID\" from \"EvaluationResult\" where \"TransactionId\" = 'RF-1'"));
                 // the failed-payout page's search with a dealer and "All" for the rest
-                var filter = new { dealer = "R3000", distributor = "", area = "0", regionID = 0, segmentId = 0, requesterId = 0 };
+                var filter = new { dealer = "R4000", distributor = "", area = "0", regionID = 0, segmentId = 0, requesterId = 0 };
                 var row = JArray.Parse(await Ok(portal.Client, "/CommissionPayout/GetFailedPayoutCommissions", filter)).Single(f => (long)f["PayoutTransactionID"] == payoutId);
-                Assert.Equal(reason, (string)row["Message"]);
+                Assert.Equal(ServicesFixture.RefusalReason, (string)row["Message"]);
 
                 await Ok(portal.Client, "/CommissionPayout/ResubmitPayoutCommission", new { payoutTransactionID = payoutId });
                 Assert.Equal((int)PaymentStatusEnum.Payment_In_progress, await fx.Scalar($"select \"PaymentStatusId\" from \"PayoutTransaction\" where \"ID\" = {payoutId}"));
             }
             finally
             {
-                MarkRefused(null);
                 await fx.Scalar($"update \"Cycle\" set \"IsEnabled\" = false where \"ID\" = {cycle.ID}");
                 await fx.Scalar($"update \"EvaluationResult\" set \"CreationDate\" = \"CreationDate\" - interval '40 days' where \"CycleID\" = {cycle.ID}");
             }

@@ -20,6 +20,7 @@ namespace EVBERO.Services.Tests
     public sealed class ServicesFixture : IAsyncLifetime
     {
         public const string ApiKey = "svc-test-key";
+        public const string RefusalReason = "Payout refused: the dealer's wallet is blocked.";
         public string BaseUrl { get; } = "http://127.0.0.1:5185";
         public string SalesPointData { get; } = Path.Combine(Path.GetTempPath(), "ce_svc_salespoint_" + Guid.NewGuid().ToString("N") + ".json");
         public string ConnectionString { get; private set; }
@@ -57,10 +58,15 @@ namespace EVBERO.Services.Tests
                 {
                     new { id = 2, name = "Retail Dealer", channel_member_code = "R2000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
                           parent = new { id = 1, lp_hierarchy_type = "Distributor", channel_member_code = "D1000", name = "Main Distributor" },
-                          Commission_Criteria = new[] { new { id = 1, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } },
+                          Commission_Criteria = new[] { new { id = 1, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 },
+                              new { id = 3, commission_schema_code = "POST", commission_schema_name = "Postpaid", commission_target = 5 } } },
                     new { id = 3, name = "Second Dealer", channel_member_code = "R3000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
                           parent = new { id = 1, lp_hierarchy_type = "Distributor", channel_member_code = "D1000", name = "Main Distributor" },
-                          Commission_Criteria = new[] { new { id = 2, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } }
+                          Commission_Criteria = new[] { new { id = 2, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } },
+                    // a known member whose payouts SalesPoint refuses
+                    new { id = 4, name = "Blocked Dealer", channel_member_code = "R4000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
+                          parent = new { id = 1, lp_hierarchy_type = "Distributor", channel_member_code = "D1000", name = "Main Distributor" }, payout_refusal = RefusalReason,
+                          Commission_Criteria = new[] { new { id = 4, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } }
                 },
                 Regions = new[] { new { id = 1, name = "Capital" } },
                 Areas = new[] { new { id = 1, name = "North" } },

@@ -8,6 +8,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations.Models.Response
         public int id { get; set; }
         public string name { get; set; }
         public string channel_member_code { get; set; }
+        public string address { get; set; }
         public string preferred_lang_iso_code { get; set; }
         public string lp_hierarchy_type { get; set; }
         public string lp_hierarchy_type_id { get; set; }
