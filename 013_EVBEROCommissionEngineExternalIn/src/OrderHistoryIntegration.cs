@@ -14,7 +14,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
         public static async Task<List<Dictionary<string, string>>> GetNewOrderss(IUnitOfWork unitOfWorkkw, DateTime? datefrom, DateTime dateto)
         {
             List<OrderHistoryDto> ordesData = await GetOrderHistoriesByRangeDate(unitOfWorkkw, datefrom, dateto);
-            ordesData = ordesData.OrderBy(x => x.StartDate).ToList();
+            ordesData = ordesData.OrderBy(x => DateTime.TryParseExact(x.StartDate, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date) ? date : DateTime.MinValue).ToList();
             List<Dictionary<string, string>> listParameters = new List<Dictionary<string, string>>();
             foreach (OrderHistoryDto order in ordesData)
             {

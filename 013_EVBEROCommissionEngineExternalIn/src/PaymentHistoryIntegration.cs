@@ -15,7 +15,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
         public static async Task<List<Dictionary<string, string>>> GetNewPaymentss(IUnitOfWork unitOfWorkkw, DateTime? datefrom, DateTime dateto)
         {
             List<PaymentHistoryDto> ordesData = await GetPaymentHistoriesByRangeDate(unitOfWorkkw, datefrom, dateto);
-            ordesData = ordesData.OrderBy(x => x.PaymentDate).ToList();
+            ordesData = ordesData.OrderBy(x => DateTime.TryParseExact(x.PaymentDate, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date) ? date : DateTime.MinValue).ToList();
             List<Dictionary<string, string>> listParameters = new List<Dictionary<string, string>>();
             foreach (PaymentHistoryDto Payment in ordesData)
             {

@@ -14,7 +14,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
         public static async Task<List<Dictionary<string, string>>> GetNewUpgrades(IUnitOfWork unitOfWorkkw, DateTime? datefrom, DateTime dateto)
         {
             List<UpgradeHistoryDto> upgradesData = await GetUpgradeHistoriesByRangeDate(unitOfWorkkw, datefrom, dateto);
-            upgradesData = upgradesData.OrderBy(x => x.UpgradeDate).ToList();
+            upgradesData = upgradesData.OrderBy(x => DateTime.TryParseExact(x.UpgradeDate, "dd.MM.yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date) ? date : DateTime.MinValue).ToList();
             return ConvertObjectsToDictionaryList(unitOfWorkkw, upgradesData);
         }
 

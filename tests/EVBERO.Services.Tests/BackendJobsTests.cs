@@ -84,9 +84,10 @@ namespace EVBERO.Services.Tests
             await PaidScenario();
             var day = DateTime.Today.ToString("yyyy-MM-dd");
             var cycles = await Get($"GetCommissionCycles?dateFrom={day}&dateTo={day}&area=0");
-            var summary = cycles.SelectTokens("$..Summaries[*]").Single(s => (string)s["Code"] == "R2000");
+            var prepaid = cycles.First(c => (string)c["Name"] == "Prepaid on demand");
+            var summary = prepaid.SelectTokens("$..Summaries[*]").Single(s => (string)s["Code"] == "R2000");
             Assert.Equal("5.000", (string)summary["Total Commisssion Amount"]);
-            var cycleTransaction = (long)cycles.First(c => (string)c["Name"] == "Prepaid on demand")["CommissionCycleId"];
+            var cycleTransaction = (long)prepaid["CommissionCycleId"];
             var schemas = await Get($"GetAllSchemasPerCommissionCycle?commissionCycleId={cycleTransaction}&distributionChannelId=0&dealerCode=R2000&includeNonAchived=false");
             Assert.Equal("5.000", (string)schemas.Single()["Total"]);
             var schemaTransaction = (long)schemas.Single()["CommissionCycleTransactionId"];

@@ -1,9 +1,11 @@
-// Issue 13: order, payment and upgrade records are calculated by the history plug-ins of specifications 3–5, with rule sets
-// made by the host's rule builder (/RuleBuilder/GenerateResult). (The daily job over spec 7: tests/EVBERO.Calculator.Tests.)
+// Issue 13: order, payment and upgrade records are calculated by the history plug-ins of specifications 3–5 (and, by the host's
+// daily job, 7), with rule sets made by the host's rule builder (/RuleBuilder/GenerateResult).
 using System.Text;
 using EVBERO.CommissionEngine.Common.DataContract;
 using EVBERO.CommissionEngine.Core.Domain;
 using EVBERO.CommissionEngine.Core.Persistence;
+using Hangfire;
+using Hangfire.PostgreSql;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -31,8 +33,8 @@ namespace EVBERO.Services.Tests
             return (string)JObject.Parse(await response.Content.ReadAsStringAsync())["resultData"]["ruleSetXml"];
         }
 
-        /// <summary>An on-demand cycle with one schema on specification <paramref name="specId"/> and one element.</summary>
-        async Task<Schema> AddSchema(long specId, string rules)
+        /// <summary>An on-demand cycle with one schema on specification <paramref name="specId"/> and one element (or as <paramref name="setup"/> sets them).</summary>
+        async Task<Schema> AddSchema(long specId, string rules, Action<Schema> setup = null)
         {
             using var scope = fx.Provider.CreateScope();
             var ctx = scope.ServiceProvider.GetRequiredService<CommissionContext>();
@@ -40,6 +42,7 @@ namespace EVBERO.Services.Tests
                 CreationDate = DateTime.Now, UpdatedDate = DateTime.Now, ChannelMemberType = "2", ChannelMemberSalesType = "2" };
             var schema = new Schema { Name = cycle.Name, Active = true, Cycle = cycle, CalculationSpecificationID = specId, Query = "", CommissionMerited = "dealer", BrandId = 1,
                 Elements = new List<Element> { new Element { Name = "half", Weight = 1, MaxWeight = "0", RulesQueries = "[]", Rules = rules } } };
+            setup?.Invoke(schema);
             ctx.Add(schema);
             await ctx.SaveChangesAsync();
             return schema;
@@ -69,6 +72,8 @@ namespace EVBERO.Services.Tests
                 foreach (var (dealer, price) in new[] { ("H2000", "30"), ("H3000", "50"), ("H3000", "10") })
                     Assert.True((bool)JArray.Parse(await Post("/api/v1/Commission/AddCommissionData?_instantCommissionType=OrderHistory", Order(dealer, price))).Single()["isSuccess"]);
                 Assert.Equal("H2000 15|H3000 25", await Results(schema.ID));
+                // each result carries its cycle and the schema transaction row that ending the transaction wrote
+                Assert.Equal(2L, await fx.Scalar($"select count(*) from \"EvaluationResult\" e join \"CycleTransactionSchema\" s on s.\"ID\" = e.\"CycleTransactionSchemasId\" and s.\"CycleTransactionID\" = e.\"CycleTransactionsId\" where e.\"SchemaID\" = {schema.ID} and e.\"CycleID\" = {schema.CycleID}"));
             }
             finally { await Disable(schema.CycleID); }
         }
@@ -83,10 +88,35 @@ namespace EVBERO.Services.Tests
                 // the stand-in answers the records after date_from, the date of the last record a run stored
                 foreach (var action in new[] { "OrderDataManager", "PaymentDataManager", "UpgradeDataManger", "OrderDataManager", "PaymentDataManager", "UpgradeDataManger" })
                     await Post("/api/v1/CommissionDataManager/" + action);
-                Assert.Equal(1L, await fx.Scalar("select count(*) from \"OrderHistories\" where \"OrderId\" = 'DM-O-1'"));
+                Assert.Equal("DM-O-1 1|DM-O-2 1|DM-O-3 1", await fx.Scalar("select string_agg(concat(\"OrderId\", ' ', n), '|' order by \"OrderId\") from (select \"OrderId\", count(*) n from \"OrderHistories\" where \"OrderId\" like 'DM-O-%' group by 1) o"));
                 Assert.Equal("R2000 6 | R2000 5", await Results(payment.ID) + " | " + await Results(upgrade.ID));
             }
             finally { await Disable(payment.CycleID, upgrade.CycleID); }
+        }
+
+        [Fact]
+        public async Task Daily_job_results_of_the_dealers_named_for_the_schema_are_listed_and_paid_on_approval()
+        {
+            // a due Daily cycle with a spec-7 schema that S5000 and S6000 name in their criteria; R3000's criteria name another schema
+            var schema = await AddSchema(7, await Rules(7, "PlanPrice", 25), s => { s.ID = ServicesFixture.NamedSchemaId; s.Cycle.CycleTypeId = (long)TypeOfCycle.Scheduled; s.Cycle.LastRunDate = DateTime.Now.AddDays(-2); });
+            try
+            {
+                foreach (var (dealer, price) in new[] { ("S5000", "30"), ("S6000", "50"), ("R3000", "40") })
+                    await Post("/api/v1/Commission/AddCommissionData?_instantCommissionType=OrderHistory", Order(dealer, price));
+                GlobalConfiguration.Configuration.UsePostgreSqlStorage(o => o.UseNpgsqlConnection(fx.ConnectionString));
+                new RecurringJobManager().Trigger("DailyCommissionPrepare");
+                for (int i = 0; i < 120 && (long)await fx.Scalar($"select count(*) from \"CycleTransaction\" where \"CycleID\" = {schema.CycleID} and \"IsCompleted\"") == 0; i++)
+                    await Task.Delay(500);
+
+                var day = DateTime.Today.ToString("yyyy-MM-dd");
+                var listed = JToken.Parse(await (await fx.Client.GetAsync($"/api/v1/CommissionBackEnd/GetCommissionCycles?dateFrom={day}&dateTo={day}&area=0&approvalStatus=0&schemaIdFilter={schema.ID}")).Content.ReadAsStringAsync())
+                    .SelectTokens("$..commissionSchemas[*]").Single();
+                Assert.Equal("S5000 15.000|S6000 25.000", string.Join("|", listed["summaries"].Select(d => $"{d["code"]} {d["Total Commisssion Amount"]}")));
+                Assert.Contains("\"isSuccess\":true", await Post($"/api/v1/CommissionBackEnd/ApproveCycleTransactionSchema?commissionTransactionId={listed["commissionCycleTransactionId"]}&schemaId={schema.ID}&approvedBy=test&includeNonAchived=false"));
+                Assert.Equal($"S5000 15 {(int)PaymentStatusEnum.Payment_Transfered_Successfully}|S6000 25 {(int)PaymentStatusEnum.Payment_Transfered_Successfully}",
+                    await fx.Scalar($"select string_agg(concat(\"DealerCode\", ' ', \"Amount\", ' ', \"PaymentStatusId\"), '|' order by \"DealerCode\") from \"PayoutTransaction\" where \"CycleID\" = {schema.CycleID}"));
+            }
+            finally { await Disable(schema.CycleID); }
         }
 
         [Fact]

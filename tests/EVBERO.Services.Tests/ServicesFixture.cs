@@ -21,6 +21,8 @@ namespace EVBERO.Services.Tests
     {
         public const string ApiKey = "svc-test-key";
         public const string RefusalReason = "Payout refused: the dealer's wallet is blocked.";
+        /// <summary>The id of the schema that members S5000 and S6000 name in their criteria (HistoryCalculationTests' daily job).</summary>
+        public const long NamedSchemaId = 7001;
         public string BaseUrl { get; } = "http://127.0.0.1:5185";
         public string SalesPointData { get; } = Path.Combine(Path.GetTempPath(), "ce_svc_salespoint_" + Guid.NewGuid().ToString("N") + ".json");
         public string ConnectionString { get; private set; }
@@ -66,13 +68,19 @@ namespace EVBERO.Services.Tests
                     // a known member whose payouts SalesPoint refuses
                     new { id = 4, name = "Blocked Dealer", channel_member_code = "R4000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
                           parent = new { id = 1, lp_hierarchy_type = "Distributor", channel_member_code = "D1000", name = "Main Distributor" }, payout_refusal = RefusalReason,
-                          Commission_Criteria = new[] { new { id = 4, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } }
+                          Commission_Criteria = new[] { new { id = 4, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } },
+                    new { id = 5, name = "Named Dealer", channel_member_code = "S5000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
+                          Commission_Criteria = new[] { new { id = 5, commission_schema_code = NamedSchemaId.ToString(), commission_schema_name = "Orders", commission_target = 1 } } },
+                    new { id = 6, name = "Other Named Dealer", channel_member_code = "S6000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
+                          Commission_Criteria = new[] { new { id = 6, commission_schema_code = NamedSchemaId.ToString(), commission_schema_name = "Orders", commission_target = 1 } } }
                 },
                 Regions = new[] { new { id = 1, name = "Capital" } },
                 Areas = new[] { new { id = 1, name = "North" } },
                 ChannelMemberClasses = new[] { new { id = 2, name = "Dealer" } },
-                // one row of each history the data managers fetch (ExtensionJobsTests)
-                OrderHistory = new[] { new { orderId = "DM-O-1", contractId = "C-1", DealerCode = "R2000", serviceType = "Postpaid", startDate = DateTime.Today.ToString("dd.MM.yyyy"), price = 25.5, soldToParty = "100200" } },
+                // one row of each history the data managers fetch (ExtensionJobsTests); orders of two months besides, whose
+                // "dd.MM.yyyy" texts sort apart from their dates (HistoryCalculationTests)
+                OrderHistory = new[] { DateTime.Today, MonthStart.AddDays(-1), MonthStart }.Select((date, i) => new { orderId = "DM-O-" + (i + 1), contractId = "C-1", DealerCode = "R2000",
+                    serviceType = "Postpaid", startDate = date.ToString("dd.MM.yyyy"), price = 25.5, soldToParty = "100200" }),
                 BillPaymentHistory = new[] { new { activationId = "A-1", date = DateTime.Today.ToString("dd.MM.yyyy"), paymentId = "DM-P-1", DealerCode = "R2000", total = "12.000" } },
                 UpgradeHistory = new[] { new { transactionId = "DM-U-1", msisdn = "96890000001", accountId = "100200", oldPlanCode = "B1", newPlanCode = "P1", newPlanPrice = 10, date = DateTime.Today.ToString("dd.MM.yyyy"), DealerCode = "R2000" } },
             }));
@@ -108,6 +116,8 @@ namespace EVBERO.Services.Tests
                 await Task.Delay(500);
             }
         }
+
+        static DateTime MonthStart => new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
 
         static string HostFolder()
         {

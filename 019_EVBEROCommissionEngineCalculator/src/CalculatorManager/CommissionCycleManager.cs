@@ -144,6 +144,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                 return false;
             }
 
+            var transactionSchemas = new List<CycleTransactionSchema>();
             foreach (var result in evalResultsSchemas)
             {
                 var commCycleTransaction_Schema = new CycleTransactionSchema()
@@ -156,13 +157,29 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                 };
 
                 await unitOfWork.CycleTransactionSchemas.AddAsync(commCycleTransaction_Schema);
+                transactionSchemas.Add(commCycleTransaction_Schema);
             }
 
             commCycleTransaction.EndDate = DateTime.Now;
             commCycleTransaction.IsCompleted = true;
 
+            await NameResults(unitOfWork, commCycleTransaction, transactionSchemas);
             await unitOfWork.CompleteAsync();
             return true;
+        }
+
+        /// <summary>
+        /// The transaction's results carry their cycle, their cycle transaction (also as CycleTransactionsId) and the schema transaction row
+        /// of their schema, the names the backend lists, approves and pays them by.
+        /// </summary>
+        public static async Task NameResults(IUnitOfWork unitOfWork, CycleTransaction commCycleTransaction, List<CycleTransactionSchema> transactionSchemas)
+        {
+            foreach (var evaluation in await unitOfWork.EvaluationResults.ListAllAsync(er => er.CycleTransactionID == commCycleTransaction.ID))
+            {
+                evaluation.CycleID = commCycleTransaction.CycleID;
+                evaluation.CycleTransactionsId = commCycleTransaction.ID;
+                evaluation.CycleTransactionSchemasId = transactionSchemas.First(s => s.SchemaID == evaluation.SchemaID).ID;
+            }
         }
 
     }

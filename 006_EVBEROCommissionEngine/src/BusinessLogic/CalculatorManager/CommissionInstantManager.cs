@@ -405,6 +405,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
             int op = 0;
             CycleTransaction commCycleTransaction = unitOfWork.CycleTransactions.SingleCycle(commissionCycleTransactionID);
             List<CycleTransactionSchema> commCycleTransaction_SchemaResults = unitOfWork.EvaluationResults.evalResultsSchemas(commissionCycleTransactionID);
+            var transactionSchemas = new List<CycleTransactionSchema>();
 
             foreach (CycleTransactionSchema result in commCycleTransaction_SchemaResults)
             {
@@ -427,6 +428,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                     Total = result.Total
                 };
                 await unitOfWork.CycleTransactionSchemas.AddAsync(commCycleTransaction_Schema);
+                transactionSchemas.Add(commCycleTransaction_Schema);
             }
 
             commCycleTransaction.EndDate = DateTime.Now;
@@ -434,7 +436,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
 
 
 
-
+            await CommissionCycleManager.NameResults(unitOfWork, commCycleTransaction, transactionSchemas);
             await unitOfWork.CompleteAsync();
             return op;
         }

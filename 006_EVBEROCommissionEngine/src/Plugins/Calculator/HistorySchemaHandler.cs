@@ -116,7 +116,7 @@ namespace EVBERO.CommissionEngine.Plugins.Calculator
         public override System.Workflow.Activities.Rules.RuleValidation GetRuleValidation() => new System.Workflow.Activities.Rules.RuleValidation(typeof(TData));
     }
 
-    /// <summary>A scheduled history plug-in: the records whose achieved event of the history's type falls in the cycle's period, each for its dealer.</summary>
+    /// <summary>A scheduled history plug-in: the records whose achieved event of the history's type falls in the cycle's period, each for its dealer, when that dealer is one of the schema's valid channels.</summary>
     public abstract class ScheduledHistorySchemaHandler<TRecord, TData> : ScheduledSchemaHandler where TData : BaseCommissionData
     {
         readonly string eventCode;
@@ -134,7 +134,7 @@ namespace EVBERO.CommissionEngine.Plugins.Calculator
             var events = await unitOfWork.AchievedEvents.ListAllAsync(p => p.EventType.Code == eventCode && p.EventDate >= startDate && p.EventDate < endDate);
             var results = new List<EvaluationResult>();
             foreach (long masterDatumID in events.Select(p => p.MasterDatumID).Distinct())
-                foreach (var data in await HistoryRecords.Read(this, eventCode, masterDatumID, toData, unitOfWork))
+                foreach (var data in (await HistoryRecords.Read(this, eventCode, masterDatumID, toData, unitOfWork)).Where(d => validChannels.Any(c => c.Code == d.ComissionMerited)))
                     results.AddRange(HistoryRecords.Evaluate(this, data, commissionCycleId, unitOfWork));
             return results;
         }
