@@ -452,7 +452,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                 {
                     if (properties[i].PropertyType == typeof(Dictionary<string, EvaluatedElementDetails>))
                     {
-                        var val = (Dictionary<string, EvaluatedElementDetails>)properties[i].GetValue(data[0]);
+                        var val = data.SelectMany(d => (Dictionary<string, EvaluatedElementDetails>)properties[i].GetValue(d)).DistinctBy(e => e.Key).ToDictionary(e => e.Key, e => e.Value);
                         if (val.All(e => e.Value.Order == 0))
                         {
                             val = val.OrderBy(e => e.Value.ElementName).ToDictionary(e => e.Key, e => e.Value);

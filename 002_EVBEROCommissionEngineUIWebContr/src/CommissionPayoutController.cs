@@ -203,15 +203,15 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             var commisisonPayouts = await RESTAPIWrapper.Call<List<FailedPayoutCommissionReport>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetFailedPayoutCommissions", GetAuthorization(), apiParams, null, RESTAPIWrapper.RESTType.GET, GetAuthorizationKey(), "Basic");
             var listToExport = commisisonPayouts.Select(p => new
             {
-                Dealer = p.Dealer,
-                DistributionChannel = p.DistributionChannel,
-                GrossAmount = p.GrossAmount,
-                Amount = p.Amount,
+                Dealer = p.DealerCode,
+                DistributionChannel = p.Distributor,
+                GrossAmount = p.NetSales,
+                Amount = p.Commission,
                 Schema = p.Schema,
                 Cycle = p.Cycle,
-                CycleDate = p.CycleDate,
-                Reason = p.Reason,
-                ReasonDetails = p.ReasonDetails
+                CycleDate = p.DateTime,
+                Reason = p.Message,
+                Reason_Details = p.ReasonDetails
             }).ToList();
             object[] objectToExport = listToExport.ToArray();
             byte[] dummyBytes = ExportToExcelDummy(objectToExport, "Failed Payout Commissions");

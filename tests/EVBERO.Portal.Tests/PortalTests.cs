@@ -257,17 +257,17 @@ public partial class PortalTests : IClassFixture<PortalFixture>
     }
 
     [Fact]
-    public async Task SimPackExportHasAColumnPerElementAndARowLackingOneKeepsItsColumns()
+    public async Task SimPackExportHasAColumnPerElementOfAnyRowAndARowLackingOneKeepsItsColumns()
     {
-        fx.Backend.Answers["GetCommissionSimsPack"] = "[{\"MSISDN\":\"96891234567\",\"ElementAmounts\":{\"Bonus\":{\"Amount\":2.5,\"Order\":1},\"Extra\":{\"Amount\":1,\"Order\":2}}}," +
-            "{\"MSISDN\":\"96891234568\",\"ElementAmounts\":{\"Extra\":{\"Amount\":4,\"Order\":2}}}]";
+        fx.Backend.Answers["GetCommissionSimsPack"] = "[{\"MSISDN\":\"96891234568\",\"ElementAmounts\":{\"Extra\":{\"Amount\":4,\"Order\":2}}}," +
+            "{\"MSISDN\":\"96891234567\",\"ElementAmounts\":{\"Bonus\":{\"Amount\":2.5,\"Order\":1},\"Extra\":{\"Amount\":1,\"Order\":2}}}]";
         var sheet = (await ExportAndDownload("Commission", "ExportCommissionSimsPack", new { commissionCycleTransactionId = 7, schemaId = 2, dealerCode = "D1" })).GetSheetAt(0);
         var header = sheet.GetRow(0).Cells.Select(c => c.StringCellValue).ToList();
         Assert.Contains("MSISDN", header);
-        Assert.Equal(2.5, sheet.GetRow(1).GetCell(header.IndexOf("Bonus")).NumericCellValue);
-        Assert.Null(sheet.GetRow(2).GetCell(header.IndexOf("Bonus")));
-        Assert.Equal(4, sheet.GetRow(2).GetCell(header.IndexOf("Extra")).NumericCellValue);
-        Assert.Equal(96891234568, sheet.GetRow(2).GetCell(header.IndexOf("MSISDN")).NumericCellValue);
+        Assert.Equal(2.5, sheet.GetRow(2).GetCell(header.IndexOf("Bonus")).NumericCellValue);
+        Assert.Null(sheet.GetRow(1).GetCell(header.IndexOf("Bonus")));
+        Assert.Equal(4, sheet.GetRow(1).GetCell(header.IndexOf("Extra")).NumericCellValue);
+        Assert.Equal(96891234568, sheet.GetRow(1).GetCell(header.IndexOf("MSISDN")).NumericCellValue);
     }
 
     [Fact]
@@ -287,9 +287,9 @@ public partial class PortalTests : IClassFixture<PortalFixture>
     [Fact]
     public async Task FailedPayoutsAreListedExportedAndResubmitted()
     {
-        fx.Backend.Answers["GetFailedPayoutCommissions"] = "[{\"Dealer\":\"D9\",\"Amount\":15.0,\"Reason\":\"Invalid account\"}]";
+        fx.Backend.Answers["GetFailedPayoutCommissions"] = "[{\"DealerCode\":\"D9\",\"Commission\":15.0,\"Message\":\"Invalid account\"}]";
         var rows = await Post("/CommissionPayout/GetFailedPayoutCommissions", new { dealer = "D9", requesterId = 2 });
-        Assert.Equal("Invalid account", (string)rows[0]["Reason"]);
+        Assert.Equal("Invalid account", (string)rows[0]["Message"]);
         var sheet = (await ExportAndDownload("CommissionPayout", "ExportFailedPayoutCommissions", new { dealer = "D9" })).GetSheetAt(0);
         Assert.Equal("D9", sheet.GetRow(1).GetCell(0).StringCellValue);
         fx.Backend.Answers["ResubmitPayoutCommission"] = "{}";

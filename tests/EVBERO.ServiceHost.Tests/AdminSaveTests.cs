@@ -1,4 +1,4 @@
-// Issue 15 (5-8): the admin web's suspension save and cycle read, and a schema saved back from its listed model.
+// Issue 15 (5-8): the admin web's suspension save and cycle read, and a schema saved back from its listed model; issue 21: a schema added to a cycle.
 using System.Net;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -52,6 +52,16 @@ namespace EVBERO.ServiceHost.Tests
             Assert.True((bool)answer["isSuccess"], answer.ToString());
             Assert.Equal("Dealer", await _host.Scalar("select \"CommissionMerited\" " + where));
             Assert.Equal("drms.lp_notification_order_history", await _host.Scalar("select \"NotificationID\" " + where));
+        }
+
+        [Fact]
+        public async Task Schema_added_to_a_cycle_keeps_its_notification()
+        {
+            long cycleId = await AddCycle("Schema added");
+            var answer = JObject.Parse(await Api("AddSchema", "{\"CommissionCycleID\": " + cycleId + ", \"Name\": \"Added\", \"ForeignName\": \"Added\", \"CalculationSpecificationID\": 1, " +
+                "\"NotificationId\": \"drms.lp_notification_payment_history\", \"CommissionElements\": [{\"Name\": \"E\", \"ForeignName\": \"E\", \"RulesQueries\": \"[]\"}]}"));
+            Assert.True((bool)answer["isSuccess"], answer.ToString());
+            Assert.Equal("drms.lp_notification_payment_history", await _host.Scalar($"select \"NotificationID\" from \"Schema\" where \"CycleID\" = {cycleId} and \"Name\" = 'Added'"));
         }
 
         [Fact]

@@ -6,6 +6,7 @@ using EVBERO.CommissionEngine.Common.DataContract;
 using EVBERO.CommissionEngine.Core.Domain;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using NPOI.XSSF.UserModel;
 using Xunit;
 
 namespace EVBERO.Services.Tests
@@ -96,7 +97,7 @@ namespace EVBERO.Services.Tests
         }
 
         [Fact]
-        public async Task Refused_payout_of_a_known_member_is_found_with_the_pages_all_area_and_resubmitted()
+        public async Task Refused_payout_made_today_is_found_and_exported_with_the_pages_defaults_and_resubmitted()
         {
             await portal.Start(fx);
             await Ok(fx.Client, Api + "AddUpgradeHistoryData", new[] { new { TransactionId = "RF-1", MSISDN = "96890000031", AccountId = "A31", NewPlanPrice = "40", DateTime = DateTime.Today.ToString("yyyy-MM-dd"), UserId = "R4000" } });
@@ -105,10 +106,16 @@ namespace EVBERO.Services.Tests
             {
                 await Ok(fx.Client, Api + "ProcessOndemand", new[] { "RF-1" });
                 var payoutId = Convert.ToInt64(await fx.Scalar("select \"PayoutTransactionID\" from \"EvaluationResult\" where \"TransactionId\" = 'RF-1'"));
-                // the failed-payout page's search with a dealer and "All" for the rest
-                var filter = new { dealer = "R4000", distributor = "", area = "0", regionID = 0, segmentId = 0, requesterId = 0 };
+                // the failed-payout page's search with its defaults ("All", no dealer) and today as its "to" date
+                var filter = new { dateTo = DateTime.Today.ToString("dd/MM/yyyy"), dealer = "", distributor = "", area = "0", regionID = 0, segmentId = 0, requesterId = 0 };
                 var row = JArray.Parse(await Ok(portal.Client, "/CommissionPayout/GetFailedPayoutCommissions", filter)).Single(f => (long)f["PayoutTransactionID"] == payoutId);
                 Assert.Equal(ServicesFixture.RefusalReason, (string)row["Message"]);
+                var response = await portal.Client.PostAsync("/CommissionPayout/ExportFailedPayoutCommissions", new StringContent(JsonConvert.SerializeObject(filter), System.Text.Encoding.UTF8, "application/json"));
+                var sheet = new XSSFWorkbook(await response.Content.ReadAsStreamAsync()).GetSheetAt(0);
+                var header = sheet.GetRow(0).Cells.Select(c => c.StringCellValue).ToList();
+                Assert.DoesNotContain("", header);
+                var line = Enumerable.Range(1, sheet.LastRowNum).Select(sheet.GetRow).Single(r => r.GetCell(header.IndexOf("Release Reason")).StringCellValue == ServicesFixture.RefusalReason);
+                Assert.Equal(("R4000", (double)row["Commission"]), (line.GetCell(header.IndexOf("Dealer")).StringCellValue, line.GetCell(header.IndexOf("Amount")).NumericCellValue));
 
                 await Ok(portal.Client, "/CommissionPayout/ResubmitPayoutCommission", new { payoutTransactionID = payoutId });
                 Assert.Equal((int)PaymentStatusEnum.Payment_In_progress, await fx.Scalar($"select \"PaymentStatusId\" from \"PayoutTransaction\" where \"ID\" = {payoutId}"));

@@ -452,6 +452,7 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                     ID = oSchema.ID,
                     Name = oSchema.Name,
                     Query = oSchema.Query,
+                    NotificationID = oSchema.NotificationId,
                     ApplicableFrom = oSchema.ApplicableFrom,
                     ApplicableTo = oSchema.ApplicableTo,
                     CreatedBy = "User.Identity.Name",

@@ -453,8 +453,10 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             
             try
             {
-
-                var dealerList = (await LopkupsIntegration.GetRequesterDetailsWithFilter(dealer, distributor??null, area??null, regionId, segmentId)).ToList();
+                if (dateTo.HasValue)
+                    dateTo = dateTo.Value.AddDays(1).AddMilliseconds(-1);
+                var hasDealercriteria = !string.IsNullOrWhiteSpace(dealer) || !string.IsNullOrWhiteSpace(distributor) || (area != null && area != "0") || regionId > 0 || segmentId > 0;
+                var dealerList = hasDealercriteria ? (await LopkupsIntegration.GetRequesterDetailsWithFilter(dealer, distributor??null, area??null, regionId, segmentId)).ToList() : new List<RequesterDto>();
                 //Get distributor HASH
                 var distributorList = (await LopkupsIntegration.GetChannelMemberClass())?.Where(c => String.IsNullOrEmpty(distributor)==false && c.Name.Equals(distributor, StringComparison.OrdinalIgnoreCase)==true)?.ToList();
 
@@ -507,7 +509,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 }
 
                 result = result
-                   .Where(item => ((dealerCodeList.IndexOf(item.DealerCode) != -1) &&
+                   .Where(item => ((!hasDealercriteria || dealerCodeList.IndexOf(item.DealerCode) != -1) &&
                                     (dateFrom.HasValue == false || item.DateTime >= dateFrom) &&
                                     (dateTo.HasValue == false || item.DateTime <= dateTo)
                                     )
