@@ -181,6 +181,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
                         Code = item.parent != null ? item.parent.channel_member_code : "",
                         Name = item.parent != null ? item.parent.name : ""
                     },
+                    DistributerId = item.parent?.id ?? 0,
                     IsDirect = item.is_direct,
                     HierarchyType = item.lp_hierarchy_type,
                     HierarchyTypeId = item.lp_hierarchy_type_id

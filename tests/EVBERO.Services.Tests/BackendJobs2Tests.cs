@@ -114,7 +114,7 @@ namespace EVBERO.Services.Tests
         public async Task Points_come_from_SalesPoint_codes_and_the_dummy_data()
         {
             var requested = JArray.Parse(await Ok(HttpMethod.Get, Api + "GetRequestedToRedeemPointsList"));
-            Assert.Equal(new[] { "R2000", "R3000", "R4000", "S5000", "S6000" }, requested.Select(r => (string)r["dealerCode"]));
+            Assert.Equal(new[] { "D1000", "R2000", "R3000", "R4000", "S5000", "S6000" }, requested.Select(r => (string)r["dealerCode"]));
             var points = JObject.Parse(await Ok(HttpMethod.Get, Api + "GetPointsInfo?dealerCode=R2000"));
             Assert.Equal(("PI1", 1), ((string)points["name"], (int)points["totalPoint"]));
             Assert.Equal("true", await Ok(HttpMethod.Post, Api + "SubmitPointRedemption?agent=test", new[] { new { DealerCode = "R2000", Quantity = 1 } }));

@@ -103,7 +103,7 @@ namespace EVBERO.Services.Tests
         {
             Assert.Equal("true", (await Send(HttpMethod.Post, "SyncChannelMembers?IsCommisisonElegeble=true")).ToString().ToLower());
             // the key is the criterion's id followed by the member's: criteria 1 and 3 of member 2, 2 of member 3, 4 of member 4, ...
-            Assert.Equal("12,23,32,44,55,66", await fx.Scalar("select string_agg(\"ID\"::text, ',' order by \"ID\") from \"ChannelMembersCriteria\""));
+            Assert.Equal("12,23,32,44,55,66,71", await fx.Scalar("select string_agg(\"ID\"::text, ',' order by \"ID\") from \"ChannelMembersCriteria\""));
         }
 
         [Fact]

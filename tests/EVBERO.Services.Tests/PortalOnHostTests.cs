@@ -110,6 +110,12 @@ namespace EVBERO.Services.Tests
                 var filter = new { dateTo = DateTime.Today.ToString("dd/MM/yyyy"), dealer = "", distributor = "", area = "0", regionID = 0, segmentId = 0, requesterId = 0 };
                 var row = JArray.Parse(await Ok(portal.Client, "/CommissionPayout/GetFailedPayoutCommissions", filter)).Single(f => (long)f["PayoutTransactionID"] == payoutId);
                 Assert.Equal(ServicesFixture.RefusalReason, (string)row["Message"]);
+                // with an area, the distributor criterion keeps that distributor's dealers; R2000 is nobody's distributor
+                var found = new List<bool>();
+                foreach (var distributor in new[] { "D1000", "R2000" })
+                    found.Add(JArray.Parse(await Ok(portal.Client, "/CommissionPayout/GetFailedPayoutCommissions", filter with { distributor = distributor, area = "South" }))
+                        .Any(f => (long)f["PayoutTransactionID"] == payoutId));
+                Assert.Equal(new[] { true, false }, found);
                 var response = await portal.Client.PostAsync("/CommissionPayout/ExportFailedPayoutCommissions", new StringContent(JsonConvert.SerializeObject(filter), System.Text.Encoding.UTF8, "application/json"));
                 var sheet = new XSSFWorkbook(await response.Content.ReadAsStreamAsync()).GetSheetAt(0);
                 var header = sheet.GetRow(0).Cells.Select(c => c.StringCellValue).ToList();

@@ -58,20 +58,22 @@ namespace EVBERO.Services.Tests
             {
                 ChannelMembers = new object[]
                 {
-                    new { id = 2, name = "Retail Dealer", channel_member_code = "R2000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
+                    new { id = 1, name = "Main Distributor", channel_member_code = "D1000", lp_hierarchy_type = "Distributor", lp_hierarchy_type_id = "1", is_direct = true,
+                          address = "North", Commission_Criteria = new[] { new { id = 7, commission_schema_code = "DIST", commission_schema_name = "Distribution", commission_target = 1 } } },
+                    new { id = 2, name = "Retail Dealer", channel_member_code = "R2000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true, address = "North",
                           parent = new { id = 1, lp_hierarchy_type = "Distributor", channel_member_code = "D1000", name = "Main Distributor" },
                           Commission_Criteria = new[] { new { id = 1, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 },
                               new { id = 3, commission_schema_code = "POST", commission_schema_name = "Postpaid", commission_target = 5 } } },
-                    new { id = 3, name = "Second Dealer", channel_member_code = "R3000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
+                    new { id = 3, name = "Second Dealer", channel_member_code = "R3000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true, address = "North",
                           parent = new { id = 1, lp_hierarchy_type = "Distributor", channel_member_code = "D1000", name = "Main Distributor" },
                           Commission_Criteria = new[] { new { id = 2, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } },
                     // a known member whose payouts SalesPoint refuses
-                    new { id = 4, name = "Blocked Dealer", channel_member_code = "R4000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
+                    new { id = 4, name = "Blocked Dealer", channel_member_code = "R4000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true, address = "South",
                           parent = new { id = 1, lp_hierarchy_type = "Distributor", channel_member_code = "D1000", name = "Main Distributor" }, payout_refusal = RefusalReason,
                           Commission_Criteria = new[] { new { id = 4, commission_schema_code = "PRE", commission_schema_name = "Prepaid", commission_target = 10 } } },
-                    new { id = 5, name = "Named Dealer", channel_member_code = "S5000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
+                    new { id = 5, name = "Named Dealer", channel_member_code = "S5000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true, address = "North",
                           Commission_Criteria = new[] { new { id = 5, commission_schema_code = NamedSchemaId.ToString(), commission_schema_name = "Orders", commission_target = 1 } } },
-                    new { id = 6, name = "Other Named Dealer", channel_member_code = "S6000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true,
+                    new { id = 6, name = "Other Named Dealer", channel_member_code = "S6000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true, address = "North",
                           Commission_Criteria = new[] { new { id = 6, commission_schema_code = NamedSchemaId.ToString(), commission_schema_name = "Orders", commission_target = 1 } } }
                 },
                 Regions = new[] { new { id = 1, name = "Capital" } },
