@@ -179,7 +179,8 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
                     {
                         ParentType = item.parent != null ? item.parent.lp_hierarchy_type : "",
                         Code = item.parent != null ? item.parent.channel_member_code : "",
-                        Name = item.parent != null ? item.parent.name : ""
+                        Name = item.parent != null ? item.parent.name : "",
+                        id = item.parent?.id
                     },
                     DistributerId = item.parent?.id ?? 0,
                     IsDirect = item.is_direct,

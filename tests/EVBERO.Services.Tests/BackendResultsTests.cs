@@ -76,6 +76,10 @@ namespace EVBERO.Services.Tests
             Assert.Equal((6.0, 6.0), (D(summary.Single(), "CalculatedAmount"), D(summary.Single(), "PayoutAmount")));
             var totals = await Send(HttpMethod.Get, $"GetTotalPayoutCommissionsByStatus?dateFrom={day}&dateTo={day}&area=0&regionID=0&segmentId=0&dealer=R3000&paymentStatus=0&requesterId=0&cycleFrequencyId=0");
             Assert.Equal(6.0, D(totals.Single(t => (int)t["paymentStatusID"] == (int)PaymentStatusEnum.Payment_Transfered_Successfully), "PayoutAmount"), 3);
+            // the report's Distributor column is the synced member's parent id (D1000 is member 1)
+            await Send(HttpMethod.Post, "SyncChannelMembers?IsCommisisonElegeble=true");
+            var payouts = await Send(HttpMethod.Get, $"GetPayoutCommissions?dateFrom={day}&dateTo={day}&dealer=R3000&area=0");
+            Assert.Equal("1", S(payouts.First(p => S(p, "DealerCode") == "R3000"), "ParentName"));
         }
 
         [Fact]
@@ -84,6 +88,12 @@ namespace EVBERO.Services.Tests
             await Scenario();
             var cycles = await Send(HttpMethod.Get, $"GetCommissionCycles?dateFrom={day}&dateTo={day}&area=0&approvalStatus={(int)StatusEnum.Finalized}&schemaIdFilter={schemaId}");
             Assert.Equal(new[] { "R3000" }, cycles.SelectTokens("$..summaries[*].code").Select(c => (string)c));
+            // a distributor with an area keeps its dealers' results (R9000 is nobody's); R2000 is nobody's distributor
+            var listed = new List<string>();
+            foreach (var distributor in new[] { "D1000", "R2000" })
+                listed.Add(string.Join(",", (await Send(HttpMethod.Get, $"GetCommissionCycles?dateFrom={day}&dateTo={day}&area=North&distributor={distributor}&schemaIdFilter={schemaId}"))
+                    .SelectTokens("$..summaries[*]").Select(c => S(c, "code") + " " + S(c, "Total Commisssion Amount"))));
+            Assert.Equal(new[] { "R3000 6.000", "" }, listed);
             var schemas = await Send(HttpMethod.Get, $"GetAllSchemasPerCommissionCycle?commissionCycleId={ct}&distributionChannelId=0&dealerCode=R3000&includeNonAchived=false");
             Assert.Equal(("6.000", 1L), (S(schemas.Single(), "Total"), (long)schemas.Single()["numberOfMerchants"]));
             var summary = await Send(HttpMethod.Get, $"GetCommissionSummary?schemaId={schemaId}&columnsCount=2&commissionCycleTransactionId={cts}&dealerCode=R3000&includeNonAchived=false");

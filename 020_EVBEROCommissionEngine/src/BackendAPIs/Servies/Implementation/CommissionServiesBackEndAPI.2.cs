@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
+using EVBERO.CommissionEngine.ExternalIntegrations;
 using CommissionCycleView = EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionCycleView;
 using CommissionSchemaView = EVBERO.CommissionEngine.BackendAPIs.DataContract.CommissionSchemaView;
 
@@ -31,9 +32,11 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                                      || regionId > 0)
                                      || segmentId > 0;
             var dealerCodes = new List<string>();
+            if (hasDealerFilters)
+                dealerCodes = (await LopkupsIntegration.GetRequesterDetailsWithFilter(dealerCode, distributor, area, regionId, segmentId)).Select(x => x.Code).ToList();
             var channelMembers = await unityOfWork.ChannelMembers.ListAllAsync();
             var evaluationResults = (await unityOfWork.EvaluationResults.GetCommissionReport(dateFrom, dateTo, hasDealerFilters ? dealerCode : null))
-                .FindAll(x => (approvalStatus == 0 || x.StatusID == approvalStatus) && (schemaIdFilter == 0 || x.SchemaID == schemaIdFilter));
+                .FindAll(x => (approvalStatus == 0 || x.StatusID == approvalStatus) && (schemaIdFilter == 0 || x.SchemaID == schemaIdFilter) && (!hasDealerFilters || dealerCodes.Contains(x.Dealer)));
             var evaluationCycleTransactionIds = evaluationResults.Select(x => x.CycleTransactionsId).Distinct().ToList();
             var cycleTransactions = await unityOfWork.CycleTransactions.ListAllAsync(x => evaluationCycleTransactionIds.Contains(x.ID));
             var evaluationSchemaTransactionIds = evaluationResults.Select(x => x.CycleTransactionSchemasId).Distinct().ToList();
