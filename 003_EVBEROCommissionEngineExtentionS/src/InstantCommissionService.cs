@@ -33,6 +33,8 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
         private static bool isDataFetched = true;
         private static object commLockObj = new object();
         private static object payoutLockObj = new object();
+        private static readonly System.Threading.SemaphoreSlim commSemaphore = new System.Threading.SemaphoreSlim(1, 1);
+        private static readonly System.Threading.SemaphoreSlim payoutSemaphore = new System.Threading.SemaphoreSlim(1, 1);
 
         public InstantCommissionService(IUnitOfWork unitOfWork, ICommissionInstantManager commissionInstantManager)
         {
@@ -94,7 +96,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
                     case InstantCommissionTypeEnum.Dealer_Prepaid_Target:
                         DataManagerProcessesId = 2010;
                         UnitOfWork.Logs.SourceName = "ProcessDealerTargetRngeSchema";
-                        NotifyDate = DateTime.Now.ToString();
+                        NotifyDate = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                         validationResult = Tuple.Create(true, string.Empty);
                         break;
                 }
@@ -227,6 +229,8 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
                 catch (Exception ex)
                 {
                     UnitOfWork.Logs.LogToDbNONAsync(null, UnitOfWork.Logs.SourceName, LogType.Error, ex.Message, "");
+                    result.IsSuccess = false;
+                    result.ErrorMessage = result.ErrorMessage ?? ex.Message;
                 }
                 return result;
             }
@@ -440,27 +444,35 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
         public async Task<bool> ConfirmCommission(long cycleTransactionID)
         {
-            var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
-            if (cycleTransaction == null)
+            await commSemaphore.WaitAsync();
+            try
             {
-                return false;
-            }
+                var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+                if (cycleTransaction == null)
+                {
+                    return false;
+                }
 
-            bool isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
-            if (isLocked)
+                bool isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
+                if (isLocked)
+                {
+                    await System.Threading.Tasks.Task.Delay(2000);
+                    cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+                    isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
+                }
+
+                if (isLocked)
+                    return false;
+
+                cycleTransaction.CommissionLock = true;
+                await UnitOfWork.CompleteAsync();
+
+                return true;
+            }
+            finally
             {
-                System.Threading.Thread.Sleep(2000);
-                cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
-                isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
+                commSemaphore.Release();
             }
-
-            if (isLocked)
-                return false;
-
-            cycleTransaction.CommissionLock = true;
-            await UnitOfWork.CompleteAsync();
-
-            return true;
         }
 
         public async Task<bool> UnlockCommission(long cycleTransactionID)
@@ -479,22 +491,27 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
         public async Task<bool> ConfirmPayout(long cycleTransactionID)
         {
-            var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
-            if (cycleTransaction == null)
+            await payoutSemaphore.WaitAsync();
+            try
             {
-                return false;
-            }
+                var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+                if (cycleTransaction == null)
+                {
+                    return false;
+                }
 
-            bool isLocked = cycleTransaction.PayoutLock.GetValueOrDefault();
-            if (isLocked)
-                return false;
+                bool isLocked = cycleTransaction.PayoutLock.GetValueOrDefault();
+                if (isLocked)
+                    return false;
 
-            lock (payoutLockObj)
-            {
                 cycleTransaction.PayoutLock = true;
-                UnitOfWork.CompleteAsync();
-                UnitOfWork.Logs.LogToDb("ConfirmPayout", LogType.Error, "Lock payout for CycleTransaction=" + cycleTransactionID.ToString(), "");
+                await UnitOfWork.CompleteAsync();
+                await UnitOfWork.Logs.LogToDb("ConfirmPayout", LogType.Error, "Lock payout for CycleTransaction=" + cycleTransactionID.ToString(), "");
                 return true;
+            }
+            finally
+            {
+                payoutSemaphore.Release();
             }
         }
 
@@ -613,7 +630,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
                     case InstantCommissionTypeEnum.Dealer_Prepaid_Target:
                         DataManagerProcessesId = 2010;
                         UnitOfWork.Logs.SourceName = "ProcessDealerTargetRngeSchema";
-                        NotifyDate = DateTime.Now.ToString();
+                        NotifyDate = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                         validationResult = Tuple.Create(true, string.Empty);
                         break;
                 }
@@ -717,6 +734,8 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
                 catch (Exception ex)
                 {
                     UnitOfWork.Logs.LogToDbNONAsync(null, UnitOfWork.Logs.SourceName, LogType.Error, ex.Message, "");
+                    result.IsSuccess = false;
+                    result.ErrorMessage = result.ErrorMessage ?? ex.Message;
                 }
                 return result;
             }
