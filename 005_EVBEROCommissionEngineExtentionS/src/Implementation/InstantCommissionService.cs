@@ -91,7 +91,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
                     case InstantCommissionTypeEnum.LineActivation:
                         DataManagerProcessesId = 2005;
-                        NotifyDate = DateTime.Now.ToString();
+                        NotifyDate = DateTime.Now.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                         validationResult = new Tuple<bool, string>(false, string.Empty);
                         break;
                 }
@@ -174,11 +174,13 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
                                                                 instantCommissionProcessRequest.IsMonthlyCommission,
                                                                 instantCommissionRequest.ID,
                                                                 activationCommissionDataID);
-                    CallPaymentCalculationProcess(cycleTransactionIDs, result, guid);
+                    await CallPaymentCalculationProcess(cycleTransactionIDs, result, guid);
 
                 }
                 catch (Exception ex)
                 {
+                    result.IsSuccess = false;
+                    result.ErrorMessage ??= ex.Message;
                     UnitOfWork.Logs.LogToDbNONAsync(null, UnitOfWork.Logs.SourceName, LogType.Error, "Message : " + ex.Message + " , stack Trace : " + ex.StackTrace, "");
                 }
 
@@ -627,7 +629,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
                     case InstantCommissionTypeEnum.LineActivation:
                         DataManagerProcessesId = 2005;
-                        NotifyDate = DateTime.Now.ToString();
+                        NotifyDate = DateTime.Now.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                         validationResult = new Tuple<bool, string>(false, string.Empty);
                         break;
                 }
@@ -702,6 +704,8 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
                 }
                 catch (Exception ex)
                 {
+                    result.IsSuccess = false;
+                    result.ErrorMessage ??= ex.Message;
                     UnitOfWork.Logs.LogToDbNONAsync(null, UnitOfWork.Logs.SourceName, LogType.Error, "Message : " + ex.Message + " , stack Trace : " + ex.StackTrace, "");
                 }
 
