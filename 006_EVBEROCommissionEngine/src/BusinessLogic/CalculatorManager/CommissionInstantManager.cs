@@ -151,6 +151,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                 string ApiParam = "?" + string.Join("&", parameter);
                 await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/UnlockCommission", "", ApiParam, null, RESTAPIWrapper.RESTType.GET, GetHeaderParams(), "Basic");
                 unitOfWork.Logs.LogToDbNONAsync(null, unitOfWork.Logs.SourceName, LogType.INFORMATION, "Unlock commission, an exception occured for CycleTransaction=" + commCycleTransaction.CycleTransactionID.ToString());
+                throw;
             }
 
             return commCycleTransaction.CycleTransactionID;
@@ -342,7 +343,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
 
             CycleTransaction cycletransaction = new CycleTransaction()
             {
-                ID = commCycle.ID,
+                CycleID = commCycle.ID,
                 MasterDatumID = commCycle.ID,
                 RunDateTime = DateTime.Now.Date,
                 StartDate = DateTime.Now,
@@ -352,7 +353,8 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                 PayoutLock = false
 
             };
-            unitOfWork.CycleTransactions.AddAsync(cycletransaction);
+            unitOfWork.CycleTransactions.AddAsync(cycletransaction).GetAwaiter().GetResult();
+            unitOfWork.CompleteAsync().GetAwaiter().GetResult();
 
             return cycletransaction.ID;
 
@@ -372,7 +374,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                 CycleTransactionSchema commCycleTransaction_Schema = unitOfWork.CycleTransactionSchemas.cycleSchema(commissionCycleTransactionID, result);
                 if (commCycleTransaction_Schema != null)
                 {
-                    unitOfWork.CycleTransactionSchemas.DeleteAsync(commCycleTransaction_Schema);
+                    unitOfWork.CycleTransactionSchemas.DeleteAsync(commCycleTransaction_Schema).GetAwaiter().GetResult();
                     op = 1;
                 }
 
@@ -384,7 +386,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                     NumberOfElements = result.NumberOfElements,
                     Total = result.Total
                 };
-                unitOfWork.CycleTransactionSchemas.AddAsync(commCycleTransaction_Schema);
+                unitOfWork.CycleTransactionSchemas.AddAsync(commCycleTransaction_Schema).GetAwaiter().GetResult();
             }
 
 
@@ -395,8 +397,8 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
 
             commCycle.LastAchievedCommissionableEventId = lastAchievedEventTypeID;
 
-            unitOfWork.CycleTransactions.UpdateAsync(commCycleTransaction);
-            unitOfWork.CompleteAsync();
+            unitOfWork.CycleTransactions.UpdateAsync(commCycleTransaction).GetAwaiter().GetResult();
+            unitOfWork.CompleteAsync().GetAwaiter().GetResult();
             return op;
         }
 
