@@ -143,6 +143,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation
             catch (Exception ex)
             {
                 await unitOfWork.Logs.LogToDb("Save Context completed last context", LogType.Error, ex.StackTrace, "");
+                throw;
             }
             await unitOfWork.Logs.LogToDb("Save Context completed last context", LogType.Information, "Context Complete saving", $"Context saving changes completed in {objSaveContextTimer.ElapsedMilliseconds / 1000} seconds.");
         }
@@ -197,7 +198,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation
                             lstEvaluationResults.AddRange(lstEvaluationResult);
                         }
                         TimeSpan pluginCallTotalDate = DateTime.Now - pluginCallStartDate;
-                        await unitOfWork.Logs.LogToDb($"{unitOfWork.Logs.SourceName}", LogType.Warning, $"Log Time Performance pluginCallTotalDate S:{pluginCallTotalDate.Seconds} MS: {pluginCallTotalDate.Milliseconds}", "");
+                        await unitOfWork.Logs.LogToDb($"{unitOfWork.Logs.SourceName}", LogType.Warning, $"Log Time Performance pluginCallTotalDate S:{(int)pluginCallTotalDate.TotalSeconds} MS: {pluginCallTotalDate.Milliseconds}", "");
 
                     }
                     catch (Exception ex)
@@ -420,7 +421,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation
             }
             catch (Exception)
             {
-
+                throw;
             }
             await unitOfWork.Logs.LogToDb("Save Context completed last context", LogType.Information, "Context Complete saving", $"Context saving changes completed in {objSaveContextTimer.ElapsedMilliseconds / 1000} seconds.");
 
