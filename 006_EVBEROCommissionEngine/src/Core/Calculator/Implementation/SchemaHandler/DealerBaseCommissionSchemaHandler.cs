@@ -56,7 +56,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
         {
 
             var currentDateTime = DateTime.Now;
-            var dealerSuspensionList = Suspensions.Where(x => x.IsActive && x.StartDate >= currentDateTime && x.EndDate <= currentDateTime).Select(p => p.DealerCode).ToList();
+            var dealerSuspensionList = Suspensions.Where(x => x.IsActive && x.StartDate <= currentDateTime && x.EndDate >= currentDateTime).Select(p => p.DealerCode).ToList();
 
             string DiscludedActivations = Environment.GetEnvironmentVariable("DiscludedActivations");
 
@@ -72,7 +72,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
                 ? resultSalePersonCommissionData.ToList<CommissionDealerData>().ToList()
                 : new List<CommissionDealerData>();
             await unitOfWork.Logs.LogToDb(unitOfWork.Logs.SourceName, LogType.Info, "GetCommissionData-FetchData", $"NumberOfRecords:{lstSalePersonCommissionData.Count}");
-            List<DealerCommissionDatum> lstDealerCommissionData = lstSalePersonCommissionData.GroupBy(d => d.DealerCode).Select(p => new DealerCommissionDatum()
+            List<DealerCommissionDatum> lstDealerCommissionData = lstSalePersonCommissionData.GroupBy(d => d.DealerCode).Where(g => !dealerSuspensionList.Contains(g.Key)).Select(p => new DealerCommissionDatum()
             {
                 ID = p.First().ID,
                 CommissionTransactionId = commissionCycleId,
