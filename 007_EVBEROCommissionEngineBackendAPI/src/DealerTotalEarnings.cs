@@ -38,7 +38,14 @@ namespace EVBERO.CommissionEngine.BackendAPIs.DataContract
             get
             {
                 var currentLevelRange = Configs.LevelRanges.Where(r => CurrentMonthTotalCommissions >= r.Value.Start && (r.Value.End == 00 || CurrentMonthTotalCommissions < r.Value.End)).
-                                            Single();
+                                            SingleOrDefault();
+
+                if (currentLevelRange.Value == null)
+                {
+                    var firstLevel = Configs.LevelRanges.First();
+                    NextLevelAvailable = firstLevel.Key.ToString();
+                    return Math.Round(firstLevel.Value.Start - CurrentMonthTotalCommissions, 3);
+                }
 
                 if (currentLevelRange.Key < Configs.LevelRanges.Last().Key)
                 {
@@ -62,7 +69,11 @@ namespace EVBERO.CommissionEngine.BackendAPIs.DataContract
         {
             get
             {
+                if (string.IsNullOrEmpty(CurrentMonthLevel))
+                    return 0;
                 var currentLevelRange = Configs.LevelRanges[Enum.Parse<DealerEarningLevel>(CurrentMonthLevel)];
+                if (currentLevelRange.End == 00)
+                    return 100;
                 var progress = (CurrentMonthTotalCommissions - currentLevelRange.Start) / (currentLevelRange.End - currentLevelRange.Start);
                 return (int) Math.Round(progress * 100);
                 
