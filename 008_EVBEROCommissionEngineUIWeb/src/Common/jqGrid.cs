@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,7 +34,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Common
         
         public jqGrid(string GridParameter, IEnumerable<T> OrginalList, int totalRowsCount)
         {
-            IDictionary<string, object> JsonData = (IDictionary<string, object>)JsonConvert.DeserializeObject(GridParameter);
+            IDictionary<string, object> JsonData = JsonConvert.DeserializeObject<Dictionary<string, object>>(GridParameter);
 
             sidx = (string)JsonData["sidx"];
             sord = (string)JsonData["sord"];
@@ -43,8 +44,8 @@ namespace EVBERO.CommissionEngine.UI.Web.Common
 
             if (_search)
             {
-                IDictionary<string, object> Filters = (IDictionary<string, object>)JsonConvert.DeserializeObject((string)JsonData["filters"]);
-                var rulesarray = (object[])Filters["rules"];
+                IDictionary<string, object> Filters = JsonConvert.DeserializeObject<Dictionary<string, object>>((string)JsonData["filters"]);
+                var rulesarray = ((JArray)Filters["rules"]).ToObject<Dictionary<string, object>[]>();
                 foreach(IDictionary<string, object> rule in rulesarray)
                 {
                     filterFileds.Add(rule["field"].ToString(), rule["data"].ToString());
