@@ -366,6 +366,8 @@ public partial class PortalTests : IClassFixture<PortalFixture>
         Assert.Contains("Failed payouts</span>", page);
         var ajax = new HttpRequestMessage(HttpMethod.Get, "/ValidationProbe/Index");
         ajax.Headers.Add("X-Requested-With", "XMLHttpRequest");
-        Assert.Equal(HttpStatusCode.InternalServerError, (await client.SendAsync(ajax)).StatusCode);
+        var response = await client.SendAsync(ajax);
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        Assert.Contains("Dealer code is required", await response.Content.ReadAsStringAsync());
     }
 }

@@ -92,7 +92,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                     //Setting ExceptionHandled to true prevents ASP.NET MVC pipeline
                     //from going any further like issuing a 302
                     filterContext.ExceptionHandled = true;
-                    filterContext.HttpContext.Response.StatusCode = 500;
+                    filterContext.Result = new ContentResult { Content = Msg, StatusCode = 400 };
                 }
                 else
                 {
@@ -115,7 +115,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                 //Setting ExceptionHandled to true prevents ASP.NET MVC pipeline
                 //from going any further like issuing a 302
                 filterContext.ExceptionHandled = true;
-                filterContext.HttpContext.Response.StatusCode = 500;
+                filterContext.Result = new ContentResult { Content = redirectURL, StatusCode = 302 };
             }
         }
         private string GetPageTitle()
