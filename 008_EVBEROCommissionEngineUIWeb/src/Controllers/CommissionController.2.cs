@@ -221,11 +221,11 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             List<string> Params = new List<string>();
             if (!string.IsNullOrEmpty(request.dateFrom))
             {
-                Params.Add($"dateFrom={DateTime.ParseExact(request.dateFrom, "dd/MM/yyyy", null).ToString()}");
+                Params.Add($"dateFrom={DateTime.ParseExact(request.dateFrom, "dd/MM/yyyy", null).ToString("dd/MM/yyyy")}");
             }
             if (!string.IsNullOrEmpty(request.dateTo))
             {
-                Params.Add($"dateTo={DateTime.ParseExact(request.dateTo, "dd/MM/yyyy", null).ToString()}");
+                Params.Add($"dateTo={DateTime.ParseExact(request.dateTo, "dd/MM/yyyy", null).ToString("dd/MM/yyyy")}");
             }
             Params.Add($"approvalStatus={request.approvalStatus.ToString()}");
             Params.Add($"schemaIdFilter={request.schemaIdFilter.ToString()}");
@@ -288,7 +288,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             Params2.Add($"dealerCode={request.dealerCode}");
             Params2.Add($"includeNonAchived={request.includeNonAchived.ToString()}");
             string APIParams2 = $"?{string.Join('&', Params2)}";
-            var data = await RESTAPIWrapper.Call<List<string>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "Commission/GetCommissionSummary", GetAuthorization(), APIParams2, null, RESTAPIWrapper.RESTType.HttpGet);
+            var data = await RESTAPIWrapper.Call<List<string>>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "Commission/GetCommissionSummary", GetAuthorization(), APIParams2, null, RESTAPIWrapper.RESTType.HttpGet, _headerParams);
             var dummyBytes = ExportDictionaryToExcel(result.Name, data.ToArray(), "Commission execution summary");
             return File(dummyBytes, "multipart/mixed");
         }
@@ -412,7 +412,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                     }
                 }
 
-                HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xls");
+                HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xlsx");
                 FileStream sw = System.IO.File.Create(ExportTempFolder + HttpContext.Session.GetString("FileName"));
                 workbook.Write(sw);
                 sw.Close();
@@ -461,7 +461,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                 }
             }
 
-            HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xls");
+            HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xlsx");
             FileStream sw = System.IO.File.Create(ExportTempFolder + HttpContext.Session.GetString("FileName"));
             workbook.Write(sw);
             sw.Close();
