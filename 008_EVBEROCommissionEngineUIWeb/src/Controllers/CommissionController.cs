@@ -169,7 +169,11 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         [Route("/Commission/Download")]
         public IActionResult Download()
         {
-            string outputPath = TempData["ExportedFile"] as string;
+            string outputPath = TempData.Peek("ExportedFile") as string;
+            if (string.IsNullOrEmpty(outputPath))
+            {
+                return NotFound();
+            }
             FileStream outputStream = new FileStream(outputPath, FileMode.Open, FileAccess.Read);
             var fileStream = outputStream;
 
