@@ -201,7 +201,7 @@ public class CommissionPayoutController : BaseController
         object[] ListToExport = listToExport.ToArray();
 
         var dummyBytes = ExportToExcelDummy(ListToExport, "Commission cycles");
-        return File(dummyBytes, "multipart/mixed");
+        return File(dummyBytes, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
     }
     
     [HttpPost]
@@ -333,7 +333,7 @@ public class CommissionPayoutController : BaseController
         }
 
 
-        HttpContext.Session.SetString("FileName", Guid.NewGuid() + ".xls");
+        HttpContext.Session.SetString("FileName", Guid.NewGuid() + ".xlsx");
         FileStream sw = System.IO.File.Create(ExportTempFolder + HttpContext.Session.GetString("FileName"));
         workbook.Write(sw);
         sw.Close();
