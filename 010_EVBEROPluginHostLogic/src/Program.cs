@@ -42,7 +42,14 @@ _ = Task.Run(async () =>
     {
         using (var scope = app.Services.CreateScope())
         {
-            await scope.ServiceProvider.GetRequiredService<MainProcesser>().Run();
+            try
+            {
+                await scope.ServiceProvider.GetRequiredService<MainProcesser>().Run();
+            }
+            catch (Exception ex)
+            {
+                app.Logger.LogError(ex, "Running the pending tasks failed");
+            }
         }
         await Task.Delay(interval, stopping).ContinueWith(_ => { });
     }

@@ -37,6 +37,7 @@ namespace EVBERO.PluginHost.Logic.OT.Manager
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
 
