@@ -20,7 +20,7 @@ namespace EVBERO.PluginHost.Logic.OT.Manager
 
     public class ProcessAdapterManager : IProcessAdapterManager
     {
-        static DataBag<ProcessAdapterDataContract> processes;
+        static volatile DataBag<ProcessAdapterDataContract> processes;
         readonly IProcessAdapterRepository processAdapterRepository;
 
         public ProcessAdapterManager(IProcessAdapterRepository processAdapterRepository)
@@ -43,11 +43,11 @@ namespace EVBERO.PluginHost.Logic.OT.Manager
                         {
                             using (PluginHostContext context = new PluginHostContext())
                             {
-                                processes = new DataBag<ProcessAdapterDataContract>();
+                                DataBag<ProcessAdapterDataContract> loaded = new DataBag<ProcessAdapterDataContract>();
 
                                 context.ProcessAdapters.Include(processAdapter => processAdapter.Process).Include(processAdapter => processAdapter.Plugin).Where(processAdapter => processAdapter.Plugin.Active == true && processAdapter.Process.Active == true).OrderBy(processAdapter => processAdapter.Ordinary).ToList().ForEach(item =>
                                 {
-                                    processes.ContextData.Add(item.Id.ToString(),
+                                    loaded.ContextData.Add(item.Id.ToString(),
                                     new ProcessAdapterDataContract()
                                     {
                                         ProcessID = item.ProcessId,
@@ -57,6 +57,8 @@ namespace EVBERO.PluginHost.Logic.OT.Manager
                                     }
                                     );
                                 });
+
+                                processes = loaded;
                             }
                         }
                     }
