@@ -19,6 +19,6 @@ namespace EVBERO.PluginHost.Logic.OT.Plugin
         {
         }
 
-        public abstract Task<AdapterResult> RunAsync(DataBag<object> AdapterDataBag);
+        public abstract global::System.Threading.Tasks.Task<AdapterResult> RunAsync(DataBag<object> AdapterDataBag);
     }
 }
