@@ -16,7 +16,9 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
             foreach (var billCollection in billCollectionData)
             {
                 DateTime dateTime;
-                DateTime.TryParseExact(billCollection.Date, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dateTime);
+                dateTime = DateTime.ParseExact(billCollection.Date, "yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None);
+                if ((datefrom.HasValue && dateTime < datefrom.Value) || (dateto.HasValue && dateTime > dateto.Value))
+                    continue;
 
                 billCollectionDataMap.Add(new BillCollectionsDto
                 {
