@@ -39,7 +39,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
             }
             catch (Exception ex)
             {
-                return result;
+                throw new Exception("Error During Getting Commission Payout : " + ex.Message);
             }            
         }
 
@@ -219,7 +219,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
             }
             catch (Exception ex)
             {
-                return result;
+                throw new Exception("Error During Getting Dealer By Code : " + ex.Message);
             }
         }
 
@@ -240,7 +240,12 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
 
             var lstRequester = await GetChannelMembers();
             if (!string.IsNullOrEmpty(distributor))
-                distributorId = lstRequester.FirstOrDefault(y => y.Code.ToLower().Contains(distributor.Trim().ToLower())).Id;
+            {
+                var distributorMember = lstRequester.FirstOrDefault(y => y.Code.ToLower().Contains(distributor.Trim().ToLower()));
+                if (distributorMember == null)
+                    return new List<RequesterDto>();
+                distributorId = distributorMember.Id;
+            }
 
 
 
@@ -289,7 +294,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
             }
             catch (Exception ex)
             {
-                return result;
+                throw new Exception("Error While Getting System Areas :  " + ex.Message);
             }
         }
 
@@ -326,7 +331,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
             }
             catch (Exception ex)
             {
-                return result;
+                throw new Exception("Error While Getting System Regions :  " + ex.Message);
             }
         }
 

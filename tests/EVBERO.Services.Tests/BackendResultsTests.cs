@@ -88,12 +88,12 @@ namespace EVBERO.Services.Tests
             await Scenario();
             var cycles = await Send(HttpMethod.Get, $"GetCommissionCycles?dateFrom={day}&dateTo={day}&area=0&approvalStatus={(int)StatusEnum.Finalized}&schemaIdFilter={schemaId}");
             Assert.Equal(new[] { "R3000" }, cycles.SelectTokens("$..summaries[*].code").Select(c => (string)c));
-            // a distributor with an area keeps its dealers' results (R9000 is nobody's); R2000 is nobody's distributor
+            // a distributor with an area keeps its dealers' results (R9000 is nobody's); R2000 is nobody's distributor; X7 is no member
             var listed = new List<string>();
-            foreach (var distributor in new[] { "D1000", "R2000" })
+            foreach (var distributor in new[] { "D1000", "R2000", "X7" })
                 listed.Add(string.Join(",", (await Send(HttpMethod.Get, $"GetCommissionCycles?dateFrom={day}&dateTo={day}&area=North&distributor={distributor}&schemaIdFilter={schemaId}"))
                     .SelectTokens("$..summaries[*]").Select(c => S(c, "code") + " " + S(c, "Total Commisssion Amount"))));
-            Assert.Equal(new[] { "R3000 6.000", "" }, listed);
+            Assert.Equal(new[] { "R3000 6.000", "", "" }, listed);
             var schemas = await Send(HttpMethod.Get, $"GetAllSchemasPerCommissionCycle?commissionCycleId={ct}&distributionChannelId=0&dealerCode=R3000&includeNonAchived=false");
             Assert.Equal(("6.000", 1L), (S(schemas.Single(), "Total"), (long)schemas.Single()["numberOfMerchants"]));
             var summary = await Send(HttpMethod.Get, $"GetCommissionSummary?schemaId={schemaId}&columnsCount=2&commissionCycleTransactionId={cts}&dealerCode=R3000&includeNonAchived=false");
