@@ -35,7 +35,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
                             extra_val_3 = ""
                         }
                     };
-                    _ = RESTAPIWrapper.Call(Environment.GetEnvironmentVariable("SalesPointApiURL"), "SendNotification", null, null, body,
+                    await RESTAPIWrapper.Call(Environment.GetEnvironmentVariable("SalesPointApiURL"), "SendNotification", null, null, body,
                     RESTType.POST, headerParam, "Basic");
                     return true;
                 }
