@@ -71,7 +71,7 @@ namespace EVBERO.CommissionEngine.ExternalIntegrations
             }
             catch (Exception ex)
             {
-                return result;
+                throw new Exception("Commission payout call failed", ex);
             }
         }
 
