@@ -44,7 +44,7 @@ namespace EVBERO.CommissionEngine.Common.DataContract
             {
                 // A value whose display name is the "--Please Select--" placeholder is ignored, so
                 // the previous selection stays in place.
-                if (value.RulesDisplayName != "--Please Select--")
+                if (value?.RulesDisplayName != "--Please Select--")
                 {
                     propertyValue = value;
                 }
@@ -69,7 +69,7 @@ namespace EVBERO.CommissionEngine.Common.DataContract
             {
                 // Assigning the "--Please Select--" placeholder leaves the earlier value
                 // unchanged.
-                if (value.RulesDisplayName != "--Please Select--")
+                if (value?.RulesDisplayName != "--Please Select--")
                 {
                     propertyValue = value;
                 }
@@ -99,7 +99,7 @@ namespace EVBERO.CommissionEngine.Common.DataContract
         public string? PropertyValues {
             get
             {
-                values = PropertyValues;
+                values = PropertyValue?.FiledName;
 
                 if (!string.IsNullOrWhiteSpace(ExtraPropertyValue))
                     values = values + "," + ExtraPropertyValue;
