@@ -415,7 +415,7 @@ using Newtonsoft.Json.Linq;
                                                                             <div class=""row"">
                                                                                 <div class=""col-md-11"">
                                                                                     <div class=""dropdown"">
-                                                                                        <a class=""dropdown-toggle"" id=""dateApplicableFrom"" role=""button"" data-toggle=""dropdown"" data-target=""#"" href=""#"">
+                                                                                        <a class=""dropdown-toggle"" id=""dateActivationApplicableFrom"" role=""button"" data-toggle=""dropdown"" data-target=""#"" href=""#"">
                                                                                             <div");
             // The picker config stops at day level (minView 'day') and uses the NGDatePicker model
             // format. The selector passed in names the toggle element that the dropdown belongs
@@ -1372,12 +1372,12 @@ using Newtonsoft.Json.Linq;
                 // check shows a message and clears isValid, and that stops the whole save.
                 WriteLiteral(@"                //console.log(schemaObj.Products);
                     angular.forEach(schemaObj.CommissionElements, function (elementObj) {
-                        if ((elementObj.NotificationMessage == true && elementObj.NotificationMessage[0] == undefined) || (elementObj.NotificationMessage == true && (elementObj.NotificationMessage[0].MessageText).trim() == """")) {
+                        if ((elementObj.EnableNotifications == true && elementObj.NotificationMessage[0] == undefined) || (elementObj.EnableNotifications == true && (elementObj.NotificationMessage[0].MessageText).trim() == """")) {
                             globalHelpers.showMessage(""Please enter the notification message for element."");
                             isValid = false;
                         }
                         else {
-                            if (elementObj.NotificationMessage == true) {
+                            if (elementObj.EnableNotifications == true) {
                                 if ((elementObj.NotificationMessage[0].MessageText).trim() == """") {
                                     elementObj.NotificationMessage[0].MessageText = "" "";
                                 }
@@ -1789,7 +1789,16 @@ using Newtonsoft.Json.Linq;
                 };
 
                 $scope.clearSusData = function () {
-                    $scope.SuspensionsObj = null;
+                    $scope.SuspensionsObj = {
+                        Id: 0,
+                        Name: '',
+                        DealerCode: '',
+                        Reason: '',
+                        IsActive: true,
+                        StartDate: getCurrentDate(),
+                        EndDate: moment(getCurrentDate()).add(1, 'd').toDate(),
+                        SchemaId: 0
+                    };
                 };
 
                 $scope.removeSuspension = function (SuspensionsObj) {
