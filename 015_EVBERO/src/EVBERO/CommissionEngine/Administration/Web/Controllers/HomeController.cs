@@ -58,7 +58,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             ViewBag.Languages = Newtonsoft.Json.JsonConvert.SerializeObject(GetIntEnumAsList(typeof(Language)));
             ViewBag.Brand = Newtonsoft.Json.JsonConvert.SerializeObject(GetIntEnumAsList(typeof(Brand)));
             ViewBag.FrequencyEnum = Newtonsoft.Json.JsonConvert.SerializeObject(GetIntEnumAsList(typeof(FrequencyEnum)));
-            ViewBag.Requester = Newtonsoft.Json.JsonConvert.SerializeObject(GetRequesterClasses());
+            ViewBag.Requester = Newtonsoft.Json.JsonConvert.SerializeObject(GetRequesterClasses().GetAwaiter().GetResult());
 
             ViewBag.CommissionTarget = Newtonsoft.Json.JsonConvert.SerializeObject(Enums.GetCommissionTargetList());
             ViewBag.NotificationEvents = Newtonsoft.Json.JsonConvert.SerializeObject(GetAllNotificationEvents());
@@ -483,7 +483,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             }
             catch (Exception ex)
             {
-                return results;
+                throw;
             }
         }
 
@@ -508,7 +508,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             }
             catch (Exception ex)
             {
-                return results;
+                throw;
             }
         }
 
