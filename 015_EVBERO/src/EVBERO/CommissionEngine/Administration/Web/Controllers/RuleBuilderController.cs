@@ -113,21 +113,21 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
 
         private static readonly Dictionary<int, string> BillDateOperatorsMap = new Dictionary<int, string>
         {
-            { (int)BillDateOperators.OccurredAfter, @"this.BillListProperty != null && this.BillListProperty.{2} != null && this.BillListProperty.{2} >= this.BillListProperty.{3}.AddDays({4})" },
-            { (int)BillDateOperators.OccurredWithinDays, @"this.BillListProperty != null && this.BillListProperty.{2} != null && this.BillListProperty.{2} <= DateTime.Now.AddDays({3})"},
-            { (int)BillDateOperators.OccurredWithinDaysFrom, @"this.BillListProperty != null && this.BillListProperty.{2} != null && this.BillListProperty.{2} >= {3} && this.BillListProperty.{2} <= {3}.AddDays({4})"},
-            { (int)BillDateOperators.OccurredWithinDaysAfter, @"this.BillListProperty != null && this.BillListProperty.{2} != null && this.BillListProperty.{2} >= {3} && this.BillListProperty.{2}.AddDays({4}) >={3}"},
-            { (int)BillDateOperators.OccurredWithinPeriod, @"this.BillListProperty != null && this.BillListProperty.{2} != null && this.BillListProperty.{2} >= DateTime.Now.AddDays({3}) && this.BillListProperty.{2}  <= DateTime.Now.AddDays({4})"},
-            { (int)BillDateOperators.OccurredWithinPeriodFrom, @"this.BillListProperty != null && this.BillListProperty.{2} != null && this.BillListProperty.{2} >= {3}.AddDays({4}) && this.BillListProperty.{2} <= {3}.AddDays({5})"},
+            { (int)BillDateOperators.OccurredAfter, @"this.BillListProperty != null && this.BillListProperty[{1}].{2} != null && this.BillListProperty[{1}].{2} >= {3}.AddDays({4})" },
+            { (int)BillDateOperators.OccurredWithinDays, @"this.BillListProperty != null && this.BillListProperty[{1}].{2} != null && this.BillListProperty[{1}].{2} <= DateTime.Now.AddDays({3})"},
+            { (int)BillDateOperators.OccurredWithinDaysFrom, @"this.BillListProperty != null && this.BillListProperty[{1}].{2} != null && this.BillListProperty[{1}].{2} >= {3} && this.BillListProperty[{1}].{2} <= {3}.AddDays({4})"},
+            { (int)BillDateOperators.OccurredWithinDaysAfter, @"this.BillListProperty != null && this.BillListProperty[{1}].{2} != null && this.BillListProperty[{1}].{2} >= {3} && this.BillListProperty[{1}].{2}.AddDays({4}) >={3}"},
+            { (int)BillDateOperators.OccurredWithinPeriod, @"this.BillListProperty != null && this.BillListProperty[{1}].{2} != null && this.BillListProperty[{1}].{2} >= DateTime.Now.AddDays({3}) && this.BillListProperty[{1}].{2}  <= DateTime.Now.AddDays({4})"},
+            { (int)BillDateOperators.OccurredWithinPeriodFrom, @"this.BillListProperty != null && this.BillListProperty[{1}].{2} != null && this.BillListProperty[{1}].{2} >= {3}.AddDays({4}) && this.BillListProperty[{1}].{2} <= {3}.AddDays({5})"},
         };
         private static readonly Dictionary<int, string> BillAmountOperatorsMap = new Dictionary<int, string>
         {
-            { (int)BillAmountOperators.Equals, @"this.BillListProperty != null && this.BillListProperty.BillAmount == {2}" },
-            { (int)BillAmountOperators.GreaterThan, @"this.BillListProperty != null && this.BillListProperty.BillAmount > {2}" },
-            { (int)BillAmountOperators.LessThan, @"this.BillListProperty != null && this.BillListProperty.BillAmount < {2}" },
-            { (int)BillAmountOperators.GreaterThanOrEquals, @"this.BillListProperty != null && this.BillListProperty.BillAmount >= {2}" },
-            { (int)BillAmountOperators.LessThanOrEquals, @"this.BillListProperty != null && this.BillListProperty.BillAmount <= {2}" },
-            { (int)BillAmountOperators.NotEquals, @"this.BillListProperty != null && this.BillListProperty.BillAmount != {2}" },
+            { (int)BillAmountOperators.Equals, @"this.BillListProperty != null && this.BillListProperty[{1}].BillAmount == {2}" },
+            { (int)BillAmountOperators.GreaterThan, @"this.BillListProperty != null && this.BillListProperty[{1}].BillAmount > {2}" },
+            { (int)BillAmountOperators.LessThan, @"this.BillListProperty != null && this.BillListProperty[{1}].BillAmount < {2}" },
+            { (int)BillAmountOperators.GreaterThanOrEquals, @"this.BillListProperty != null && this.BillListProperty[{1}].BillAmount >= {2}" },
+            { (int)BillAmountOperators.LessThanOrEquals, @"this.BillListProperty != null && this.BillListProperty[{1}].BillAmount <= {2}" },
+            { (int)BillAmountOperators.NotEquals, @"this.BillListProperty != null && this.BillListProperty[{1}].BillAmount != {2}" },
         };
         private static readonly Dictionary<int, string> BillLengthOperatorsMap = new Dictionary<int, string>
         {
@@ -144,6 +144,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             { (int)RechargeDateOperators.OccurredAfter, @"this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(""{0}"") && this.RechargeListProperty[""{0}""].DateTime != null && this.RechargeListProperty[""{0}""].DateTime > DateTime.MinValue && this.RechargeListProperty[""{0}""].DateTime >= {1}.AddDays({2})" },
             { (int)RechargeDateOperators.OccurredWithinDays, @"this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(""{0}"") && this.RechargeListProperty[""{0}""].DateTime != null && this.RechargeListProperty[""{0}""].DateTime > DateTime.MinValue && this.RechargeListProperty[""{0}""].DateTime <= DateTime.Now.AddDays({1})"},
             { (int)RechargeDateOperators.OccurredWithinDaysFrom, @"this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(""{0}"") && this.RechargeListProperty[""{0}""].DateTime != null && this.RechargeListProperty[""{0}""].DateTime > DateTime.MinValue && this.RechargeListProperty[""{0}""].DateTime >= {1} && this.RechargeListProperty[""{0}""].DateTime <= {1}.AddDays({2})"},
+            { (int)RechargeDateOperators.OccurredWithinDaysAfter, @"this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(""{0}"") && this.RechargeListProperty[""{0}""].DateTime != null && this.RechargeListProperty[""{0}""].DateTime > DateTime.MinValue && this.RechargeListProperty[""{0}""].DateTime >= {1} && this.RechargeListProperty[""{0}""].DateTime <= {1}.AddDays({2})"},
             { (int)RechargeDateOperators.OccurredWithinPeriod, @"this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(""{0}"") && this.RechargeListProperty[""{0}""].DateTime != null && this.RechargeListProperty[""{0}""].DateTime > DateTime.MinValue && this.RechargeListProperty[""{0}""].DateTime >= DateTime.Now.AddDays({1}) && this.RechargeListProperty[""{0}""].DateTime <= DateTime.Now.AddDays({2})"},
             { (int)RechargeDateOperators.OccurredWithinPeriodFrom, @"this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(""{0}"") && this.RechargeListProperty[""{0}""].DateTime != null && this.RechargeListProperty[""{0}""].DateTime > DateTime.MinValue && this.RechargeListProperty[""{0}""].DateTime >= {1}.AddDays({2}) && this.RechargeListProperty[""{0}""].DateTime <= {1}.AddDays({3})"},
         };
@@ -532,7 +533,8 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                         {
                             try
                             {
-                                condition = string.Join("&&", condition.Split(new string[] { "&&" }, StringSplitOptions.None).Distinct());
+                                var conditionParts = condition.Split(new string[] { "&&" }, StringSplitOptions.None);
+                                condition = string.Join("&&", conditionParts.Where((part, index) => index == 0 || part != conditionParts[index - 1]));
                                 var oCondition = parser.ParseCondition(condition);
                                 var oThenActions = parser.ParseStatementList(actionResult);
                                 Rule oRuleLocal = new Rule(oRule.Name, oCondition, oThenActions);
@@ -859,18 +861,14 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                 switch (condition.Operation)
                 {
                     case (int)RechargeDateOperators.OccurredAfter:
-                        return string.Format(recharge, order,
-                             order - 1,
-                            dateType, strPropertyValue.Split(' ')[1], condition.ExplicitValue);
+                        return string.Format(recharge, order.ToString() + "RC", strPropertyValue, condition.ExplicitValue);
                     case (int)RechargeDateOperators.OccurredWithinDays:
                         return string.Format(recharge, order,
                              order - 1,
                             dateType, condition.ExplicitValue);
                     case (int)RechargeDateOperators.OccurredWithinDaysFrom:
                     case (int)RechargeDateOperators.OccurredWithinDaysAfter:
-                        return string.Format(recharge, order,
-                             order - 1,
-                            dateType, strPropertyValue.Split(' ')[1], condition.ExplicitValue);
+                        return string.Format(recharge, order.ToString() + "RC", strPropertyValue, condition.ExplicitValue);
                     case (int)RechargeDateOperators.OccurredWithinPeriod:
                         space = condition.ExplicitValue.Split('-');
                         firstValue = int.Parse(space[0].Trim());
@@ -986,7 +984,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             if (string.IsNullOrEmpty(selectedPropType))
             {
                 var schemaHandlerType = GetSchemaCalculationHandler(schema.CalculationSpecificationID);
-                if (schemaHandlerType == "HbbOrderHistory" || schemaHandlerType == "Activation" || schemaHandlerType == "InstantActivation" || schemaHandlerType == "InstantProductSelling" || schemaHandlerType == "Dealer")
+                if (schemaHandlerType == "HbbOrderHistory" || schemaHandlerType == "Activation" || schemaHandlerType == "InstantActivation" || schemaHandlerType == "InstantProductSelling" || schemaHandlerType == "Dealer" || schemaHandlerType == "PostpaidHistory" || schemaHandlerType == "PrepaidHistory" || schemaHandlerType == "UpgradeHistory")
                 {
                     if (Operand != 0)
                     {
@@ -1000,6 +998,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                     else
                         return typeof(EventOperators);
                 }
+                foreach (EarningsOperators enumVal in Enum.GetValues(typeof(EarningsOperators))) if ((int)enumVal == Operand) return typeof(EarningsOperators);
             }
             if (selectedPropType.StartsWith("String"))
             {
