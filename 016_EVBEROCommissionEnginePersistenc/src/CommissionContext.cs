@@ -107,8 +107,9 @@ public class CommissionContext : AuditDbContext
             command.CommandType = CommandType.StoredProcedure;
             if (parameters != null)
                 command.Parameters.AddRange(parameters);
-            using (SqlDataAdapter da = new SqlDataAdapter((SqlCommand)command))
+            using (DbDataAdapter da = DbProviderFactories.GetFactory(command.Connection!)!.CreateDataAdapter()!)
             {
+                da.SelectCommand = command;
                 da.Fill(dt);
                 return dt;
             }
