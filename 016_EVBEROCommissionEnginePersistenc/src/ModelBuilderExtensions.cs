@@ -11,7 +11,7 @@ namespace EVBERO.CommissionEngine.Persistence.OT
     {
         public static void Seed(this ModelBuilder modelBuilder)
         {
-            DateTime now = DateTime.Now;
+            DateTime now = DateTime.Parse("2022-01-01");
             var source = Directory.GetParent("CommissionEngine-SalesPoint")!.Parent;
             var partnerName = source?.FullName ?? Directory.GetParent("CommissionEngine-SalesPoint")!.Parent!.FullName;
             foreach (FrequencyEnum frequency in Enum.GetValues(typeof(FrequencyEnum)))
