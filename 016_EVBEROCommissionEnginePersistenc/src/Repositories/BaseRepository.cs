@@ -51,6 +51,7 @@ public class BaseRepository<T> :  IAsyncRepository<T> where T : class
     public async Task DeleteAsync(long id)
     {
         var entity = await GetByIdAsync(id);
+        if (entity == null) return;
         _db.Set<T>().Remove(entity);
         await _db.SaveChangesAsync();
     }
@@ -82,15 +83,15 @@ public class BaseRepository<T> :  IAsyncRepository<T> where T : class
 
     public virtual async Task<IReadOnlyList<T>> GetPagedReponseAsync(int page, int size)
     {
-        return await _db.Set<T>()
+        return await OrderByKey(_db.Set<T>())
             .Skip((page - 1) * size)
             .Take(size).AsNoTracking().ToListAsync();
     }
 
     public virtual async Task<IReadOnlyList<T>> GetPagedReponseAsync(int page, int size, Expression<Func<T, bool>> func)
     {
-        return await _db.Set<T>()
-            .Where(func)
+        return await OrderByKey(_db.Set<T>()
+            .Where(func))
             .Skip((page - 1) * size)
             .Take(size).AsNoTracking().ToListAsync();
     }
@@ -137,5 +138,20 @@ public class BaseRepository<T> :  IAsyncRepository<T> where T : class
     public async Task<int> CountAsync(Expression<Func<T, bool>> func)
     {
         return await _db.Set<T>().CountAsync(func);
+    }
+
+    private IQueryable<T> OrderByKey(IQueryable<T> query)
+    {
+        var key = _db.Model.FindEntityType(typeof(T))?.FindPrimaryKey();
+        if (key == null) return query;
+        IOrderedQueryable<T> ordered = null;
+        foreach (var property in key.Properties)
+        {
+            var name = property.Name;
+            ordered = ordered == null
+                ? query.OrderBy(e => EF.Property<object>(e, name))
+                : ordered.ThenBy(e => EF.Property<object>(e, name));
+        }
+        return ordered ?? query;
     }
 }
