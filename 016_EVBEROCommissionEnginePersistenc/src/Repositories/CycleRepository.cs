@@ -58,6 +58,9 @@ namespace EVBERO.CommissionEngine.Persistence.OT.Repositories
             if (currentCycleData == null)
                 return null;
 
+            if (!db.AchievedEvents.Any())
+                return new List<object>();
+
             var MaxEventID = db.AchievedEvents.Max(x => x.ID);
             long CycleLastEventID = currentCycleData.LastAchievedCommissionableEventId.HasValue ? currentCycleData.LastAchievedCommissionableEventId.Value : 0;
 
