@@ -27,7 +27,8 @@ namespace EVBERO.CommissionEngine.Persistence.OT.Repositories
         }
         public CycleTransaction cycleTransactionObj(long id, DateTime? PeriodStartDate)
         {
-
+            if (!PeriodStartDate.HasValue)
+                return null;
             return db.CycleTransactions.Where(x => x.CycleID == id).FirstOrDefault(x => x.RunDateTime == PeriodStartDate.Value);
         }
 
