@@ -20,7 +20,7 @@ namespace EVBERO.CommissionEngine.Persistence.OT.Repositories.Data
         }
         public Tuple<bool, string> ValidatPostpaidPaymentHistoryDictionaryBag(ILogRepository objLogManager, Dictionary<string, string> dicBag, out long logID, object obj = null)
         {
-            objLogManager.SourceName = "ProcessHbbOrderHistoryDirectCall";
+            objLogManager.SourceName = "ProcessPostpaidPaymentHistoryDirectCall";
 
             var ret = ValidateDictionaryBag(objLogManager, typeof(string), dicBag, "TransactionId", out logID, obj, false);
             if (!ret.Item1)
