@@ -15,10 +15,12 @@ namespace EVBERO.CommissionEngine.Persistence.OT.Repositories
         #region Public Constructors
 
         private readonly CommissionContext db;
+        private readonly ILogger<InstantCommissionRequestLogRepository> logger;
 
         public InstantCommissionRequestLogRepository(CommissionContext db, ILogger<InstantCommissionRequestLogRepository> logger) : base(db, logger)
         {
             this.db = db;
+            this.logger = logger;
         }
         #endregion Public Constructors
         public async Task<long> LogToDb(string source, LogType type, int instantCommissionRequestID, int commissionDataID, string message = "")
@@ -35,6 +37,7 @@ namespace EVBERO.CommissionEngine.Persistence.OT.Repositories
                     MasterDatumID = commissionDataID
                 };
                 await db.AddAsync(instantCommissionRequestLog);
+                await db.SaveChangesAsync();
                 return instantCommissionRequestLog.ID;
             }
             catch (System.Reflection.ReflectionTypeLoadException ex)
@@ -54,7 +57,7 @@ namespace EVBERO.CommissionEngine.Persistence.OT.Repositories
                     }
                     sb.AppendLine();
                 }
-               
+                logger.LogError(ex, "{LoaderDetails}", sb.ToString());
                 return -1;
             }
             catch (Exception e)
