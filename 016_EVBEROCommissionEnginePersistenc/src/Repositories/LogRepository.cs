@@ -337,7 +337,7 @@ namespace EVBERO.CommissionEngine.Persistence.OT.Repositories
 
                     }
                     outFile.Close();
-                    System.IO.File.AppendAllText(GetTodayFileName(), logMessage);
+                    System.IO.File.AppendAllText(GetTodayFileName(), logEntry);
                 }
             }
             catch (Exception e)
@@ -349,7 +349,7 @@ namespace EVBERO.CommissionEngine.Persistence.OT.Repositories
                 }
                 catch (Exception ee)
                 {
-                    throw;
+                    return;
                 }
             }
         }
@@ -431,7 +431,8 @@ namespace EVBERO.CommissionEngine.Persistence.OT.Repositories
             }
             catch (Exception ex)
             {
-                return objDataTable;
+                Error(ex);
+                throw;
             }
         }
 
