@@ -703,9 +703,12 @@ namespace EVBERO.CommissionEngine.Persistence.OT
 
                             if (parameters != null)
                             {
-                                foreach (var item in (dynamic)parameters[0])
+                                foreach (var entry in parameters)
                                 {
-                                    cmd.Parameters.AddWithValue("@" + item.ParameterName, item.Value);
+                                    foreach (dynamic item in entry is System.Collections.IEnumerable list ? list.Cast<object>() : new[] { entry })
+                                    {
+                                        cmd.Parameters.AddWithValue("@" + item.ParameterName, item.Value);
+                                    }
                                 }
                             }
 
@@ -733,9 +736,12 @@ namespace EVBERO.CommissionEngine.Persistence.OT
 
                         if (parameters != null)
                         {
-                            foreach (var item in (dynamic)parameters[0])
+                            foreach (var entry in parameters)
                             {
-                                cmd.Parameters.AddWithValue("@" + item.ParameterName, item.Value);
+                                foreach (dynamic item in entry is System.Collections.IEnumerable list ? list.Cast<object>() : new[] { entry })
+                                {
+                                    cmd.Parameters.AddWithValue("@" + item.ParameterName, item.Value);
+                                }
                             }
                         }
 
@@ -846,6 +852,10 @@ namespace EVBERO.CommissionEngine.Persistence.OT
                             connection.Open();
                             using (var cmd = new MySqlCommand(query, connection))
                             {
+                                foreach (var parameter in parameters)
+                                {
+                                    cmd.Parameters.AddWithValue(parameter.Key, parameter.Value);
+                                }
                                 dataTable.Load(cmd.ExecuteReader());
                             }
                             connection.Close();
@@ -961,9 +971,9 @@ namespace EVBERO.CommissionEngine.Persistence.OT
                 }
                 return dataTable;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            return dataTable;
+            throw new Exception("Error While Executing View , " + ex.Message);
         }
     }
 
