@@ -105,6 +105,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.BussinessLogic
             catch (Exception ex)
             {
                 await unitOfWork.Logs.LogToDb(nameof(RunRealTimeCommissionCaculation), ex);
+                throw;
             }
             return result;
         }
