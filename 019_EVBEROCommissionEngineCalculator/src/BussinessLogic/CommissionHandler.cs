@@ -306,6 +306,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
             {
                 unitOfWork.Logs.LogToDbNONAsync(null, unitOfWork.Logs.SourceName, LogType.Error,
                       "Global Error Handler" + ex.Message, "");
+                throw;
             }
         }
 
@@ -465,8 +466,10 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
                 // save in database
                 await unitOfWork.CompleteAsync();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await unitOfWork.Logs.LogToDb("ProcessCommission last context", ex);
+                throw;
             }
             await unitOfWork.Logs.LogToDb
                 ("Save Context completed last context", LogType.Information, $"Context Complete saving"
