@@ -212,6 +212,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.CalculatorManager
 
                 bool result = await RESTAPIWrapper.Call<bool>(System.Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/UnlockCommission", string.Empty, ApiParam, null, RESTAPIWrapper.RESTType.POST, headerParams);
                 unitOfWork.Logs.LogToDbNONAsync(null, unitOfWork.Logs.SourceName, LogType.Info, "Unlock commission, an exception occured for CycleTransaction=" + commCycleTransaction.CycleTransactionID);
+                throw;
             }
             return commCycleTransaction.CycleTransactionID;
 
@@ -254,7 +255,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.CalculatorManager
             }
             catch (Exception ex)
             {
-                throw new Exception(ex.Message);
+                throw;
             }
             return lstEvaluationResult;
 
@@ -428,7 +429,6 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.CalculatorManager
 
             commCycleTransaction = new CycleTransaction
             {
-                ID = commCycle.ID,   // takes same ID as commission cycle                          
                 MasterDatumID = commCycle.ID,
                 RunDateTime = DateTime.Now.Date,
                 StartDate = DateTime.Now,
@@ -439,7 +439,8 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.CalculatorManager
                 PayoutLock = false
             };
 
-            unitOfWork.CycleTransactions.AddAsync(commCycleTransaction);
+            unitOfWork.CycleTransactions.AddAsync(commCycleTransaction).GetAwaiter().GetResult();
+            unitOfWork.CompleteAsync().GetAwaiter().GetResult();
 
 
             return commCycleTransaction.ID;
@@ -467,7 +468,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.CalculatorManager
                 CycleTransactionSchema schemaCycle = unitOfWork.CycleTransactionSchemas.cycleSchema(commissionCycleTransactionID, result_Item);
                 if (schemaCycle != null)
                 {
-                    unitOfWork.CycleTransactionSchemas.DeleteAsync(schemaCycle);
+                    unitOfWork.CycleTransactionSchemas.DeleteAsync(schemaCycle).GetAwaiter().GetResult();
                     result = 1;
                 }
 
@@ -478,7 +479,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.CalculatorManager
                     NumberOfElements = result_Item.NumberOfElements,
                     Total = result_Item.Total
                 };
-                unitOfWork.CycleTransactionSchemas.AddAsync(commCycleTransaction_Schema);
+                unitOfWork.CycleTransactionSchemas.AddAsync(commCycleTransaction_Schema).GetAwaiter().GetResult();
             }
 
             commCycleTransaction.EndDate = DateTime.Now;
@@ -488,8 +489,8 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.CalculatorManager
             // Update in the database           
 
 
-            unitOfWork.CycleTransactions.UpdateAsync(commCycleTransaction);
-            unitOfWork.CompleteAsync();
+            unitOfWork.CycleTransactions.UpdateAsync(commCycleTransaction).GetAwaiter().GetResult();
+            unitOfWork.CompleteAsync().GetAwaiter().GetResult();
 
 
             return result;
