@@ -21,7 +21,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.SchemaHandler
     {
         private readonly IUnitOfWork unitOfWork;
 
-        private readonly string distibutorMertiedFieldName = "Distributor";
+        private readonly string distibutorMertiedFieldName = "distributor";
 
         public InstantActivationCommissionSchemaHandler(Core.Domain.Schema objSchema, IUnitOfWork UnitOfWork)
         {
