@@ -506,6 +506,10 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
         {
             var result = new CommissionCycleViewAdmin();
             var _cycle = await unityOfWork.Cycles.GetByIdAsync(cycleId);
+            if (_cycle == null)
+            {
+                return null;
+            }
 
             result.CommissionCycleId = _cycle.ID;
             result.CreatedBy = _cycle.CreatedBy;
@@ -584,7 +588,7 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
             }
             catch (Exception)
             {
-                commissionSchema = null;
+                throw;
             }
 
             return commissionSchema;
@@ -718,7 +722,7 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
         {
             if (eventTypeList == null)
             {
-                eventTypeList = new List<CommissionableEvent>();
+                var loadedList = new List<CommissionableEvent>();
 
                 var eventTypes = await unityOfWork.EventTypes.ListAllAsync();
                 foreach (var eventType in eventTypes)
@@ -728,8 +732,9 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                     commissionableEvent.Name = eventType.Name;
                     commissionableEvent.Code = eventType.Code;
                     commissionableEvent.ForginName = eventType.Name;
-                    eventTypeList.Add(commissionableEvent);
+                    loadedList.Add(commissionableEvent);
                 }
+                eventTypeList = loadedList;
             }
             return eventTypeList;
         }
@@ -950,6 +955,7 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
             return rulesList;
