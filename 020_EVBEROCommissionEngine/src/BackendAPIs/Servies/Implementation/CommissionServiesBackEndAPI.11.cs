@@ -89,7 +89,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         ParentAmount = string.Format("{0:0.000}", specifiedEvaluationResults.Sum(x => x.ParentVat)).ToString(),
                         ParentCode = specifiedEvaluationResults[0].ParentDealerCode,
                         Id = summaryElement != null ? summaryElement.ToString() : "",
-                        Name = elements.Where(x => x.ID == summaryElement).First().Name,
+                        Name = elements.Where(x => x.ID == summaryElement).FirstOrDefault()?.Name ?? "",
                         ChildVat = RoundDouble((specifiedEvaluationResults).Where(x => x.ChildVat != null).Sum(x => x.ChildVat.Value)),
                         Vat = RoundDouble((specifiedEvaluationResults).Where(x => x.ParentVat != null).Sum(x => x.ParentVat.Value))
                     }); ;
@@ -114,7 +114,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         if (cycle != null && cycle.ChannelMemberType != actualDealer.LpHierarchyTypeId.ToString())
                         {
                             var childCommissionData = (await unityOfWork.EvaluationResults.ListAllAsync(x => x.CommissionInfOidRef.Equals(item.ID))).ToList();
-                            childVat = childCommissionData.Sum(x => x.ChildVat.Value);
+                            childVat = childCommissionData.Where(x => x.ChildVat != null).Sum(x => x.ChildVat.Value);
                         }
                         else
                         {
