@@ -152,7 +152,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                                 CommissionSumary commission = new CommissionSumary()
                                 {
                                     CommissionDataID = evaluationByDealer.First().ID.ToString(),
-                                    Code = dealer,
+                                    Code = dealerCode,
                                     Distributor = "",
                                     Achievements = "0",
                                     Target = "0",
