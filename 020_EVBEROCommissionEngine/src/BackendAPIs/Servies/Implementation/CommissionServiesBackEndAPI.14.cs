@@ -5,6 +5,7 @@ using EVBERO.CommissionEngine.Core.Persistence.Interfaces;
 using EVBERO.CommissionEngine.DummyData;
 using EVBERO.CommissionEngine.ExternalIntegrations;
 using System.Linq.Expressions;
+using System.Text.RegularExpressions;
 
 namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 {
@@ -47,7 +48,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     {
                         var schema = listSchemas.ToList().First(s => s.ID == payoutTransaction.SchemaID);
 
-                        if (schema.Query.Contains(requesterId.ToString()) || requesterId == 0)
+                        if (Regex.IsMatch(schema.Query, $@"(?<!\d){Regex.Escape(requesterId.ToString())}(?!\d)") || requesterId == 0)
                         {
                             var status = ((PaymentStatusEnum)payoutTransaction.PaymentStatusId).ToString();
                             var statusId = payoutTransaction.PaymentStatusId;
