@@ -209,12 +209,12 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     CreatedBy = cycleTransaction.CreatedBy,
                     NumberOfSchemata = cycleTransactionsSchemas.Count(),
                     CommissionCycleTotal = string.Format("{0:0.000}", cycleTransactionEvaluations.Sum(x => x.Amount)),
-                    ChannelMemberType = cycle.ChannelMemberType == null || string.IsNullOrEmpty(cycle.ChannelMemberType) ? "" : cycle.ChannelMemberType,
-                    ChannelMemberSalesType = cycle.ChannelMemberSalesType == null || string.IsNullOrEmpty(cycle.ChannelMemberSalesType) ? "" : cycle.ChannelMemberSalesType,
+                    ChannelMemberType = cycle == null || string.IsNullOrEmpty(cycle.ChannelMemberType) ? "" : cycle.ChannelMemberType,
+                    ChannelMemberSalesType = cycle == null || string.IsNullOrEmpty(cycle.ChannelMemberSalesType) ? "" : cycle.ChannelMemberSalesType,
                     Status = cycleTransactionStatus.Count > 1 ? StatusEnum.More.ToString() : ((StatusEnum)cycleTransactionStatus.First()).ToString(),
                     Vat = commisisonSchemas.Sum(x => x.Vat),
                     ChildVat = commisisonSchemas.Sum(x => x.ChildVat),
-                    IsScheduled = cycle.CycleTypeId == 1,
+                    IsScheduled = cycle != null && cycle.CycleTypeId == 1,
                     CommissionSchemas = commisisonSchemas
                 };
 
