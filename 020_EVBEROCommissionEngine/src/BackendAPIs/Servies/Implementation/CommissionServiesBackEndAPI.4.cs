@@ -95,7 +95,7 @@ public partial class CommissionServiesBackEndAPI : ICommissionServiesBackEndAPI
                 if (isDistributorCycle)
                 {
                     var activationsIds = infoCaptureItem.ID;
-                    elementSummaryChildVat = channelMemberRelatedEvaluations.ToList().Sum(x => x.ChildVat.Value);
+                    elementSummaryChildVat = channelMemberRelatedEvaluations.ToList().Sum(x => !x.ChildVat.HasValue ? 0 : x.ChildVat.Value);
                     childCommission = channelMemberRelatedEvaluations.Where(x=> x.CycleID != cycle.ID).ToList().Sum(x => x.Amount);
                 }
                 else
@@ -275,6 +275,10 @@ public partial class CommissionServiesBackEndAPI : ICommissionServiesBackEndAPI
         try
         {
             var cycleTransaction = unityOfWork.CycleTransactions.GetById(cycleTransactionSchemasId);
+            if (cycleTransaction is null)
+            {
+                return false;
+            }
             var isDistributorCycle = await IsParentHeirarchyType(cycleTransaction.ID);
             List<EvaluationResult> resultsEvaluationResults = new List<EvaluationResult>();
             if (isDistributorCycle)
