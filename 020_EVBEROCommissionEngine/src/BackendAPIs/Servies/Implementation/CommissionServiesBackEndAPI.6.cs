@@ -56,6 +56,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             }
             catch (Exception ex)
             {
+                throw;
             }
             await LongRunningOperationAsync();
 
@@ -150,6 +151,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             }
             catch (Exception ex)
             {
+                throw;
             }
             await LongRunningOperationAsync();
 
@@ -165,6 +167,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             var groupedList = new List<CommissionSummary>();
             switch (reportGroup)
             {
+                case ReportGroupTypeEnum.NONE:
                 case ReportGroupTypeEnum.BY_DEALER:
                     {
                         groupedList = commissionSummaries;
@@ -376,7 +379,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             if (dealerCommisisonResport.Any())
             {
                 double totalCommision = dealerCommisisonResport.Sum(item => item.Amount);
-                var achPerc = (decimal)dealerCommisisonResport.Count / (decimal)dealer.Criterias.First().Target.Value;
+                var achPerc = dealer.Criterias.First().Target.Value == 0 ? 0m : (decimal)dealerCommisisonResport.Count / (decimal)dealer.Criterias.First().Target.Value;
                 result.AchievedPercentage = (double)(Math.Truncate((achPerc) * 1000) / 1000);
                 result.NumberAchievement = dealerCommisisonResport.Count;
                 result.NumberTargets = dealer.Criterias.First().Target.Value;
