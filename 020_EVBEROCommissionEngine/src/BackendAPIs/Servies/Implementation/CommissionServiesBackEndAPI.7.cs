@@ -80,10 +80,10 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     for (var day = dateform.Date; day.Date <= dateto.Date; day = day.AddDays(1))
                     {
                         var amount = 0.0;
-                        var data = Commissions.FirstOrDefault(x => x.Date == day);
-                        if (data != null)
+                        var data = Commissions.Where(x => x.Date.Date == day).ToList();
+                        if (data.Any())
                         {
-                            amount = data.BillAmount;
+                            amount = data.Sum(x => x.BillAmount);
                         }
 
                         PayOutList.Add(new PayOutListReport()
@@ -94,7 +94,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         TargetAchievementList.Add(new TargetAchievementReport()
                         {
 
-                            Achievement = Commissions.Count(x => x.Date == day),
+                            Achievement = Commissions.Count(x => x.Date.Date == day),
                             Target = dealertarget,
                             Date = day.ToString("dd/MM/yyyy")
                         });
@@ -102,7 +102,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 }
                 else
                 {
-                    for (var day = dateform.Date; day.Date <= dateto.Date; day = day.AddMonths(1))
+                    for (var day = dateform.Date; new DateTime(day.Year, day.Month, 1) <= dateto.Date; day = day.AddMonths(1))
                     {
 
                         var data = Commissions.Where(x => x.Date.Year == day.Year && x.Date.Month == day.Month);
@@ -252,7 +252,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             }
             catch (Exception ex)
             {
-                result.Orders.UpgradeHistories.Add(new CalculationDetails()
+                result.Orders.PaymentHistories.Add(new CalculationDetails()
                 {
                     Messages = new List<string>() { "Error While Processing Payment History : " + ex.Message }
                 });
@@ -262,14 +262,14 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             //order
             try
             {
-                if (_orderHistories.IsNullOrEmpty()) _orderHistories = await OrderHistoryIntegration.GetOrderHistories(unityOfWork, filterFromDate, filterToDate, ChannelCode);
+                _orderHistories = await OrderHistoryIntegration.GetOrderHistories(unityOfWork, filterFromDate, filterToDate, ChannelCode);
                 var channelMemberData = _orderHistories.FindAll(x => x.CreatedBy == ChannelCode);
                 List<Dictionary<string, string>> dataDictionary = OrderHistoryIntegration.ConvertObjectsToDictionaryList(unityOfWork, channelMemberData);
                 result.Orders.OrderHistories = await processHistoryDataCalculation(dataDictionary, InstantCommissionTypeEnum.OrderHistory, isCommission);
             }
             catch (Exception ex)
             {
-                result.Orders.UpgradeHistories.Add(new CalculationDetails()
+                result.Orders.OrderHistories.Add(new CalculationDetails()
                 {
                     Messages = new List<string>() { "Error While Processing Order History : " + ex.Message }
                 });
@@ -303,6 +303,8 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             {
                 if (calculationDetails.Any())
                     calculationDetails.First().Messages.Add(ex.Message);
+                else
+                    result.Add(new CalculationDetails() { Messages = new List<string>() { ex.Message } });
             }
             return result;
         }
@@ -369,6 +371,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     DealerInstantCommissionDetails channelCommissionDetails = new DealerInstantCommissionDetails();
                     try
                     {
+                        channelCommissionDetails.ChannelCode = channelData.Code;
                         channelCommissionDetails = await ProcessDealerCommissions(channelData.Code, fromDate, toDate,true);
                         channelCommissionDetails.ChannelCode = channelData.Code;
                         channelCommissionDetails.IsSuccess = true;
@@ -405,7 +408,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             {
                 var data = new Dictionary<string, string>();
                 data.Add("DealerCode", dealerCode);
-                var result = ProcessDataCalculation(new List<Dictionary<string, string>> { data }, InstantCommissionTypeEnum.DealerTarget,true);
+                var result = await ProcessDataCalculation(new List<Dictionary<string, string>> { data }, InstantCommissionTypeEnum.DealerTarget,true);
                 return true;
             }
             catch (Exception)
