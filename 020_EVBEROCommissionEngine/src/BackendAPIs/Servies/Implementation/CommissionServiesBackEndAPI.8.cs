@@ -28,7 +28,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 }
                 var bulkConfig = new BulkConfig() { UpdateByProperties = new List<string> { "CommissionInfoTypesRef", "RecordId" } };
                 await unityOfWork.CommissionInfoCapture.BatchInsertOrUpdate(data, bulkConfig);
-                return result;
+                return data;
             }
             catch (Exception ex)
             {
@@ -77,6 +77,10 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 var dataIdsStr = string.Join(",",(dataIds.Select(x => $"'{x?.Replace("'", "''")}'")).ToList());
                 var cycleResults = await _instantCommissionService.PayInstantCommission(dataIdsStr);
                 var data = await unityOfWork.CommissionInfoCapture.ListAllAsync(x => dataIds.Contains(x.RecordId));
+                if (data == null || !data.Any())
+                {
+                    return false;
+                }
                 var infoType = data.First().CommissionInfoTypesRef;
                 var dataRecordsIds = data.Select(x => x.RecordId).ToList();
                 var infosDbData = (unityOfWork.CommissionInfoCapture.ListAllAsync(x => dataRecordsIds.Contains(x.RecordId) && x.CommissionInfoTypesRef == infoType).Result).ToList();
@@ -87,6 +91,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     return false;
                 }
                 var res = false;
+                var anyFailed = false;
                 var schemaTransactions = storedDataEvaluation.GroupBy(x => x.CycleTransactionSchemasId);
                 foreach (var schemaTransactionGroup in schemaTransactions) {
                     if (schemaTransactionGroup.Key == null)
@@ -96,8 +101,10 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         continue;
                     var channels= schemaTransactionGroup.Select(x => x.Dealer).ToList();
                     res= await PayChildCommission(schemaTransaction, channels);
+                    if (!res)
+                        anyFailed = true;
                 }
-                return res;
+                return res && !anyFailed;
             }
             catch (Exception ex)
             {
@@ -208,8 +215,9 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 return true;
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await unityOfWork.Logs.LogToDb(nameof(SyncChannelMembers), LogType.Error, $"SyncChannelMembers Error : {ex.Message} , stack trace : {ex.StackTrace}", "");
                 return false;
             }
         }
