@@ -56,7 +56,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             {
                 List<CycleTransactionSchema> cycleSchemaTransaction = await _instantCommissionService.PayDMSOndemadCommission();
                 var evaluations = await unityOfWork.EvaluationResults.ListAllAsync(x => x.TransactionId != null && existRecordsIds.Contains(x.TransactionId));
-                bool res = false;
+                bool res = cycleSchemaTransaction.Any();
                 foreach (var dataId in cycleSchemaTransaction)
                 {
                     var schemaEvaluations = evaluations.Where(x => x.CycleTransactionSchemasId.Equals(dataId.ID)).ToList();
@@ -64,12 +64,12 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     if (isParent)
                     {
                         var channels = schemaEvaluations.Select(x => x.ParentDealerCode!).Distinct().ToList();
-                        res = await PayParentCommission(schemaEvaluations, "Admin", 4, channels);
+                        res &= await PayParentCommission(schemaEvaluations, "Admin", 4, channels);
                     }
                     else
                     {
                         var channels = schemaEvaluations.Select(x => x.Dealer!).Distinct().ToList();
-                        res = await PayChildCommission(dataId, channels);
+                        res &= await PayChildCommission(dataId, channels);
                     }
                 }
 
