@@ -106,11 +106,14 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 else
                 {
                     var transactionSchemas = await unityOfWork.CycleTransactionSchemas.ListAllAsync(x => x.CycleTransactionID == cycleTransactionID);
+                    var allPaid = true;
                     foreach (var transactionSchema in transactionSchemas.ToList())
                     {
                         var chMembers = results.Where(x => x.CycleTransactionSchemasId == transactionSchema.ID).Select(x => x.Dealer).Distinct().ToList();
                         res = await PayChildCommission(transactionSchema, chMembers);
+                        allPaid &= res;
                     }
+                    res &= allPaid;
                 }
                 response.IsSuccess = res;
                 return response;
@@ -347,7 +350,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
 
             switch (statusId)
             {
-                case (long)EncentivizeStatus.APPROVED: { return evalResults.Any(evalResult => !((evalResult.StatusID != 2L) && (evalResult.StatusID == 1L)) || !(evalResult.StatusID == 8L)); }
+                case (long)EncentivizeStatus.APPROVED: { return evalResults.Any(evalResult => (evalResult.StatusID != 2L) && (evalResult.StatusID != 8L)); }
                 case (long)EncentivizeStatus.REJECTED: { return evalResults.Any(evalResult => !((evalResult.StatusID != 2L) && (evalResult.StatusID == 1L) && (evalResult.StatusID == 8L) && (evalResult.StatusID == 6L)) || !(evalResult.StatusID == ((long)EncentivizeStatus.APPROVED))); }
                 case (long)EncentivizeStatus.SUSPENDED: { return evalResults.Any(evalResult => !((evalResult.StatusID != 2L) && (evalResult.StatusID == ((long)EncentivizeStatus.APPROVED)) && (evalResult.StatusID == ((long)EncentivizeStatus.REJECTED)) && (evalResult.StatusID == 8L)) || !(evalResult.StatusID == 6L)); }
             }
