@@ -101,7 +101,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
             catch (Exception ex)
             {
                 result.ErrorMessage = ex.Message;
-                return null;
+                throw;
             }
         }
 
@@ -659,7 +659,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
                     return UnitOfWork.UpgradeHistories.ValidatUpgradeHistoryDictionaryBag(UnitOfWork.Logs, parameters, out logID, record);
                 case InstantCommissionTypeEnum.Dealer_Prepaid_Target:
                     UnitOfWork.Logs.SourceName = "ProcessDealerTargetRngeSchema";
-                    NotifyDate = DateTime.Now.ToString();
+                    NotifyDate = DateTime.Now.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture);
                     return Tuple.Create(true, string.Empty);
                 default:
                     return Tuple.Create(true, string.Empty);
