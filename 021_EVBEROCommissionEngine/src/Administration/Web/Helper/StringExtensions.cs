@@ -61,7 +61,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Helper
                             if (i > 0 && hasNext)
                             {
                                 var nextChar = s[i + 1];
-                                if (!char.IsUpper(nextChar) && nextChar != '_')
+                                if (!char.IsUpper(nextChar) && nextChar != '_' && nextChar != ' ')
                                 {
                                     stringBuilder.Append('_');
                                 }
