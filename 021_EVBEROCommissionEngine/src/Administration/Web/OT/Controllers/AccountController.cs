@@ -9,7 +9,11 @@ namespace EVBERO.CommissionEngine.Administration.Web.OT.Controllers
         [HttpGet, HttpPost]
         public IActionResult SignIn()
         {
-            return new RedirectResult("/signin-oidc", true, true);
+            var redirectUrl = Url.Action(nameof(HomeController.Index), "Home");
+
+            return Challenge(
+                new AuthenticationProperties { RedirectUri = redirectUrl },
+                "OpenIdConnect");
         }
 
         [HttpGet]
