@@ -1283,6 +1283,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
                 var infoCaptures = new List<CommissionInfoCapture>();
                 foreach (var historyData in data)
                 {
+                    int errorCountBefore = retrunResult.Count;
                     var infoCapture = new CommissionInfoCapture();
                     infoCapture.CommissionInfoTypesRef = (long)commissionType;
                     switch (commissionType)
@@ -1642,7 +1643,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
                     }
 
 
-                    if (!retrunResult.Any())
+                    if (retrunResult.Count == errorCountBefore)
                     {
                         infoCaptures.Add(infoCapture);
                     }
@@ -1661,6 +1662,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
             }
             catch (Exception ex)
             {
+                retrunResult.Add(ex.Message);
                 return BadRequest(retrunResult);
             }
         }
@@ -1719,7 +1721,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
             }
             catch(Exception)
             {
-                return null;
+                throw;
             }
         }
 
@@ -1733,7 +1735,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.ServiceHost.API
             }
             catch (Exception)
             {
-                return null;
+                throw;
             }
         }
 
