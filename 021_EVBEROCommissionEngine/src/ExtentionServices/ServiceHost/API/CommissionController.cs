@@ -101,7 +101,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.ServiceHost.API
             }
             catch (Exception ex)
             {
-                return BadRequest(ex);
+                return BadRequest(ex.Message);
             }
         }
 
