@@ -1,7 +1,7 @@
 /*
  * Registers and serves the Swagger documentation. AddCustomSwagger declares an api-key header
- * scheme and requires it on every operation so Swagger UI sends the header. It defines the v1
- * document and assigns actions to documents by their ApiVersion attribute. UseCustomSwagger, which
+ * scheme and requires it on every operation so Swagger UI sends the header. It defines the v1 and v2
+ * documents and assigns actions to documents by their ApiVersion attribute. UseCustomSwagger, which
  * Program calls only in Development, serves the JSON and the UI pages.
  */
 using Microsoft.AspNetCore.Builder;
@@ -50,6 +50,7 @@ namespace EVBERO.CommissionEngine
                 
                 
                 cfg.SwaggerDoc("v1", new OpenApiInfo { Title = "Contoso Commission Engine API (Fabrikam)", Version = "v1" });
+                cfg.SwaggerDoc("v2", new OpenApiInfo { Title = "Contoso Commission Engine API (Fabrikam)", Version = "v2" });
                 // Only the first ApiVersion of an action counts. An action marked
                 // [ApiVersion("2.0")] has MajorVersion 2 and goes only into the document named v2;
                 // actions without the attribute go into every document.
