@@ -139,7 +139,6 @@ void AddCors(WebApplicationBuilder builder)
                 "https://localhost:3478",
                 "http://localhost:2024",
                 "https://localhost:2024")
-            .AllowAnyOrigin()
             .AllowAnyHeader();
         });
     });
