@@ -39,10 +39,10 @@ namespace EVBERO.Utilities
 						propType = typeof(int);
 					}
 
-					// Matching types go through Convert.ChangeType and any other pair goes to
-					// Enum.ToObject, so an int column holding 2 lands in an enum property as the
-					// member with value 2.
-					properties.SetValue(classObj, propType == value.GetType() ? Convert.ChangeType(value, propType) : Enum.ToObject(propType, value), null);
+					// Matching types and non-enum targets go through Convert.ChangeType and an enum
+					// target of a different type goes to Enum.ToObject, so an int column holding 2
+					// lands in an enum property as the member with value 2.
+					properties.SetValue(classObj, propType == value.GetType() || !propType.IsEnum ? Convert.ChangeType(value, propType) : Enum.ToObject(propType, value), null);
 				}
 
 				return classObj;
