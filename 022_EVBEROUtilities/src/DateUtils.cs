@@ -36,7 +36,7 @@ namespace EVBERO.Utilities
 		public const string DATETIME_FORMAT_115 = "d/M/yyyy"; // British/French
 		public const string DATETIME_FORMAT_116 = "d-M-yyyy"; // German
 		public const string DATETIME_FORMAT_117 = "M-d-yyyy"; // USA
-		public const string DATETIME_FORMAT_118 = "M-d-yyyy"; // USA
+		public const string DATETIME_FORMAT_118 = "M/d/yyyy"; // USA
 
 		/// <summary>
 		/// Defaults to Local kind, so a UTC value keeps its clock numbers but is labelled Local.
