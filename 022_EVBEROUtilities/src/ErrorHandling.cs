@@ -48,7 +48,7 @@ namespace EVBERO.Utilities
 			// failure is swallowed above.
 			if (rethrow)
             {
-                throw ex;
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex).Throw();
             }
         }
     }
