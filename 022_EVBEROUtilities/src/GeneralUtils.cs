@@ -164,10 +164,10 @@ namespace EVBERO.Utilities
 
 				case DataType.Int:
 					decimal dec2;
-					valid = decimal.TryParse(val, out dec2);
+					valid = decimal.TryParse(val, out dec2) && decimal.Truncate(dec2) >= int.MinValue && decimal.Truncate(dec2) <= int.MaxValue;
 					// Int parses as decimal and then truncates, so 12.9 becomes 12 and -3.7
-					// becomes -3; values outside the int range throw OverflowException.
-					return decimal.ToInt32(dec2);
+					// becomes -3; values outside the int range give 0 with valid false.
+					return valid ? decimal.ToInt32(dec2) : 0;
 
 				case DataType.GUID:
 					Guid guid;
