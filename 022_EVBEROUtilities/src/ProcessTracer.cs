@@ -16,6 +16,7 @@ namespace EVBERO.Utilities
         public ProcessTrace ProcessTrace; 
         private Stopwatch processStopwatch;        
         private Stopwatch stepStopwatch;
+        private Dictionary<ProcessStep, long> stepStarts = new Dictionary<ProcessStep, long>();
         private bool isDistinct = false;
         private string _TaskReferenceCode = "";
         private StartPoint _startPoint = null;        
@@ -46,7 +47,7 @@ namespace EVBERO.Utilities
 
             ProcessStep step = new ProcessStep();
             
-            step = processSteps.LastOrDefault(x=> x.StepName == stepName);
+            step = processSteps.LastOrDefault(x=> x.StepName == stepName && !x.Closed) ?? step;
 
             step.StepName = stepName;
             step.IsRollable = isRollableStep;
@@ -54,7 +55,8 @@ namespace EVBERO.Utilities
             //Output Parameters
             step.OutputPrms.AddRange(prms.Where(x => x.Type == ParameterType.Output).ToList());
 
-            step.TimeElapsed = stepStopwatch.ElapsedMilliseconds;
+            long started;
+            step.TimeElapsed = stepStarts.TryGetValue(step, out started) ? (Stopwatch.GetTimestamp() - started) * 1000 / Stopwatch.Frequency : 0;
 
 
             //Adding Rollback Prms..
@@ -265,6 +267,7 @@ namespace EVBERO.Utilities
             stepStopwatch.Start();
 
             ProcessStep step = new ProcessStep();
+            stepStarts[step] = Stopwatch.GetTimestamp();
 
             //Main Step
             step.StepName = stepName;
