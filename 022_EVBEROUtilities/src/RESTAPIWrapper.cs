@@ -21,7 +21,7 @@ namespace EVBERO.Utilities
         {
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(BaseURL ?? "");
                 client.Timeout = new TimeSpan(0, 3, 0);
                 if (BaseURL.Contains("https")) System.Net.ServicePointManager.SecurityProtocol |= System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
@@ -56,6 +56,7 @@ namespace EVBERO.Utilities
                 }
 
                 string responseString = await response.Content.ReadAsStringAsync();
+                response.Dispose();
 
                 T result = Newtonsoft.Json.JsonConvert.DeserializeObject<T>(responseString);
                 return result;
@@ -72,7 +73,7 @@ namespace EVBERO.Utilities
             HttpResponseMessage response = new HttpResponseMessage();
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 client.BaseAddress = new Uri(BaseURL ?? "");
                 client.Timeout = new TimeSpan(0, 3, 0);
                 if (BaseURL.Contains("https")) System.Net.ServicePointManager.SecurityProtocol |= System.Net.SecurityProtocolType.Tls12 | System.Net.SecurityProtocolType.Tls11 | System.Net.SecurityProtocolType.Tls;
