@@ -46,7 +46,7 @@ namespace EVBERO.Utilities
         public async Task<TResult> Call<TResult>(string api, Method method, object data = null)
         {
             // Create Rest Client
-            var client = GetClient(api);
+            using var client = GetClient(api);
 
             // Create Rest Request
             var request = GetRequest(method);
@@ -197,7 +197,7 @@ namespace EVBERO.Utilities
         public static async Task<TResult> Call<TResult>(string api, string baseURL, Method method, string authScheme, string basicAuthToken, object data = null)
         {
             // Create Rest Client
-            var client = GetClient(api, baseURL);
+            using var client = GetClient(api, baseURL);
 
             // Create Rest Request
             var request = GetRequest(method, authScheme, basicAuthToken);
@@ -227,7 +227,7 @@ namespace EVBERO.Utilities
         public static async Task<TResult> Call<TResult>(string api, string baseURL, Method method, string authScheme, string basicAuthToken, CancellationToken cancellationToken, object data = null)
         {
             // Create Rest Client
-            var client = GetClient(api, baseURL);
+            using var client = GetClient(api, baseURL);
 
             // Create Rest Request
             var request = GetRequest(method, authScheme, basicAuthToken);
@@ -239,7 +239,7 @@ namespace EVBERO.Utilities
             }
 
             // execute the request
-            var result = await client.ExecuteAsync(request, cancellationToken);
+            var result = await client.ExecuteAsync<TResult>(request, cancellationToken);
 
             return GetResponse<TResult>(result);
         }
@@ -268,7 +268,7 @@ namespace EVBERO.Utilities
         /// <param name="data"></param>
         public static void Call(string api, string baseURL, Method method, string authScheme, string authToken, object data = null)
         {
-            var client = GetClient(api, baseURL);
+            using var client = GetClient(api, baseURL);
             var request = GetRequest(method, authScheme, authToken);
 
             if (data != null)
@@ -277,7 +277,9 @@ namespace EVBERO.Utilities
                 request.AddParameter("application/json", JsonConvert.SerializeObject(data, settings), RestSharp.ParameterType.RequestBody, true);
             }
 
-            client.ExecuteAsync(request);
+            var response = client.ExecuteAsync(request).GetAwaiter().GetResult();
+            if (response.ErrorException != null)
+                throw response.ErrorException;
         }
 
         /// <summary>
