@@ -46,7 +46,7 @@ namespace EVBERO.Utilities
                 }
             }
 
-            return type.StartsWith("int") || type.StartsWith("float") || type.StartsWith("double") || type.StartsWith("long") || type.StartsWith("byte") || type.StartsWith("short") || type.StartsWith("decimal");
+            return type.StartsWith("int") || type.StartsWith("float") || type.StartsWith("single") || type.StartsWith("double") || type.StartsWith("long") || type.StartsWith("byte") || type.StartsWith("short") || type.StartsWith("decimal");
         }
 
     }
@@ -281,14 +281,16 @@ namespace EVBERO.Utilities
         public static bool Contains(this string str, List<string> words)
         {
             List<string> Words = words.ToList();
-            string pattern = "((" + Words.FirstOrDefault() + "))";
+            if (Words.Count == 0)
+                return (true);
+            string pattern = "((" + Regex.Escape(Words.FirstOrDefault()) + "))";
 
             Words.RemoveAt(0);
 
             foreach (var varWord in Words)
             {
 
-                pattern += ".*((" + varWord + "))";
+                pattern += ".*((" + Regex.Escape(varWord) + "))";
             }
             Regex oRegex = new Regex(pattern);
 
