@@ -18,7 +18,7 @@ namespace EVBERO.PluginHost.Core.Persistence.Extensions
         public static void Seed(this ModelBuilder modelBuilder)
         {
             DirectoryInfo x = Directory.GetParent("CommissionEngine-SalesPoint").Parent;
-            string baseSorce = x != null ? x.FullName : Directory.GetParent("CommissionEngine-SalesPoint").Parent.FullName;
+            string baseSorce = x != null ? x.FullName : Directory.GetParent("CommissionEngine-SalesPoint").FullName;
             //Default DataFetch, TranslateActivation,ActivationMap, EventRegistration, Store, Calculator
             // PreparePayout :  PayDataFetch, InsertPayout, ProcessPayment
             #region defaut Mobile 
