@@ -24,8 +24,8 @@ namespace EVBERO.PluginHost.Core.Persistence
         protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
         {
             #region Mysql
-            bool EnableMysql = bool.Parse(Environment.GetEnvironmentVariable("EnableMysql"));
-            bool EnablePostgreSQL = bool.Parse(Environment.GetEnvironmentVariable("EnablePostgreSQL"));
+            bool EnableMysql = bool.Parse(Environment.GetEnvironmentVariable("EnableMysql") ?? "false");
+            bool EnablePostgreSQL = bool.Parse(Environment.GetEnvironmentVariable("EnablePostgreSQL") ?? "false");
             if (EnableMysql)
             {
                 //Audit
