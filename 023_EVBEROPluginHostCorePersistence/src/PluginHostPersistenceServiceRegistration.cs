@@ -15,8 +15,8 @@ namespace EVBERO.PluginHost.Core.Persistence
         {
 
             string connectionString = Environment.GetEnvironmentVariable("PluginHostConnectionString");
-            bool EnableMysql = bool.Parse(Environment.GetEnvironmentVariable("EnableMysql"));
-            bool EnablePostgreSQL = bool.Parse(Environment.GetEnvironmentVariable("EnablePostgreSQL"));
+            bool EnableMysql = bool.Parse(Environment.GetEnvironmentVariable("EnableMysql") ?? bool.FalseString);
+            bool EnablePostgreSQL = bool.Parse(Environment.GetEnvironmentVariable("EnablePostgreSQL") ?? bool.FalseString);
 
             if (EnableMysql)
             {
