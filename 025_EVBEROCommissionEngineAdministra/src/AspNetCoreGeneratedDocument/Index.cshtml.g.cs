@@ -267,7 +267,7 @@ namespace AspNetCoreGeneratedDocument
                                                                             <div class=""row"">
                                                                                 <div class=""col-md-11"">
                                                                                     <div class=""dropdown"">
-                                                                                        <a class=""dropdown-toggle"" id=""dateApplicableFrom"" role=""button"" data-toggle=""dropdown"" data-target=""#"" href=""#"">
+                                                                                        <a class=""dropdown-toggle"" id=""dateActivationApplicableFrom"" role=""button"" data-toggle=""dropdown"" data-target=""#"" href=""#"">
                                                                                             <div class=""input-group"">
                                                                                                 <input type=""text"" class=""form-control"" data-ng-model=""schema.ActivationApplicableFrom""><span class=""input-group-addon""><i class=""glyphicon glyphicon-calendar""></i></span>
                                                                                             </div>
@@ -1414,7 +1414,16 @@ namespace AspNetCoreGeneratedDocument
                 };
 
                 $scope.clearSusData = function () {
-                    $scope.SuspensionsObj = null;
+                    $scope.SuspensionsObj = {
+                        Id: 0,
+                        Name: '',
+                        DealerCode: '',
+                        Reason: '',
+                        IsActive: true,
+                        StartDate: getCurrentDate(),
+                        EndDate: moment(getCurrentDate()).add(1, 'd').toDate(),
+                        SchemaId: 0
+                    };
                 };
 
                 $scope.removeSuspension = function (SuspensionsObj) {
