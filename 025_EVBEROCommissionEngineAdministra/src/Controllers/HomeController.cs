@@ -56,7 +56,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             ViewBag.Languages = JsonConvert.SerializeObject(GetIntEnumAsList(typeof(Language)));
             ViewBag.Brand = JsonConvert.SerializeObject(GetIntEnumAsList(typeof(Brand)));
             ViewBag.FrequencyEnum = JsonConvert.SerializeObject(GetIntEnumAsList(typeof(FrequencyEnum)));
-            ViewBag.Requester = JsonConvert.SerializeObject(GetRequesterClasses());
+            ViewBag.Requester = JsonConvert.SerializeObject(GetRequesterClasses().GetAwaiter().GetResult());
             ViewBag.CommissionTarget = JsonConvert.SerializeObject(Models.Enums.GetCommissionTargetList());
             ViewBag.NotificationEvents = JsonConvert.SerializeObject(GetAllNotificationEvents());
             return View();
