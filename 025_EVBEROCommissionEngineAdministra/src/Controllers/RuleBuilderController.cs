@@ -37,7 +37,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             { (int)LogicalOperators.None, string.Empty },
             { (int)LogicalOperators.And, " && {0}" },
             { (int)LogicalOperators.Or, " || {0}" },
-            { (int)LogicalOperators.Not, " !({0})" }
+            { (int)LogicalOperators.Not, " && !({0})" }
         };
 
         private static readonly Dictionary<int, string> NumberOperatorsMap = new Dictionary<int, string>()
@@ -407,7 +407,10 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                         {
                             try
                             {
-                                condition = string.Join("&&", condition.Split(new string[] { "&&" }, StringSplitOptions.None).Distinct());
+                                if (!condition.Contains("||") && !condition.Contains("!("))
+                                {
+                                    condition = string.Join("&&", condition.Split(new string[] { "&&" }, StringSplitOptions.None).Distinct());
+                                }
                                 RuleExpressionCondition ruleCondition = parser.ParseCondition(condition);
                                 List<RuleAction> ruleActions = parser.ParseStatementList(actions);
                                 Rule rule = new Rule(builderRule.Name, ruleCondition, ruleActions);
@@ -587,7 +590,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
 
             if (operationType == typeof(StringOperators))
             {
-                return string.Format(StringOperatorsMap[condition.Operation], condition.FirstOperandProperty, value);
+                return string.Format(StringOperatorsMap[condition.Operation], condition.FirstOperandProperty, value == null ? null : value.Replace("\\", "\\\\").Replace("\"", "\\\""));
             }
 
             if (operationType == typeof(DateOperators))
@@ -843,7 +846,8 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             {
                 string schemaHandlerType = GetSchemaCalculationHandler(schema.CalculationSpecificationID);
 
-                if (schemaHandlerType == "Activation" || schemaHandlerType == "InstantActivation" || schemaHandlerType == "InstantProductSelling" || schemaHandlerType == "Dealer")
+                if (schemaHandlerType == "Activation" || schemaHandlerType == "InstantActivation" || schemaHandlerType == "InstantProductSelling" || schemaHandlerType == "Dealer"
+                    || schemaHandlerType == "OrderHistory" || schemaHandlerType == "UpgradeHistory" || schemaHandlerType == "PaymentHistory")
                 {
                     if (Operand == 0)
                     {
@@ -904,6 +908,11 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             }
             else
             {
+                if (Enum.IsDefined(typeof(EarningsOperators), Operand))
+                {
+                    return typeof(EarningsOperators);
+                }
+
                 return typeof(NumberOperators);
             }
         }
@@ -917,8 +926,10 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
 
             WorkflowMarkupSerializer serializer = new WorkflowMarkupSerializer();
             StringBuilder ruleSetXml = new StringBuilder();
-            XmlWriter writer = XmlWriter.Create(ruleSetXml);
-            serializer.Serialize(writer, ruleSet);
+            using (XmlWriter writer = XmlWriter.Create(ruleSetXml))
+            {
+                serializer.Serialize(writer, ruleSet);
+            }
             return ruleSetXml.ToString();
         }
 
