@@ -18,7 +18,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
         }
         public long maxAchievedEventTypeID()
         {
-            return db.AchievedEvents.Max(x => x.ID);
+            return db.AchievedEvents.Max(x => (long?)x.ID) ?? 0;
         }
 
         public List<AchievedEvent> lstAchievedCommissionableEvents(long MasterDatumID)
