@@ -53,6 +53,10 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
         public async Task DeleteAsync(long id)
         {
             var entity = await GetByIdAsync(id);
+            if (entity == null)
+            {
+                return;
+            }
             _db.Set<T>().Remove(entity);
             await _db.SaveChangesAsync();
         }
