@@ -19,7 +19,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories.Data
             }
             catch (Exception)
             {
-                return 0;
+                throw;
             }
         }
     }
