@@ -9,7 +9,9 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories.Data
 {
     internal class CommissionInfoCaptureRepository : BaseRepository<CommissionInfoCapture>, ICommissionInfoCaptureRepository
     {
-        public CommissionInfoCaptureRepository(CommissionContext db, ILogger<CommissionInfoCaptureRepository> log) : base(db, log) { }        
+        private readonly ILogger<CommissionInfoCaptureRepository> _queryLog;
+
+        public CommissionInfoCaptureRepository(CommissionContext db, ILogger<CommissionInfoCaptureRepository> log) : base(db, log) { _queryLog = log; }        
         public async Task<int> GetByQuery(string query)
         {
             try
@@ -17,9 +19,10 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories.Data
                 var id = await _db.Database.ExecuteSqlRawAsync(query);
                 return id;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return 0;
+                _queryLog?.LogError(ex, "Executing SQL query failed.");
+                throw;
             }
         }
     }
