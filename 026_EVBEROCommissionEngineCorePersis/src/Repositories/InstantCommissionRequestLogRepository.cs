@@ -11,9 +11,11 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
     public class InstantCommissionRequestLogRepository : BaseRepository<InstantCommissionRequestLog>, IInstantCommissionRequestLogRepository
     {
         private readonly CommissionContext db;
+        private readonly ILogger<InstantCommissionRequestLogRepository> logger;
         public InstantCommissionRequestLogRepository(CommissionContext db, ILogger<InstantCommissionRequestLogRepository> logger) : base(db, logger)
         {
             this.db = db;
+            this.logger = logger;
         }
         public async Task<long> LogToDb(string source, LogType type, int instantCommissionRequestID, int commissionDataID, string message = "")
         {
@@ -29,6 +31,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
                     MasterDatumID = commissionDataID
                 };
                 await db.AddAsync(log);
+                await db.SaveChangesAsync();
                 return log.ID;
             }
             catch (System.Reflection.ReflectionTypeLoadException ex)
@@ -49,9 +52,12 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
                     sb.AppendLine();
                 }
                 string errorMessage = sb.ToString();
-
+                logger.LogError(ex, "{ErrorMessage}", errorMessage);
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                logger.LogError(ex, "Failed to write instant commission request log.");
+            }
             return -1;
         }
     }
