@@ -267,7 +267,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
                     while (FileInUse(GetTodayFileName(), out OurStream))
                     { }
                     OurStream.Close();
-                    File.AppendAllText(GetTodayFileName(), logMessage);
+                    File.AppendAllText(GetTodayFileName(), text);
                 }
             }
             catch (Exception)
@@ -276,7 +276,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
                 {
                     EventLog.WriteEntry(_applicationName, logMessage);
                 } catch (Exception) {
-                    throw;
+                    return;
                 }
             }
         }
@@ -351,6 +351,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
             }
             catch (Exception ex)
             {
+                Error(ex);
                 return dataTable;
             }
         }
