@@ -51,7 +51,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
                                      .Where(payments => (dateFrom == null || payments.CommissionTransaction.RunDateTime >= dateFrom) &&
                                                            (dateTo == null || payments.CommissionTransaction.RunDateTime <= dateTo) &&
                                                          (payments.PaymentStatusId == 3 || payments.PaymentStatusId == 7 || payments.PaymentStatusId == 8) &&
-                                                         (dealer == "" || payments.DealerCode == dealer) &&
+                                                         (string.IsNullOrWhiteSpace(dealer) || payments.DealerCode == dealer) &&
                                                          (!hasDealerFilters || dealerCodes.Contains(payments.DealerCode)));
 
             return await payoutTransactions.ToListAsync();
