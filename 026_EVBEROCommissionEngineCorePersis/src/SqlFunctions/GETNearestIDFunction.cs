@@ -20,7 +20,7 @@ SET @min = 0;
     
 				IF TargetDate is null
 				THEN
-					Set TargetDate = CAST( GETDATE() AS Date );
+					Set TargetDate = CAST( NOW() AS Date );
 				END IF;
 
 			SET @min = (Select min(ID) From Activation);
@@ -35,10 +35,10 @@ SET @min = 0;
 			  while (@min <= @max) DO
     
 					SET @Boundaries=1;
-					SET @mid = (@min + @max) / 2;  
-					SET @tempDate = (Select L.ActivationDate From Activation where L.ID = @mid);
+					SET @mid = (@min + @max) DIV 2;  
+					SET @tempDate = (Select L.ActivationDate From Activation as L where L.ID = @mid);
         
-					while ROWCOUNT=0
+					while @tempDate is null
 						DO
 							SET @Boundaries = @Boundaries*2;
                 
@@ -46,7 +46,7 @@ SET @min = 0;
 											 from Activation as L
 											 INNER JOIN (select ID 
 															 from Activation 
-															 where ID between @mid - @Boundaries and @mid + Boundaries
+															 where ID between @mid - @Boundaries and @mid + @Boundaries
 															 order by ID
 															 limit 50)  as L2
 											ON L.ID = L2.ID
@@ -57,11 +57,11 @@ SET @min = 0;
             
 					 IF(TargetDate = @TempDate)
 					 THEN
-						   SET @mid = @mid + 1;
+						   SET @min = @max + 1;
 					 ELSEIF (TargetDate < @TempDate) THEN  
-						   SET @max = mid-1; 
+						   SET @max = @mid-1; 
 					 ELSE
-						   SET @mid = @mid+1;
+						   SET @min = @mid+1;
 					 END IF;
 	
 				END WHILE;  
