@@ -359,7 +359,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             var commissionCycleTransactions = await RESTAPIWrapper.Call<List<CommissionCycleView>>(System.Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "CommissionBackEnd/GetCommissionCycles", GetAuthorization(), apiParams, null, RESTType.GET, GetAuthorizationKey(), ("Basic"));
             var ignoredProps = new List<string>() { "CommissionCycleId", "NextExecutionDate", "ExecutionDate", "CreationDate", "UpdatedOn", "CreatedBy", "CommissionSchemas" };
             var dummyBytes = ExportToExcelDummy(commissionCycleTransactions.ToArray(), "Commission cycles", null, ignoredProperties: ignoredProps);
-            return File(dummyBytes, "multipart/mixed");
+            return File(dummyBytes, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
         }
 
         [HttpPost]
@@ -548,7 +548,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                     }
                 }
             }
-            HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xls");
+            HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xlsx");
             FileStream file = System.IO.File.Create(ExportTempFolder + HttpContext.Session.GetString("FileName"));
             workbook.Write(file);
             file.Close();
@@ -595,7 +595,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                     }
                 }
             }
-            HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xls");
+            HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xlsx");
             FileStream file = System.IO.File.Create(ExportTempFolder + HttpContext.Session.GetString("FileName"));
             workbook.Write(file);
             file.Close();
@@ -606,7 +606,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         public FileContentResult Download()
         {
             String filebyes = ExportTempFolder + HttpContext.Session.GetString("FileName");
-            return File(System.IO.File.ReadAllBytes(filebyes), "multipart/mixed", HttpContext.Session.GetString("FileName"));
+            return File(System.IO.File.ReadAllBytes(filebyes), "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", HttpContext.Session.GetString("FileName"));
         }
 
         public void DeleteExportedFile()

@@ -152,7 +152,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
             }).ToList();
             object[] objectToExport = listToExport.ToArray();
             byte[] dummyBytes = ExportToExcelDummy(objectToExport, "Commission cycles");
-            return File(dummyBytes, "multipart/mixed");
+            return File(dummyBytes, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet");
         }
 
         [HttpPost]
@@ -257,7 +257,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
                     ind++;
                 }
             }
-            HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xls");
+            HttpContext.Session.SetString("FileName", Guid.NewGuid().ToString() + ".xlsx");
             FileStream sw = System.IO.File.Create(ExportTempFolder + HttpContext.Session.GetString("FileName"));
             workbook.Write(sw);
             sw.Close();
@@ -269,7 +269,7 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         {
             string filename = ExportTempFolder + HttpContext.Session.GetString("FileName");
             byte[] bytes = System.IO.File.ReadAllBytes(filename);
-            return File(bytes, "multipart/mixed", HttpContext.Session.GetString("FileName"));
+            return File(bytes, "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet", HttpContext.Session.GetString("FileName"));
         }
 
         public void DeleteExportedFile()
