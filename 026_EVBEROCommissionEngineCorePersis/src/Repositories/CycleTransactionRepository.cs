@@ -28,7 +28,8 @@ namespace EVBERO.CommissionEngine.Core.Persistence.Repositories
 
         public CycleTransaction cycleTransactionObj(long id,DateTime? PeriodStartDate)
         {
-
+            if (!PeriodStartDate.HasValue)
+                return null;
             return db.CycleTransactions.Where(x => x.CycleID == id).FirstOrDefault(x => x.RunDateTime == PeriodStartDate.Value);
 
         }
