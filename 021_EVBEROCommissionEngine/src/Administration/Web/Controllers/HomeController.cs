@@ -539,7 +539,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             }
             catch (Exception)
             {
-                return results;
+                throw;
             }
         }
 
@@ -547,7 +547,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
         public async Task<List<HierarchyType>> GetAvailableHierarchyTypes()
         {
             // The results variable is overwritten by the deserialized reply. A JSON null reply
-            // therefore returns null, while an exception returns the empty list.
+            // therefore returns null; an exception is passed on.
             List<HierarchyType> results = new List<HierarchyType>();
             try
             {
@@ -560,13 +560,13 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             }
             catch (Exception)
             {
-                return results;
+                throw;
             }
         }
 
         public async Task<List<Lookup>> GetChannel()
         {
-            // The same fallback applies as in GetAvailableHierarchyTypes. This method and
+            // The same applies as in GetAvailableHierarchyTypes. This method and
             // GetChannelsType call the same back-end route.
             List<Lookup> results = new List<Lookup>();
             try
@@ -580,7 +580,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
             }
             catch (Exception)
             {
-                return results;
+                throw;
             }
         }
 
