@@ -1,4 +1,4 @@
-// Issue 15 (5-8): the admin web's suspension save and cycle read, and a schema saved back from its listed model; issue 21: a schema added to a cycle.
+// The admin web's suspension save and cycle read, a schema saved back from its listed model, and a schema added to a cycle.
 using System.Net;
 using System.Text;
 using Newtonsoft.Json.Linq;

@@ -1,4 +1,4 @@
-// Issue 7: the admin web in the host: sign-in, the page, cycles saved from it, suspensions, cross-selling.
+// The admin web in the host: sign-in, the page, cycles saved from it, suspensions, cross-selling.
 using System.Net;
 using System.Text;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 7: the admin page's cycle and schema selects read their lookups as value.id / value.name (frequency, cycle type)
+// The admin page's cycle and schema selects read their lookups as value.id / value.name (frequency, cycle type)
 // and value.id / value.description (calculation specification).
 using Newtonsoft.Json.Linq;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 7: the admin page's "Define Rules" picks the schema's rule-builder fields from GetCommissionRuleBuilders (seeded rows).
+// The admin page's "Define Rules" picks the schema's rule-builder fields from GetCommissionRuleBuilders (seeded rows).
 using Newtonsoft.Json.Linq;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issue 4: the API host's start, its api-key filter, Swagger, the recurring job and the notice mail.
+// The API host's start, its api-key filter, Swagger, the recurring job and the notice mail.
 using Xunit;
 
 namespace EVBERO.ServiceHost.Tests

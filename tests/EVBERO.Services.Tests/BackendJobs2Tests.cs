@@ -1,4 +1,4 @@
-// The rest of issue 5's backend jobs through HTTP on the started host: approval that pays, failed payouts and their
+// The rest of the backend jobs through HTTP on the started host: approval that pays, failed payouts and their
 // resubmission, scheduled-cycle SQL and cycle configuration, points.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -37,7 +37,7 @@ namespace EVBERO.Services.Tests
         public async Task Approving_a_scheduled_cycle_schema_pays_its_evaluations()
         {
             await Ok(HttpMethod.Post, Api + "AddHbbHistoryData", new[] { new { OrderId = "AP-1", FDN = "96890000009", AccountId = "A9", UserId = "R2000", PlanPrice = "80", DateTime = DateTime.Today.ToString("yyyy-MM-dd") } });
-            var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.HBBAssignation, "jobs5 approval");
+            var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.HBBAssignation, "backend jobs approval");
             try
             {
                 await fx.Scalar($"update \"Cycle\" set \"CycleTypeId\" = {(int)TypeOfCycle.Scheduled} where \"ID\" = {cycle.ID}");
@@ -61,7 +61,7 @@ namespace EVBERO.Services.Tests
         {
             await Ok(HttpMethod.Post, Api + "AddUpgradeHistoryData", new[] { new { TransactionId = "FP-1", MSISDN = "96890000008", AccountId = "A8", NewPlanPrice = "40", DateTime = DateTime.Today.ToString("yyyy-MM-dd"), UserId = "R2000" } });
             // the element pays nothing: SalesPoint refuses a payout of 0
-            var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.Upgrade, "jobs5 failed payout", "* 0");
+            var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.Upgrade, "backend jobs failed payout", "* 0");
             try
             {
                 await Ok(HttpMethod.Post, Api + "ProcessOndemand", new[] { "FP-1" });
@@ -81,7 +81,7 @@ namespace EVBERO.Services.Tests
         [Fact]
         public async Task Scheduled_cycle_SQL_and_cycle_configuration()
         {
-            var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.HBBOrder, "jobs5 scheduled");
+            var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.HBBOrder, "backend jobs scheduled");
             try
             {
                 await fx.Scalar($"update \"Cycle\" set \"CycleTypeId\" = {(int)TypeOfCycle.Scheduled} where \"ID\" = {cycle.ID}");
@@ -89,7 +89,7 @@ namespace EVBERO.Services.Tests
                 var element = schema.Elements.Single();
                 // the command lists each element query of the enabled cycles, scheduled ones included
                 var commands = JArray.Parse(await Ok(HttpMethod.Post, Api + "ScheduledCycleCalculationCommand")).Select(c => (string)c).ToList();
-                var at = commands.IndexOf($"jobs5 scheduled-{cycle.ID}-Prepaid-{schema.ID}-{element.ID}");
+                var at = commands.IndexOf($"backend jobs scheduled-{cycle.ID}-Prepaid-{schema.ID}-{element.ID}");
                 Assert.True(at >= 0, string.Join("\n", commands));
                 Assert.Contains("\"CommissionInfoCapture\"", commands[at + 1]);
 

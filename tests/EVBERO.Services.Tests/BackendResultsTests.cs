@@ -1,4 +1,4 @@
-// Issue 14: backend results on the rows the program writes: reports, browsing filters, earnings names, channel-member
+// Backend results on the rows the program writes: reports, browsing filters, earnings names, channel-member
 // criteria and the instant calculation, after a capture for two dealers calculated on demand by a rule query.
 using System.Reflection;
 using System.Text;
@@ -53,7 +53,7 @@ namespace EVBERO.Services.Tests
                     new { TransactionId = "BR-1", MSISDN = "96890000021", AccountId = "A21", NewPlanPrice = "60", DateTime = day, UserId = "R3000" },
                     new { TransactionId = "BR-2", MSISDN = "96890000022", AccountId = "A22", NewPlanPrice = "20", DateTime = day, UserId = "R9000" },
                 });
-                var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.Upgrade, "issue14 results");
+                var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.Upgrade, "backend results");
                 try { await Send(HttpMethod.Post, "ProcessOndemand", new[] { "BR-1", "BR-2" }); }
                 finally { await fx.Scalar($"update \"Cycle\" set \"IsEnabled\" = false where \"ID\" = {cycle.ID}"); }
                 schemaId = cycle.Schemas.Single().ID;
@@ -105,7 +105,7 @@ namespace EVBERO.Services.Tests
         {
             await Scenario();
             var details = await Send(HttpMethod.Get, $"GetCommissionEarningsDetails?schemaId={schemaId}&commissionCycleTransactionId={ct}&dealerCode=R3000");
-            Assert.Equal(("issue14 results", "Prepaid", 6.0), (S(details.Single(), "Cycle"), S(details.Single(), "Schema"), D(details.Single(), "CommissionAmount")));
+            Assert.Equal(("backend results", "Prepaid", 6.0), (S(details.Single(), "Cycle"), S(details.Single(), "Schema"), D(details.Single(), "CommissionAmount")));
         }
 
         [Fact]
@@ -120,7 +120,7 @@ namespace EVBERO.Services.Tests
         public async Task An_exported_configuration_imports_back_as_new_cycles()
         {
             await Scenario();
-            var second = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.Upgrade, "issue14 second");
+            var second = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.Upgrade, "backend results second");
             await fx.Scalar($"update \"Cycle\" set \"IsEnabled\" = false where \"ID\" = {second.ID}");
             var export = new JArray(((JArray)await Send(HttpMethod.Get, "GetCyclesConfigurations")).Where(c => (long)c["id"] == cycleId || (long)c["id"] == second.ID));
             foreach (var cycle in export)
@@ -131,7 +131,7 @@ namespace EVBERO.Services.Tests
             }
             Assert.Equal("true", (await Send(HttpMethod.Post, "SetCyclesConfigurations", export)).ToString().ToLower());
             Assert.Equal(2L, await fx.Scalar("select count(*) from \"Cycle\" c join \"Schema\" s on s.\"CycleID\" = c.\"ID\" join \"Element\" e on e.\"SchemaId\" = s.\"ID\" " +
-                "where c.\"Name\" in ('issue14 results imported', 'issue14 second imported') and e.\"Name\" = 'Prepaid 10%'"));
+                "where c.\"Name\" in ('backend results imported', 'backend results second imported') and e.\"Name\" = 'Prepaid 10%'"));
         }
 
         [Fact]
@@ -146,7 +146,7 @@ namespace EVBERO.Services.Tests
             ruleSet.Rules.Add(new Rule("Rule 1", Parse<RuleExpressionCondition>("ParseCondition", "this.ID >= 0"), Parse<List<RuleAction>>("ParseStatementList", "this.IsEligible = true\nthis.CustomWeight = 7")));
             var xml = new StringBuilder();
             using (var writer = XmlWriter.Create(xml)) new WorkflowMarkupSerializer().Serialize(writer, ruleSet);
-            var cycle = new Cycle { Name = "issue14 instant", FrequencyId = 1, CycleTypeId = (long)TypeOfCycle.OnDemand, IsEnabled = true, CreationDate = DateTime.Now, UpdatedDate = DateTime.Now, ChannelMemberType = "2",
+            var cycle = new Cycle { Name = "backend results instant", FrequencyId = 1, CycleTypeId = (long)TypeOfCycle.OnDemand, IsEnabled = true, CreationDate = DateTime.Now, UpdatedDate = DateTime.Now, ChannelMemberType = "2",
                 Schemas = new List<EVBERO.CommissionEngine.Core.Domain.Schema> { new() { Name = "orders", Active = true, CalculationSpecificationID = 4, Query = "", CommissionMerited = "dealer",
                     Elements = new List<Element> { new() { Name = "per order", Weight = 1, MaxWeight = "50", RulesQueries = "[]", Rules = xml.ToString() } } } } };
             using (var scope = fx.Provider.CreateScope()) { var db = scope.ServiceProvider.GetRequiredService<CommissionContext>(); db.Add(cycle); await db.SaveChangesAsync(); }

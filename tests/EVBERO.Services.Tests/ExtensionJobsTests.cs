@@ -1,4 +1,4 @@
-// Issue 6's jobs through HTTP on the started host: the extension controller (api/v1/Commission), the data managers
+// The extension jobs through HTTP on the started host: the extension controller (api/v1/Commission), the data managers
 // (api/v1/CommissionDataManager, over the SalesPoint stand-in's history rows) and the daily recurring Hangfire job.
 using System.Reflection;
 using System.Text;
@@ -37,7 +37,7 @@ namespace EVBERO.Services.Tests
         /// <summary>A cycle with one active schema on the seeded handler row <paramref name="specId"/>.</summary>
         Task<Schema> AddSchema(TypeOfCycle type, long specId, Element element = null, DateTime? lastRun = null) => Db(async ctx =>
         {
-            var cycle = new Cycle { Name = "jobs6 " + Guid.NewGuid().ToString("N"), FrequencyId = (long)FrequencyEnum.Daily, CycleTypeId = (long)type, IsEnabled = true,
+            var cycle = new Cycle { Name = "extension jobs " + Guid.NewGuid().ToString("N"), FrequencyId = (long)FrequencyEnum.Daily, CycleTypeId = (long)type, IsEnabled = true,
                 CreationDate = DateTime.Now, UpdatedDate = DateTime.Now, LastRunDate = lastRun, ChannelMemberType = "2", ChannelMemberSalesType = "2" };
             var schema = new Schema { Name = cycle.Name, Active = true, Cycle = cycle, CalculationSpecificationID = specId, Query = "", CommissionMerited = "dealer", BrandId = 1,
                 Elements = element == null ? new List<Element>() : new List<Element> { element } };
@@ -61,7 +61,7 @@ namespace EVBERO.Services.Tests
                              new CommissionInfoCapture { RecordId = id + "b", DealerCode = "D1000", Amount = 2, RecordDate = DateTime.Now, CommissionInfoTypesRef = infoType });
                 return ctx.SaveChangesAsync();
             });
-            return (id + "a", id + "b", await fx.SeedOnDemandCycle(infoType, "jobs6 " + id));
+            return (id + "a", id + "b", await fx.SeedOnDemandCycle(infoType, "extension jobs " + id));
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Issue 13: order, payment and upgrade records are calculated by the history plug-ins of specifications 3–5 (and, by the host's
+// Order, payment and upgrade records are calculated by the history plug-ins of specifications 3–5 (and, by the host's
 // daily job, 7), with rule sets made by the host's rule builder (/RuleBuilder/GenerateResult).
 using System.Text;
 using EVBERO.CommissionEngine.Common.DataContract;
