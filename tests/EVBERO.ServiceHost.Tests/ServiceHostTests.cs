@@ -53,7 +53,9 @@ namespace EVBERO.ServiceHost.Tests
         {
             var answer = await _host.Client.SendAsync(_host.Request(HttpMethod.Post, "/api/v1/CommissionDataManager/PayoutManger"));
             string body = await answer.Content.ReadAsStringAsync();
-            Assert.True(answer.IsSuccessStatusCode, body + "\n" + _host.Output);
+            string output;
+            lock (_host.Output) output = _host.Output.ToString();
+            Assert.True(answer.IsSuccessStatusCode, body + "\n" + output);
             Assert.Contains("PayoutDataFetch", body);
         }
     }

@@ -52,7 +52,9 @@ namespace EVBERO.Services.Tests
                 var infoType = Convert.ToInt64(await fx.Scalar("select \"CommissionInfoTypesRef\" from \"CommissionInfoCapture\" where \"RecordId\" = 'PRE-1'"));
                 cycleId = (await fx.SeedOnDemandCycle(infoType)).ID;
                 var ondemand = await Post("ProcessOndemand", new[] { "PRE-1", "PRE-2" });
-                Assert.True(ondemand.IsSuccessStatusCode, await ondemand.Content.ReadAsStringAsync() + fx.Output);
+                string output;
+                lock (fx.Output) output = fx.Output.ToString();
+                Assert.True(ondemand.IsSuccessStatusCode, await ondemand.Content.ReadAsStringAsync() + output);
             }
             finally { once.Release(); }
         }
