@@ -1,4 +1,4 @@
-// Stand-in (stubs/): the few members of the outside dealer-portal framework that 008's RefreshController
+// Stand-in (stubs/): the few members of the outside dealer-portal framework that the portal's RefreshController
 // uses (its base DmsCustomController, its page/menu attributes, grid paging and the lookup callback).
 // The framework is a host program that can't be had; this stand-in lets the controller run inside this
 // site: DmsCustomController is this site's BaseController (menu, theme, layout), and a lookup filters, sorts and

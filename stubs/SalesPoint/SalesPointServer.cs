@@ -1,5 +1,5 @@
 // Stand-in for the SalesPoint REST server (the operator's channel-member, lookup, payout, notification and
-// history API) that 013's integrations call. Own code, written from those callers: it serves only their calls,
+// history API) that the ExternalIntegrations project calls. Own code, written from those callers: it serves only their calls,
 // answers from the data file it holds (setting SalesPoint:DataFile) and keeps what is posted to it
 // (payouts, notifications, sessions) in that same file. The history calls answer the records strictly after
 // date_from (the data managers ask again from their last record's date) up to date_to; a payout to a member

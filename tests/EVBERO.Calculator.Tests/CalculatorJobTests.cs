@@ -70,7 +70,7 @@ namespace EVBERO.Calculator.Tests
 
         private static async Task<Schema> AddSchema(CommissionContext ctx, TypeOfCycle cycleType, string handlerType, string className, Element element, Action<Cycle> cycleSetup = null)
         {
-            // the seeded handler row of this type that names the class (006's handlers and history plug-ins are in the calculator assembly)
+            // the seeded handler row of this type that names the class (the handlers and history plug-ins are in the calculator assembly)
             var spec = await ctx.SchemaCalculationSpecifications.OrderBy(s => s.ID).FirstAsync(s => s.SchemaHandlerType == handlerType && s.ClassName.EndsWith("." + className));
             Assert.Equal((Assembly, ""), (spec.AssemblyPath, spec.BasePath));
             var cycle = new Cycle { Name = "calc " + Guid.NewGuid().ToString("N"), FrequencyId = (long)FrequencyEnum.Daily, CycleTypeId = (long)cycleType, IsEnabled = true, CreationDate = DateTime.Now, UpdatedDate = DateTime.Now, ChannelMemberSalesType = "HT1", ChannelMemberType = "HT1" };

@@ -273,7 +273,7 @@ public partial class PortalTests : IClassFixture<PortalFixture>
     [Fact]
     public async Task PayoutReportAndItsExportAreTheBackendPayouts()
     {
-        // the host's report row (020 GetPayoutCommissions fills these fields)
+        // the host's report row (the services' GetPayoutCommissions fills these fields)
         fx.Backend.Answers["GetPayoutCommissions"] = "[{\"DealerCode\":\"D1\",\"AreaName\":\"North\",\"CycleDate\":\"2024-02-01\",\"CalculatedAmount\":45.5,\"PayoutAmount\":40.0,\"PayoutPayoutStatus\":\"Paid\"}]";
         var filter = new { dateFrom = "01/02/2024", dealer = "D1", paymentStatus = 2, requesterId = 2, cycleFrequencyId = 3 };
         var rows = await Post("/CommissionPayout/PayoutCommissionReport", filter);

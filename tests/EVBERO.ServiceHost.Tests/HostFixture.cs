@@ -1,5 +1,5 @@
 // Starts the API host as the README starts it (the built dll, its settings in environment variables,
-// the 021 folder as content root) on a database of its own, with the SMTP stand-in beside it.
+// the EVBERO.CommissionEngine.ServiceHost folder as content root) on a database of its own, with the SMTP stand-in beside it.
 using System.Diagnostics;
 using System.Net.Http.Headers;
 using System.Text;
@@ -40,9 +40,9 @@ namespace EVBERO.ServiceHost.Tests
             string hostDll = Path.Combine(testDir, "..", "..", "EVBERO.CommissionEngine.ServiceHost", Path.GetFileName(testDir), "EVBERO.CommissionEngine.ServiceHost.dll");
             if (!File.Exists(hostDll)) hostDll = Path.Combine(testDir, "EVBERO.CommissionEngine.ServiceHost.dll");
             var root = new DirectoryInfo(testDir);
-            while (!Directory.Exists(Path.Combine(root.FullName, "021_EVBEROCommissionEngine"))) root = root.Parent;
+            while (!File.Exists(Path.Combine(root.FullName, "EVBERO.CommissionEngine.ServiceHost", "EVBERO.CommissionEngine.ServiceHost.csproj"))) root = root.Parent;
 
-            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = Path.Combine(root.FullName, "021_EVBEROCommissionEngine"), RedirectStandardOutput = true, RedirectStandardError = true };
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = Path.Combine(root.FullName, "EVBERO.CommissionEngine.ServiceHost"), RedirectStandardOutput = true, RedirectStandardError = true };
             start.ArgumentList.Add(hostDll);
             foreach (var (key, value) in new Dictionary<string, string>
             {

@@ -24,8 +24,8 @@ namespace EVBERO.Services.Tests
             string dll = Path.Combine(testDir, "..", "..", "EVBERO.CommissionEngine.UI.Web", Path.GetFileName(testDir), "EVBERO.CommissionEngine.UI.Web.dll");
             Assert.True(File.Exists(dll), "build the portal first: " + dll);
             var root = new DirectoryInfo(testDir);
-            while (!Directory.Exists(Path.Combine(root.FullName, "008_EVBEROCommissionEngineUIWeb"))) root = root.Parent;
-            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = Path.Combine(root.FullName, "008_EVBEROCommissionEngineUIWeb"), RedirectStandardOutput = true, RedirectStandardError = true };
+            while (!File.Exists(Path.Combine(root.FullName, "EVBERO.CommissionEngine.UI.Web", "EVBERO.CommissionEngine.UI.Web.csproj"))) root = root.Parent;
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = Path.Combine(root.FullName, "EVBERO.CommissionEngine.UI.Web"), RedirectStandardOutput = true, RedirectStandardError = true };
             start.ArgumentList.Add(dll);
             start.Environment["Urls"] = Client.BaseAddress.ToString();
             start.Environment["BackendAPIs_ServiceHost_URL"] = fx.BaseUrl + "/api/v1/";

@@ -124,8 +124,8 @@ namespace EVBERO.Services.Tests
         static string HostFolder()
         {
             var root = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!Directory.Exists(Path.Combine(root.FullName, "021_EVBEROCommissionEngine"))) root = root.Parent;
-            return Path.Combine(root.FullName, "021_EVBEROCommissionEngine");
+            while (!File.Exists(Path.Combine(root.FullName, "EVBERO.CommissionEngine.ServiceHost", "EVBERO.CommissionEngine.ServiceHost.csproj"))) root = root.Parent;
+            return Path.Combine(root.FullName, "EVBERO.CommissionEngine.ServiceHost");
         }
 
         /// <summary>An on-demand cycle with one active schema and one element paying 10% (or <paramref name="action"/>) of each captured record of
