@@ -23,9 +23,7 @@ namespace EVBERO.Services.Tests
             string testDir = AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             string dll = Path.Combine(testDir, "..", "..", "EVBERO.CommissionEngine.UI.Web", Path.GetFileName(testDir), "EVBERO.CommissionEngine.UI.Web.dll");
             Assert.True(File.Exists(dll), "build the portal first: " + dll);
-            var root = new DirectoryInfo(testDir);
-            while (!File.Exists(Path.Combine(root.FullName, "EVBERO.CommissionEngine.UI.Web", "EVBERO.CommissionEngine.UI.Web.csproj"))) root = root.Parent;
-            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = Path.Combine(root.FullName, "EVBERO.CommissionEngine.UI.Web"), RedirectStandardOutput = true, RedirectStandardError = true };
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = ServicesFixture.ProjectFolder("EVBERO.CommissionEngine.UI.Web"), RedirectStandardOutput = true, RedirectStandardError = true };
             start.ArgumentList.Add(dll);
             start.Environment["Urls"] = Client.BaseAddress.ToString();
             start.Environment["BackendAPIs_ServiceHost_URL"] = fx.BaseUrl + "/api/v1/";

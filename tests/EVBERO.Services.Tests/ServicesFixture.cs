@@ -98,7 +98,7 @@ namespace EVBERO.Services.Tests
             await services.AddCommissionEnginePersistenceServicesAsync(ensureDBCreated: true);
             Provider = services.BuildServiceProvider();
 
-            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = HostFolder(), RedirectStandardOutput = true, RedirectStandardError = true };
+            var start = new ProcessStartInfo("dotnet") { WorkingDirectory = ProjectFolder("EVBERO.CommissionEngine.ServiceHost"), RedirectStandardOutput = true, RedirectStandardError = true };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "EVBERO.CommissionEngine.ServiceHost.dll"));
             foreach (var (key, value) in settings) start.Environment[key] = value;
             start.Environment["ASPNETCORE_URLS"] = BaseUrl;
@@ -121,11 +121,12 @@ namespace EVBERO.Services.Tests
 
         static DateTime MonthStart => new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1);
 
-        static string HostFolder()
+        // The source folder of a project (the build output holds folders of the same names, without the project file).
+        internal static string ProjectFolder(string project)
         {
             var root = new DirectoryInfo(AppContext.BaseDirectory);
-            while (!File.Exists(Path.Combine(root.FullName, "EVBERO.CommissionEngine.ServiceHost", "EVBERO.CommissionEngine.ServiceHost.csproj"))) root = root.Parent;
-            return Path.Combine(root.FullName, "EVBERO.CommissionEngine.ServiceHost");
+            while (!File.Exists(Path.Combine(root.FullName, project, project + ".csproj"))) root = root.Parent;
+            return Path.Combine(root.FullName, project);
         }
 
         /// <summary>An on-demand cycle with one active schema and one element paying 10% (or <paramref name="action"/>) of each captured record of
