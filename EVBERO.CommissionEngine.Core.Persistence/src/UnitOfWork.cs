@@ -757,7 +757,7 @@ namespace EVBERO.CommissionEngine.Core.Persistence
             }
             catch (Exception)
             {
-                return dt;
+                throw;
             }
             return dt;
         }

@@ -759,7 +759,7 @@ namespace EVBERO.CommissionEngine.Persistence.OT
         }
         catch (Exception)
         {
-            return dataTable;
+            throw;
         }
     }
 

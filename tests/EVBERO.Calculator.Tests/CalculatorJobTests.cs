@@ -195,6 +195,8 @@ namespace EVBERO.Calculator.Tests
 
             var cycles = await Run((sp, ctx) => ctx.Cycles.AsNoTracking().Where(c => c.ID == due.CycleID || c.ID == notDue.CycleID).ToDictionaryAsync(c => c.ID));
             Assert.Equal(1, await Run((sp, ctx) => ctx.CycleTransactions.CountAsync(t => t.CycleID == due.CycleID)));
+            // the run found nothing to pay; its transaction is still completed
+            Assert.True(await Run((sp, ctx) => ctx.CycleTransactions.AnyAsync(t => t.CycleID == due.CycleID && t.IsCompleted && t.EndDate > DateTime.Today)));
             Assert.True(cycles[due.CycleID].LastRunDate > DateTime.Now.AddMinutes(-5));
             Assert.Equal(0, await Run((sp, ctx) => ctx.CycleTransactions.CountAsync(t => t.CycleID == notDue.CycleID)));
             Assert.True(cycles[notDue.CycleID].LastRunDate > DateTime.Now.AddHours(12));

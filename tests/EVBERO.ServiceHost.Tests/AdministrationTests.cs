@@ -75,6 +75,13 @@ namespace EVBERO.ServiceHost.Tests
             Assert.True((bool)result["isSuccess"], result.ToString());
             string ruleSet = (string)result["resultData"]["ruleSetXml"];
             Assert.Contains("this.PlanPrice &gt; 5", ruleSet);
+            // a recharge date condition reads the first recharge ("1RC") within the given days
+            var recharge = await client.PostAsync("/RuleBuilder/GenerateResult", Form(("Rules[0].Name", "Recent recharge"), ("Rules[0].IsActive", "true"),
+                ("Rules[0].Conditions[0].FirstOperandProperty", "1st Date"), ("Rules[0].Conditions[0].Operation", "67"), ("Rules[0].Conditions[0].ExplicitValue", "30"),
+                ("Rules[0].ThenActions[0].AssignedProperty", "IsEligible"), ("Rules[0].ThenActions[0].ExplicitValue", "true"), ("schema.CalculationSpecificationID", "4")));
+            string rechargeRules = await recharge.Content.ReadAsStringAsync();
+            Assert.Contains("1RC", rechargeRules);
+            Assert.Contains("AddDays(30)", rechargeRules);
 
             var invalid = await client.PostAsync("/RuleBuilder/GenerateResult", Form(("Rules[0].Name", "Bad"), ("Rules[0].Conditions[0].FirstOperandProperty", "PlanPrice"),
                 ("Rules[0].Conditions[0].Operation", "1"), ("Rules[0].Conditions[0].ExplicitValue", "abc"), ("schema.CalculationSpecificationID", "4")));

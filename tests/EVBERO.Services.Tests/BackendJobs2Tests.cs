@@ -57,6 +57,33 @@ namespace EVBERO.Services.Tests
         }
 
         [Fact]
+        public async Task Approving_a_distributor_cycle_schema_pays_each_parent_its_own_results()
+        {
+            await Ok(HttpMethod.Post, Api + "AddHbbHistoryData", new[] { new { OrderId = "PP-1", FDN = "96890000019", AccountId = "A19", UserId = "R3000", PlanPrice = "80", DateTime = DateTime.Today.ToString("yyyy-MM-dd") } });
+            var cycle = await fx.SeedOnDemandCycle((long)ActivityTypeEnums.HBBAssignation, "backend jobs parent payout");
+            try
+            {
+                // the cycle's member type is the parent of a hierarchy type, so its results are paid to their parents
+                await fx.Scalar($"update \"Cycle\" set \"CycleTypeId\" = {(int)TypeOfCycle.Scheduled}, \"ChannelMemberType\" = 'PP' where \"ID\" = {cycle.ID}; " +
+                    "insert into \"HierarchyType\" (\"ID\", \"CreatedAt\", \"Name\", \"DisplayName\", \"ParentId\") values (9001, now(), 'PP', 'PP', 'PP')");
+                await Ok(HttpMethod.Post, $"/api/v1/Commission/NotifyActivationScheduled?cycleid={cycle.ID}");
+                var cts = Convert.ToInt64(await fx.Scalar($"select s.\"ID\" from \"CycleTransactionSchema\" s join \"CycleTransaction\" t on t.\"ID\" = s.\"CycleTransactionID\" where t.\"CycleID\" = {cycle.ID}"));
+                // the results are approved and D1000's, each with a child VAT of 1, doubled; and one more of D9000
+                const string copy = "insert into \"EvaluationResult\" select * from er; update er set \"ID\" = nextval(pg_get_serial_sequence('\"EvaluationResult\"', 'ID'))";
+                await fx.Scalar($"update \"EvaluationResult\" set \"StatusID\" = {(int)StatusEnum.Approved}, \"ParentDealerCode\" = 'D1000', \"ChildVat\" = 1, \"ParentCommission\" = 0 where \"CycleID\" = {cycle.ID}; " +
+                    $"create temp table er as select * from \"EvaluationResult\" where \"CycleID\" = {cycle.ID}; update er set \"ID\" = nextval(pg_get_serial_sequence('\"EvaluationResult\"', 'ID')); {copy}, \"ParentDealerCode\" = 'D9000'; {copy}");
+
+                var approve = JObject.Parse(await Ok(HttpMethod.Post, Api + $"ApproveCycleTransactionSchema?commissionTransactionId={cts}&schemaId={cycle.Schemas.Single().ID}&approvedBy=test&includeNonAchived=false"));
+                Assert.True((bool)approve["isSuccess"], approve.ToString());
+                // D1000's payout carries its results' child VAT once, and no result of D9000
+                Assert.Equal(await fx.Scalar($"select count(*)::float8 from \"EvaluationResult\" where \"CycleID\" = {cycle.ID} and \"ParentDealerCode\" = 'D1000'"),
+                    await fx.Scalar($"select \"GrossAmount\" - \"Amount\" from \"PayoutTransaction\" where \"CycleID\" = {cycle.ID} and \"DealerCode\" = 'D1000'"));
+                Assert.Equal(0L, await fx.Scalar($"select count(*) from \"EvaluationResult\" e join \"PayoutTransaction\" p on p.\"ID\" = e.\"PayoutTransactionID\" where e.\"CycleID\" = {cycle.ID} and p.\"DealerCode\" <> e.\"ParentDealerCode\""));
+            }
+            finally { await Disable(cycle.ID); }
+        }
+
+        [Fact]
         public async Task A_refused_payout_is_listed_as_failed_and_resubmitted()
         {
             await Ok(HttpMethod.Post, Api + "AddUpgradeHistoryData", new[] { new { TransactionId = "FP-1", MSISDN = "96890000008", AccountId = "A8", NewPlanPrice = "40", DateTime = DateTime.Today.ToString("yyyy-MM-dd"), UserId = "R2000" } });
@@ -108,6 +135,18 @@ namespace EVBERO.Services.Tests
                 Assert.NotNull(await fx.Scalar($"select \"ID\" from \"Cycle\" where \"ID\" = {cycle.ID}"));
             }
             finally { await Disable(cycle.ID); }
+        }
+
+        [Fact]
+        public async Task A_rule_condition_value_with_a_quote_makes_a_query_that_runs()
+        {
+            var rule = new { Conditions = new[] { new { PriorityLevel = 1, ExplicitValue = "O'Neil", FirstOperandProperty = new { FiledName = "\"CIC\".\"PlanName\"" },
+                    Operation = new { ID = 1, OperationsCode = "\"{0}\" = '{1}'" } } },
+                ThenActions = new[] { new { AssignedProperty = new { FiledName = "0.0" }, PropertyValue = new { FiledName = "\"CIC\".\"Amount\"" }, ExplicitValue = "* 0.1" } } };
+            var answer = JObject.Parse(await Ok(HttpMethod.Post, "/api/v1/GenerateResultRules", new { rules = new[] { rule }, schema = ((long)ActivityTypeEnums.Upgrade).ToString() }));
+            var query = (string)answer.GetValue("rulesQueries", StringComparison.OrdinalIgnoreCase).Single();
+            Assert.Contains("= 'O''Neil'", query);
+            await fx.Scalar(string.Format(query, 0, 0, 0, 0));
         }
 
         [Fact]

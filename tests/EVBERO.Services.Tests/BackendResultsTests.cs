@@ -112,8 +112,9 @@ namespace EVBERO.Services.Tests
         public async Task Synced_channel_members_keep_each_criterion_under_its_own_id()
         {
             Assert.Equal("true", (await Send(HttpMethod.Post, "SyncChannelMembers?IsCommisisonElegeble=true")).ToString().ToLower());
-            // the key is the criterion's id followed by the member's: criteria 1 and 3 of member 2, 2 of member 3, 4 of member 4, ...
-            Assert.Equal("12,23,32,44,55,66,71", await fx.Scalar("select string_agg(\"ID\"::text, ',' order by \"ID\") from \"ChannelMembersCriteria\""));
+            // the key is the criterion's id followed by the member's in ten digits: criteria 1 and 3 of member 2, 2 of member 3, ...,
+            // 300000000 of member 6 (whose plain join would not fit an int)
+            Assert.Equal("10000000002,20000000003,30000000002,40000000004,50000000005,70000000001,3000000000000000006", await fx.Scalar("select string_agg(\"ID\"::text, ',' order by \"ID\") from \"ChannelMembersCriteria\""));
         }
 
         [Fact]

@@ -74,7 +74,7 @@ namespace EVBERO.Services.Tests
                     new { id = 5, name = "Named Dealer", channel_member_code = "S5000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true, address = "North",
                           Commission_Criteria = new[] { new { id = 5, commission_schema_code = NamedSchemaId.ToString(), commission_schema_name = "Orders", commission_target = 1 } } },
                     new { id = 6, name = "Other Named Dealer", channel_member_code = "S6000", lp_hierarchy_type = "Dealer", lp_hierarchy_type_id = "2", is_direct = true, address = "North",
-                          Commission_Criteria = new[] { new { id = 6, commission_schema_code = NamedSchemaId.ToString(), commission_schema_name = "Orders", commission_target = 1 } } }
+                          Commission_Criteria = new[] { new { id = 300000000, commission_schema_code = NamedSchemaId.ToString(), commission_schema_name = "Orders", commission_target = 1 } } }
                 },
                 Regions = new[] { new { id = 1, name = "Capital" } },
                 Areas = new[] { new { id = 1, name = "North" } },

@@ -218,8 +218,10 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.BussinessLogic
                         schemas = schemasListDealerTarget.ToList();
                         break;
                     case InstantCommissionTypeEnum.Payment:
+                        schemas = schemas.Where(x => x.CalculationSpecification.SchemaHandlerType == "PaymentHistory").ToList();
                         break;
                     case InstantCommissionTypeEnum.DealerTarget:
+                        schemas = schemas.Where(x => x.CalculationSpecification.SchemaHandlerType == "DealerTargetOfRange").ToList();
                         break;
                 }
 

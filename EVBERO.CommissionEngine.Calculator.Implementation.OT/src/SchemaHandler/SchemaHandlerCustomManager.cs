@@ -19,7 +19,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.SchemaHandler
         public List<ScheduledSchemaHandler> GetActivePlugins()
         {
             List<ScheduledSchemaHandler> plugins = new List<ScheduledSchemaHandler>();
-            plugins.Add(GetPlugin(@"E:\EVBERO\C\CommissionEngine-SalesPoint\EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW\bin\Debug\net6.0\EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW.dll", "EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW.Plugin"));
+            plugins.Add(GetPlugin("EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW.dll", "EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW.Plugin"));
 
             return plugins;
         }

@@ -387,12 +387,12 @@ namespace EVBERO.CommissionEngine.DummyData
             if (!string.IsNullOrEmpty(distributor))
                 distributorId = GetRequesterDetails().FirstOrDefault(y => y.Code.ToLower().Contains(distributor.Trim().ToLower()))?.Id ?? 0;
 
-            // The conditions are joined with OR, so an entry is kept when any single condition
-            // holds. A regionID or segmentID of 0 on its own keeps every entry.
-            requesters = requesters.Where(x => (!string.IsNullOrEmpty(dealer) && x.Code == dealer.Trim()) ||
-                                        (regionID == 0 || x.RegionID == regionID) ||
-                                        (area == "0" || (area != null && x.Address != null && x.Address.ToLower().Contains(area.Trim().ToLower()))) ||
-                                        (segmentID == 0 || x.SegmentId == segmentID) ||
+            // An entry is kept when one of the set filters (dealer, region, area, segment) matches it
+            // and it belongs to the distributor, if one is given.
+            requesters = requesters.Where(x => ((!string.IsNullOrEmpty(dealer) && x.Code == dealer.Trim()) ||
+                                        (regionID != 0 && x.RegionID == regionID) ||
+                                        (area != "0" && area != null && x.Address != null && x.Address.ToLower().Contains(area.Trim().ToLower())) ||
+                                        (segmentID != 0 && x.SegmentId == segmentID)) &&
                                         (distributorId == 0 || distributorId == x.DistributerId)).ToList();
 
             return requesters;

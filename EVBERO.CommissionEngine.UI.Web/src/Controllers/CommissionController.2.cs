@@ -489,8 +489,8 @@ namespace EVBERO.CommissionEngine.UI.Web.Controllers
         public async Task<bool> CheckCycleEligiblility([FromBody] CheckCycleEligiblility request)
         {
             List<string> Params = new List<string>();
-            Params.Add($"schemaId={request.cycleTransactionId.ToString()}");
-            Params.Add($"includeNonAchived={request.statusId.ToString()}");
+            Params.Add($"cycleTransactionID={request.cycleTransactionId.ToString()}");
+            Params.Add($"statusId={request.statusId.ToString()}");
 
             string APIParams = $"?{string.Join('&', Params)}";
             bool result = await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("BackendAPIs_ServiceHost_URL"), "Commission/CheckCycleEligiblility", GetAuthorization(), APIParams, null, RESTAPIWrapper.RESTType.HttpPost, _headerParams);

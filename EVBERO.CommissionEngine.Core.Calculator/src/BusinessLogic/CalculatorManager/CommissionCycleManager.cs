@@ -139,7 +139,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
 
             List<CycleTransactionSchema> evalResultsSchemas = unitOfWork.EvaluationResults.evalResultsSchemas(commissionCycleTransactionID);
 
-            if (commCycleTransaction == null || evalResultsSchemas == null || evalResultsSchemas != null && evalResultsSchemas.Count == 0)
+            if (commCycleTransaction == null || evalResultsSchemas == null)
             {
                 return false;
             }

@@ -305,6 +305,7 @@ namespace EVBERO.CommissionEngine.BusinessLogic.CalculatorManager
                         // if commission is confirmed and exception occured in processing then unlock return.
                         await RESTAPIWrapper.Call<bool>(Environment.GetEnvironmentVariable("ExtendedServicesURL"), "/Commission/UnlockCommission", "", ApiPara, null, RESTAPIWrapper.RESTType.GET, GetHeaderParams(), "Basic");
                         await unitOfWork.Logs.LogToDb("WindowsService-UnlockCommission", LogType.INFORMATION, "Unlock commission, an exception occured for CycleTransaction=" + cycleEventTransaction.CycleTransactionID.ToString());
+                        throw;
                     }
                 }
                 else

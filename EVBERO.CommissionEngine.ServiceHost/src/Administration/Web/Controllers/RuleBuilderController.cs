@@ -137,10 +137,11 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
 
         private static readonly Dictionary<int, string> RechargeDateOperatorsMap = new Dictionary<int, string>()
         {
-            /*{0}: Order Index, {1}: Previous Order Index, {2}: Field Name, {3}: Second Field Name, {4}: Pend Days, {5}: Expected Pend Days, */
+            /*{0}: Recharge Key (order + "RC"), then the date, days or period the operator takes */
             { (int)RechargeDateOperators.OccurredAfter, "this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(\"{0}\") && this.RechargeListProperty[\"{0}\"].DateTime != null && this.RechargeListProperty[\"{0}\"].DateTime > DateTime.MinValue && this.RechargeListProperty[\"{0}\"].DateTime >= {1}.AddDays({2})" },
             { (int)RechargeDateOperators.OccurredWithinDays, "this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(\"{0}\") && this.RechargeListProperty[\"{0}\"].DateTime != null && this.RechargeListProperty[\"{0}\"].DateTime > DateTime.MinValue && this.RechargeListProperty[\"{0}\"].DateTime <= DateTime.Now.AddDays({1})" },
             { (int)RechargeDateOperators.OccurredWithinDaysFrom, "this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(\"{0}\") && this.RechargeListProperty[\"{0}\"].DateTime != null && this.RechargeListProperty[\"{0}\"].DateTime > DateTime.MinValue && this.RechargeListProperty[\"{0}\"].DateTime >= {1} && this.RechargeListProperty[\"{0}\"].DateTime <= {1}.AddDays({2})" },
+            { (int)RechargeDateOperators.OccurredWithinDaysAfter, "this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(\"{0}\") && this.RechargeListProperty[\"{0}\"].DateTime != null && this.RechargeListProperty[\"{0}\"].DateTime > DateTime.MinValue && this.RechargeListProperty[\"{0}\"].DateTime >= {1} && this.RechargeListProperty[\"{0}\"].DateTime <= {1}.AddDays({2})" },
             { (int)RechargeDateOperators.OccurredWithinPeriod, "this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(\"{0}\") && this.RechargeListProperty[\"{0}\"].DateTime != null && this.RechargeListProperty[\"{0}\"].DateTime > DateTime.MinValue && this.RechargeListProperty[\"{0}\"].DateTime >= DateTime.Now.AddDays({1}) && this.RechargeListProperty[\"{0}\"].DateTime <= DateTime.Now.AddDays({2})" },
             { (int)RechargeDateOperators.OccurredWithinPeriodFrom, "this.RechargeListProperty != null && this.RechargeListProperty.ContainsKey(\"{0}\") && this.RechargeListProperty[\"{0}\"].DateTime != null && this.RechargeListProperty[\"{0}\"].DateTime > DateTime.MinValue && this.RechargeListProperty[\"{0}\"].DateTime >= {1}.AddDays({2}) && this.RechargeListProperty[\"{0}\"].DateTime <= {1}.AddDays({3})" },
         };
@@ -713,24 +714,24 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                 switch (condition.Operation)
                 {
                     case (int)RechargeDateOperators.OccurredWithinDays:
-                        return string.Format(rechargeTemplate, order, order - 1, fieldName, condition.ExplicitValue);
+                        return string.Format(rechargeTemplate, order.ToString() + "RC", condition.ExplicitValue);
                     case (int)RechargeDateOperators.OccurredWithinDaysFrom:
                     case (int)RechargeDateOperators.OccurredWithinDaysAfter:
-                        return string.Format(rechargeTemplate, order, order - 1, fieldName, value.Split(' ')[1], condition.ExplicitValue);
+                        return string.Format(rechargeTemplate, order.ToString() + "RC", value, condition.ExplicitValue);
                     case (int)RechargeDateOperators.OccurredWithinPeriod:
                         range = condition.ExplicitValue.Split('-');
                         from = int.Parse(range[0].Trim());
                         to = int.Parse(range[1].Trim());
-                        return string.Format(rechargeTemplate, order, order - 1, fieldName, from, to);
+                        return string.Format(rechargeTemplate, order.ToString() + "RC", from, to);
                     case (int)RechargeDateOperators.OccurredWithinPeriodFrom:
                         range = condition.ExplicitValue.Split('-');
                         from = int.Parse(range[0].Trim());
                         to = int.Parse(range[1].Trim());
-                        return string.Format(rechargeTemplate, order, order - 1, fieldName, value.Split(' ')[1], from, to);
+                        return string.Format(rechargeTemplate, order.ToString() + "RC", value, from, to);
                     case (int)RechargeDateOperators.OccurredAfter:
-                        return string.Format(rechargeTemplate, order, order - 1, fieldName, value.Split(' ')[1], condition.ExplicitValue);
+                        return string.Format(rechargeTemplate, order.ToString() + "RC", value, condition.ExplicitValue);
                     default:
-                        return string.Format(rechargeTemplate, order, order - 1, fieldName);
+                        return string.Format(rechargeTemplate, order.ToString() + "RC");
                 }
             }
 

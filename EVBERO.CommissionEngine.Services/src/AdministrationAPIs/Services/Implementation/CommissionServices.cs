@@ -819,6 +819,8 @@ namespace EVBERO.CommissionEngine.AdministrationAPIs.Services.Implementation
                             int count = 0;
                             for (int i = 0; i < conditions.Count; i++)
                             {
+                                // the value stands in a quoted SQL literal: its quotes are doubled
+                                conditions[i].ExplicitValue = conditions[i].ExplicitValue?.Replace("'", "''");
                                 if (conditions[i].Operation.ID == 29)// spatioTemporal
                                 {
                                     isSpatialCondition = true;

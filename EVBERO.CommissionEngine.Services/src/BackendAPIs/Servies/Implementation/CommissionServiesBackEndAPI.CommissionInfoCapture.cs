@@ -204,7 +204,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                             CommissionTarget = recevedCriteria.Target,
                             CommissionSchemaName = recevedCriteria.SchemaName,
                             RefChannelMemberId = channel.Id,
-                            ID = int.Parse($"{recevedCriteria.ID}{channel.Id}")
+                            ID = long.Parse($"{recevedCriteria.ID}{channel.Id:D10}")
                         };
                         if(!crit.FindAll(x=>x.ID == cmCrit.ID).Any())
                             crit.Add(cmCrit);

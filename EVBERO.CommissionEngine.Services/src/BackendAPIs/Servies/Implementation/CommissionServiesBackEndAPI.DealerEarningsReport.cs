@@ -68,7 +68,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             catch (Exception ex)
             {
                 var x = ex;
-                dealerEarningsReport = null;
+                throw;
             }
             
             return dealerEarningsReport;

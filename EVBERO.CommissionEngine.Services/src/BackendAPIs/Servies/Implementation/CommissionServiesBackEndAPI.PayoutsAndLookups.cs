@@ -47,10 +47,10 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                      select new
                      {
                          ChannelMember = s.Key.ParentDealerCode,
-                         Total = s.Sum(o => o.Amount + o.ParentCommission + (unityOfWork.EvaluationResults.ListAllAsync(q =>
+                         Total = s.Sum(o => o.Amount + o.ParentCommission) + (unityOfWork.EvaluationResults.ListAllAsync(q =>
                                          q.CycleTransactionSchemasId.Equals(s.Key.CycleTransactionSchemasId)
                                          && q.CycleTransactionsId.Equals(s.Key.CycleTransactionsId)
-                                         && q.ParentDealerCode.Equals(s.Key.ParentDealerCode)).Result.Sum(r => r.ChildVat))),
+                                         && q.ParentDealerCode.Equals(s.Key.ParentDealerCode)).Result.Sum(r => r.ChildVat)),
                          Amount = s.Sum(v => v.Amount),
                          CycleID = s.Key.CycleID,
                          SchemaID = s.Key.SchemaID,
@@ -96,8 +96,8 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     await unityOfWork.CompleteAsync();
                     #region Update EvalautionResult
 
-                    var updateEvaluationResult = unityOfWork.EvaluationResults.ListAllQuerableAsync(x => x.CycleID == payoutTrnxInserted.CycleID && x.SchemaID == payoutTrnxInserted.SchemaID && x.StatusID == ((long)PaymentStatusIDEnum.Approved));
-                    foreach (var itemEv in updateEvaluationResult)
+                    var updateEvaluationResult = unityOfWork.EvaluationResults.ListAllQuerableAsync(x => x.CycleID == payoutTrnxInserted.CycleID && x.SchemaID == payoutTrnxInserted.SchemaID && x.ParentDealerCode == item.ChannelMember && x.StatusID == ((long)PaymentStatusIDEnum.Approved));
+                    foreach (var itemEv in updateEvaluationResult.ToList())
                     {
                         itemEv.PayoutTransactionID = payoutTrnxInserted.ID;
                        await unityOfWork.EvaluationResults.UpdateAsync(itemEv);

@@ -21,7 +21,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
     public List<ScheduledSchemaHandler> GetActivePlugins()
     {
       List<ScheduledSchemaHandler> obj = new List<ScheduledSchemaHandler>();
-      obj.Add(GetPlugin(@"E:\EVBERO\C\CommissionEngine-SalesPoint\EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW\bin\Debug\net6.0\EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW.dll", "EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW.Plugin"));
+      obj.Add(GetPlugin("EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW.dll", "EVBERO.CommissionEngine.Plugins.Calculator.DealerBaseCommissionSchemaHandler.KW.Plugin"));
 
       return obj;
     }

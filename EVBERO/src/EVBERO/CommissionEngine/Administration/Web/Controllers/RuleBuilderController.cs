@@ -608,6 +608,9 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                     return typeof(CommissionUpgradeData);
                 case "DirectSalesSchema":
                     return typeof(CommissionDirectSalesData);
+                case "Activation":
+                case "InstantActivation":
+                    return typeof(CommissionElementData);
             }
 
             throw new Exception("UnHandeled schema type");
@@ -863,9 +866,7 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                     case (int)RechargeDateOperators.OccurredAfter:
                         return string.Format(recharge, order.ToString() + "RC", strPropertyValue, condition.ExplicitValue);
                     case (int)RechargeDateOperators.OccurredWithinDays:
-                        return string.Format(recharge, order,
-                             order - 1,
-                            dateType, condition.ExplicitValue);
+                        return string.Format(recharge, order.ToString() + "RC", condition.ExplicitValue);
                     case (int)RechargeDateOperators.OccurredWithinDaysFrom:
                     case (int)RechargeDateOperators.OccurredWithinDaysAfter:
                         return string.Format(recharge, order.ToString() + "RC", strPropertyValue, condition.ExplicitValue);
@@ -873,20 +874,14 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                         space = condition.ExplicitValue.Split('-');
                         firstValue = int.Parse(space[0].Trim());
                         secondValue = int.Parse(space[1].Trim());
-                        return string.Format(recharge, order,
-                             order - 1,
-                            dateType, firstValue, secondValue);
+                        return string.Format(recharge, order.ToString() + "RC", firstValue, secondValue);
                     case (int)RechargeDateOperators.OccurredWithinPeriodFrom:
                         space = condition.ExplicitValue.Split('-');
                         firstValue = int.Parse(space[0].Trim());
                         secondValue = int.Parse(space[1].Trim());
-                        return string.Format(recharge, order,
-                             order - 1,
-                            dateType, strPropertyValue.Split(' ')[1], firstValue, secondValue);
+                        return string.Format(recharge, order.ToString() + "RC", strPropertyValue, firstValue, secondValue);
                     default:
-                        return string.Format(recharge, order,
-                             order - 1,
-                            dateType);
+                        return string.Format(recharge, order.ToString() + "RC");
                 }
             }
             else if (oOperationType == typeof(RechargeAmountOperators) && !string.IsNullOrWhiteSpace(RechargeListProperty))
