@@ -181,6 +181,13 @@ namespace EVBERO.Calculator.Tests
             Assert.True(await Run((sp, ctx) => sp.GetRequiredService<InstantCommissionService>().UnlockCommission(id)));
             Assert.False(await Lock());
             Assert.False(await Run((sp, ctx) => sp.GetRequiredService<InstantCommissionService>().UnlockCommission(-1)));
+            // confirmations at once (the second time on warm connections): only one takes the lock
+            for (int round = 0; round < 2; round++)
+            {
+                var taken = await Task.WhenAll(Enumerable.Range(0, 2).Select(_ => Task.Run(() => Run((sp, ctx) => sp.GetRequiredService<InstantCommissionService>().ConfirmCommission(id)))));
+                Assert.Single(taken, t => t);
+                await Run((sp, ctx) => sp.GetRequiredService<InstantCommissionService>().UnlockCommission(id));
+            }
         }
 
         [Fact]

@@ -169,6 +169,11 @@ namespace EVBERO.Services.Tests
                 Assert.Equal("R2001 9 1", await fx.Scalar($"select concat(e.\"Dealer\", ' ', e.\"Amount\", ' ', count(*) over ()) from \"EvaluationResult\" e join \"InstantCommissionRequest\" r " +
                     $"on r.\"ID\" = e.\"InstantCommissionRequestID\" and r.\"CommissionDataId\" = e.\"MasterDatumID\" where e.\"SchemaID\" = {schema.ID}"));
                 Assert.Equal(1L, await fx.Scalar($"select count(*) from \"EvaluationResult\" where \"SchemaID\" = {schema.ID}"));
+
+                // a rule that fails while it runs: the request answers the failure
+                await Db(ctx => { ctx.Elements.Single(e => e.SchemaId == schema.ID).Rules = Rules("this.MSISDN.Substring(40) == \"x\"", "this.IsEligible = true"); return ctx.SaveChangesAsync(); });
+                var failed = await Post(Api + "AddCommissionData?_instantCommissionType=InstantSchema", new[] { new Dictionary<string, string> { ["CreatedBy"] = "R2001" } });
+                Assert.False((bool)JArray.Parse(await failed.Content.ReadAsStringAsync()).Single()["isSuccess"]);
             }
             finally { await Disable(schema.CycleID); }
         }

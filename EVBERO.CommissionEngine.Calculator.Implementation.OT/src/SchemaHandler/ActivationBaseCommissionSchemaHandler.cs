@@ -20,6 +20,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.SchemaHandler
             this.BaseQuery = objSchema.CalculationSpecification.BaseQuery;
             this.BrandId = objSchema.BrandId;
             this.CommissionMerited = objSchema.CommissionMerited;
+            this.baseQueryExtension = SchemaSpecificDealersQueryExtension;
         }
 
         #endregion

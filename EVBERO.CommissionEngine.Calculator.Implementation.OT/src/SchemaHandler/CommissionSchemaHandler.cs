@@ -21,7 +21,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.SchemaHandler
         #endregion
         
 
-        private readonly string SchemaSpecificDealersQueryExtension = Environment.GetEnvironmentVariable("BaseQueryExtension.SchemaSpecificDealers");
+        protected readonly string SchemaSpecificDealersQueryExtension = Environment.GetEnvironmentVariable("BaseQueryExtension.SchemaSpecificDealers");
 
 
         #region Constructors

@@ -23,6 +23,7 @@ namespace EVBERO.CommissionEngine.Calculator.Implementation.OT.SchemaHandler
             this.CalculationSpecificationID = objSchema.CalculationSpecification.ID;
             this.BrandId = objSchema.BrandId;
             this.CommissionMerited = objSchema.CommissionMerited;
+            this.baseQueryExtension = SchemaSpecificDealersQueryExtension;
             this.unitOfWork = UnitOfWork;
             this.unitOfWork.Logs.SourceName = "DealerBaseCommissionSchemaHandler";
         }

@@ -22,6 +22,8 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
         private static bool isDataFetched = true;
         private static object commLockObj = new object();
         private static object payoutLockObj = new object();
+        private static readonly System.Threading.SemaphoreSlim commSemaphore = new System.Threading.SemaphoreSlim(1, 1);
+        private static readonly System.Threading.SemaphoreSlim payoutSemaphore = new System.Threading.SemaphoreSlim(1, 1);
 
         private readonly IUnitOfWork UnitOfWork;   
         private readonly ICommissionInstantManager CommissionInstantManager;
@@ -439,24 +441,33 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
         public async Task<bool> ConfirmCommission(long cycleTransactionID)
         {
-            var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
-            if (cycleTransaction == null) {
-                return false;
-            }
-            var isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
-
-            if (isLocked)
+            // one confirmation at a time reads and sets the lock, so two callers can't both take it
+            await commSemaphore.WaitAsync();
+            try
             {
-                Thread.Sleep(2 * 1000);
-                cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
-                isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
-            }
+                var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+                if (cycleTransaction == null) {
+                    return false;
+                }
+                var isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
 
-            if (isLocked)
-                return false;
-            cycleTransaction.CommissionLock = true;
-            await UnitOfWork.CompleteAsync();
-            return true;
+                if (isLocked)
+                {
+                    Thread.Sleep(2 * 1000);
+                    cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+                    isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
+                }
+
+                if (isLocked)
+                    return false;
+                cycleTransaction.CommissionLock = true;
+                await UnitOfWork.CompleteAsync();
+                return true;
+            }
+            finally
+            {
+                commSemaphore.Release();
+            }
         }
 
         public async Task<bool> UnlockCommission(long cycleTransactionID)
@@ -473,22 +484,28 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
         public async Task<bool> ConfirmPayout(long cycleTransactionID)
         {
-            var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
-            if (cycleTransaction == null)
+            // one confirmation at a time reads and sets the lock, so two callers can't both take it
+            await payoutSemaphore.WaitAsync();
+            try
             {
-                return false;
-            }
-            var isLocked = cycleTransaction.PayoutLock.GetValueOrDefault();
+                var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+                if (cycleTransaction == null)
+                {
+                    return false;
+                }
+                var isLocked = cycleTransaction.PayoutLock.GetValueOrDefault();
 
-            if (isLocked)
-                return false;
+                if (isLocked)
+                    return false;
 
-            lock (payoutLockObj)
-            {
                 cycleTransaction.PayoutLock = true;
-                UnitOfWork.CompleteAsync();
+                await UnitOfWork.CompleteAsync();
                 UnitOfWork.Logs.LogToDb("ConfirmPayout", LogType.Debug, "Lock payout for CycleTransaction=" + cycleTransactionID.ToString(), "");
                 return true;
+            }
+            finally
+            {
+                payoutSemaphore.Release();
             }
         }
         public async Task<bool> UnlockPayout(long cycleTransactionID)

@@ -250,6 +250,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation
             {
 
                 unitOfWork.Logs.LogToDbNONAsync(null, unitOfWork.Logs.SourceName, LogType.Error, $"Global Error Handler" + e.Message, "");
+                throw;
             }
 
         }

@@ -785,7 +785,9 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                                 continue;
                             }
 
-                            Type propertyType = GetOperationType(property, schema);
+                            // a value that is no field of the business object is a monthly earnings code
+                            Type propertyType = GetBusinessObjectFieldsDict(GetBusinessObjectType(schema)).ContainsKey(property) || GetBusinessObjectActionFieldsDict(GetBusinessObjectType(schema)).ContainsKey(property)
+                                ? GetOperationType(property, schema) : typeof(EarningsOperators);
 
                             if (propertyType == typeof(EarningsOperators))
                             {

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Requester = EVBERO.CommissionEngine.Common.DataContract.Requester;
 using EVBERO.CommissionEngine.DummyData;
@@ -101,10 +102,10 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             var schemasList = schemasIeEnumerable.ToList();
             foreach (var transaction in failedTransactions)
             {
-                Core.Domain.Schema? schema = schemasList.First(p => p.ID == transaction.SchemaID);
-                if (schema.Query.Contains(requesterId.ToString()) || requesterId == 0)
+                Core.Domain.Schema? schema = schemasList.FirstOrDefault(p => p.ID == transaction.SchemaID);
+                if (Regex.IsMatch(schema?.Query ?? "", $@"(?<!\d){Regex.Escape(requesterId.ToString())}(?!\d)") || requesterId == 0)
                 {
-                    PaymentMethod paymentMethod = (PaymentMethod)schema.PaymentMethod;
+                    PaymentMethod? paymentMethod = (PaymentMethod?)schema?.PaymentMethod;
                     var cycle = transaction.CycleID.HasValue ? unityOfWork.Cycles.GetById(transaction.CycleID.Value) : null;
                     FailedPayoutCommissionReport report = new FailedPayoutCommissionReport()
                     {
@@ -112,12 +113,12 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                         Amount = string.Format("{0:0.000}", transaction.Amount),
                         GrossAmount = string.Format("{0:0.000}", transaction.GrossAmount),
                         Cycle = cycle?.Name,
-                        Schema = schema.Name,
+                        Schema = schema?.Name,
                         CycleDate = cycle?.CreationDate,
                         Dealer = transaction.DealerCode,
                         Reason = ((PaymentStatusEnum)transaction.PaymentStatusId).ToString(),
                         ReasonDetails = transaction.Payload,
-                        DistributionChannel = string.Join(", ", schema.CommissionMeritedClassId.Split(',').Select(c => ((Requester)int.Parse(c)).ToString().Replace("_", " "))),
+                        DistributionChannel = schema == null ? null : string.Join(", ", schema.CommissionMeritedClassId.Split(',').Select(c => ((Requester)int.Parse(c)).ToString().Replace("_", " "))),
                         PaidAs = paymentMethod.ToString() + (paymentMethod == PaymentMethod.CashBag ? "-" : string.Empty),
                         PaymentDate = transaction.LastUpdateDate
                     };

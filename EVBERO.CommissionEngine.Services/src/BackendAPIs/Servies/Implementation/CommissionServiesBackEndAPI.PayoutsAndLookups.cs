@@ -519,7 +519,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             }
             catch (Exception ex)
             { 
-            
+                throw;
             }
 
             return result;

@@ -74,7 +74,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             }
             catch (Exception er)
             {
-                return dt;
+                throw;
             }
         }
         #endregion

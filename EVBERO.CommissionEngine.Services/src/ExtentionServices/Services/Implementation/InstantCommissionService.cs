@@ -48,6 +48,7 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
         static bool isDataFetched = true;
         static object commLockObj = new object();
         static object payoutLockObj = new object();
+        static readonly System.Threading.SemaphoreSlim commSemaphore = new System.Threading.SemaphoreSlim(1, 1);
         public InstantCommissionService(IUnitOfWork unitOfWork, ILogger log, ICommissionInstantManager commissionInstantManager)
         {
             this.UnitOfWork = unitOfWork;
@@ -430,27 +431,36 @@ namespace EVBERO.CommissionEngine.ExtentionServices.Services.Implementation
 
         public async Task<bool> ConfirmCommission(long cycleTransactionID)
         {
-            var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
-            if (cycleTransaction == null)
+            // one confirmation at a time reads and sets the lock, so two callers can't both take it
+            await commSemaphore.WaitAsync();
+            try
             {
-                return false;
-            }
+                var cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+                if (cycleTransaction == null)
+                {
+                    return false;
+                }
 
-            bool isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
-            if (isLocked)
+                bool isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
+                if (isLocked)
+                {
+                    System.Threading.Thread.Sleep(2000);
+                    cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
+                    isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
+                }
+
+                if (isLocked)
+                    return false;
+
+                cycleTransaction.CommissionLock = true;
+                await UnitOfWork.CompleteAsync();
+
+                return true;
+            }
+            finally
             {
-                System.Threading.Thread.Sleep(2000);
-                cycleTransaction = await UnitOfWork.CycleTransactions.GetByIdAsync(cycleTransactionID);
-                isLocked = cycleTransaction.CommissionLock.GetValueOrDefault();
+                commSemaphore.Release();
             }
-
-            if (isLocked)
-                return false;
-
-            cycleTransaction.CommissionLock = true;
-            await UnitOfWork.CompleteAsync();
-
-            return true;
         }
 
         public async Task<bool> UnlockCommission(long cycleTransactionID)

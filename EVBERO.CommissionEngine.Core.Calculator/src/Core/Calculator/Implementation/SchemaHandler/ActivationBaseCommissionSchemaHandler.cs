@@ -27,6 +27,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
             this.BaseQuery = objSchema.CalculationSpecification.BaseQuery;
             this.BrandId = objSchema.BrandId;
             this.CommissionMerited = objSchema.CommissionMerited;
+            this.baseQueryExtension = SchemaSpecificDealersQueryExtension;
         }
 
         #endregion

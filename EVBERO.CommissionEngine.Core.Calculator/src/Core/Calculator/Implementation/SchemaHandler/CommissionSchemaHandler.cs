@@ -9,7 +9,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
 {
     public abstract class CommissionSchemaHandler : EVBERO.CommissionEngine.Common.DataContract.Schema
     {
-        private readonly string SchemaSpecificDealersQueryExtension = System.Environment.GetEnvironmentVariable("BaseQueryExtension.SchemaSpecificDealers");
+        protected readonly string SchemaSpecificDealersQueryExtension = System.Environment.GetEnvironmentVariable("BaseQueryExtension.SchemaSpecificDealers");
         #region -------------REGION CONSTRUCTOR-------
 
         public CommissionSchemaHandler()

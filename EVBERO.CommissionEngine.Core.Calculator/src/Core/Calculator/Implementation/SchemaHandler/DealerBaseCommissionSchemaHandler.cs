@@ -29,6 +29,7 @@ namespace EVBERO.CommissionEngine.Core.Calculator.Implementation.SchemaHandler
             CalculationSpecificationID = objSchema.CalculationSpecification.ID;
             BrandId = objSchema.BrandId;
             CommissionMerited = objSchema.CommissionMerited;
+            baseQueryExtension = SchemaSpecificDealersQueryExtension;
             unitOfWork = UnitOfWork;
             unitOfWork.Logs.SourceName = "DealerBaseCommissionSchemaHandler";
         }

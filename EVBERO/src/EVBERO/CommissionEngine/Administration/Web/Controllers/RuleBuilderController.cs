@@ -925,7 +925,9 @@ namespace EVBERO.CommissionEngine.Administration.Web.Controllers
                                 continue;
                             }
 
-                            var operationType = GetOperationType(v, schema);
+                            // a value that is no field of the business object is a monthly earnings code
+                            var operationType = GetBusinessObjectFieldsDict(GetBusinessObjectType(schema)).ContainsKey(v) || GetBusinessObjectActionFieldsDict(GetBusinessObjectType(schema)).ContainsKey(v)
+                                ? GetOperationType(v, schema) : typeof(EarningsOperators);
                             if (operationType == typeof(EarningsOperators))
                             {
                                 propValueExpression = string.Format(@"this.MonthlyTotalEarningsProperty[""{0}""]", v).Replace(MonthlyTotalEarningsPropertyPlaceHolder, MonthlyTotalEarningsProperty);
