@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Requester = EVBERO.CommissionEngine.Common.DataContract.Requester;
 using EVBERO.CommissionEngine.DummyData;
@@ -103,7 +102,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             foreach (var transaction in failedTransactions)
             {
                 Core.Domain.Schema? schema = schemasList.FirstOrDefault(p => p.ID == transaction.SchemaID);
-                if (Regex.IsMatch(schema?.Query ?? "", $@"(?<!\d){Regex.Escape(requesterId.ToString())}(?!\d)") || requesterId == 0)
+                if (QueryNamesRequester(schema?.Query ?? "", requesterId) || requesterId == 0)
                 {
                     PaymentMethod? paymentMethod = (PaymentMethod?)schema?.PaymentMethod;
                     var cycle = transaction.CycleID.HasValue ? unityOfWork.Cycles.GetById(transaction.CycleID.Value) : null;

@@ -48,7 +48,7 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                     {
                         var schema = listSchemas.ToList().First(s => s.ID == payoutTransaction.SchemaID);
 
-                        if (Regex.IsMatch(schema.Query, $@"(?<!\d){Regex.Escape(requesterId.ToString())}(?!\d)") || requesterId == 0)
+                        if (QueryNamesRequester(schema.Query, requesterId) || requesterId == 0)
                         {
                             var status = ((PaymentStatusEnum)payoutTransaction.PaymentStatusId).ToString();
                             var statusId = payoutTransaction.PaymentStatusId;
@@ -78,6 +78,10 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
             return totalAmounts;
 
         }
+
+        // a schema's query names the requester class id as a whole number (not as part of a longer one)
+        private static bool QueryNamesRequester(string query, int requesterId) =>
+            Regex.IsMatch(query, $@"(?<!\d){Regex.Escape(requesterId.ToString())}(?!\d)");
         #endregion
     }
 }

@@ -106,14 +106,12 @@ namespace EVBERO.CommissionEngine.BackendAPIs.Servies.Implementation
                 else
                 {
                     var transactionSchemas = await unityOfWork.CycleTransactionSchemas.ListAllAsync(x => x.CycleTransactionID == cycleTransactionID);
-                    var allPaid = true;
+                    res = transactionSchemas.Any();
                     foreach (var transactionSchema in transactionSchemas.ToList())
                     {
                         var chMembers = results.Where(x => x.CycleTransactionSchemasId == transactionSchema.ID).Select(x => x.Dealer).Distinct().ToList();
-                        res = await PayChildCommission(transactionSchema, chMembers);
-                        allPaid &= res;
+                        res &= await PayChildCommission(transactionSchema, chMembers);
                     }
-                    res &= allPaid;
                 }
                 response.IsSuccess = res;
                 return response;
